@@ -1,0 +1,16 @@
+namespace Proxy.WebApps.ClientSDK.WebApps
+{
+    /// <summary>
+    /// Explicit values keep each state's number fixed if members are reordered.
+    /// </summary>
+    public enum ConnectionState
+    {
+        NotConnected = 0,
+        Connecting = 1,
+        WaitForPermission = 2,
+        Connected = 3,
+        ConnectFailed = 4,
+        Disconnecting = 5,
+        Disconnected = 6,
+    }
+}

@@ -10,7 +10,7 @@ namespace Proxy.Interface.Log
         #endregion
 
         #region Public Properties
-        public static IEvvorioLog EvvorioLog
+        public static IPrxLog EvvorioLog
         {
             get
             {

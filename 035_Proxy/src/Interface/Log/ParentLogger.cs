@@ -6,7 +6,7 @@ namespace Proxy.Interface.Log
     /// <summary>
     /// Adds a level tag and forwards each line to the host's sink.
     /// </summary>
-    public class ParentLogger : IEvvorioLog
+    public class ParentLogger : IPrxLog
     {
         #region Construction
         public ParentLogger()

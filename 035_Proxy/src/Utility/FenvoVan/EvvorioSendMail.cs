@@ -82,7 +82,7 @@ namespace Proxy.Utility.FenvoVan
             try
             {
                 MailMessage message = new MailMessage(this.from, this.to, this.subject, this.body);
-                client_ = new SmtpClient(this.host);
+                client_ = this.port > 0 ? new SmtpClient(this.host, this.port) : new SmtpClient(this.host);
                 message.IsBodyHtml = true;
 
                 // Credentials are attached only when both user name and password are non-empty.

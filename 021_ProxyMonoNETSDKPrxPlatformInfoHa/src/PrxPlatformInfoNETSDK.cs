@@ -14,11 +14,11 @@ namespace Proxy.Mono.NETSDK.PrxPlatformInfoHandler_NETSDK
         #region PrxPlatformInfo Interface Implementation
 
         public string CurrentUsername { get {
-            // This is Windows only. Other platforms throw instead of returning a name.
+            // The Windows identity on Windows; other platforms report the process's user name.
             if (Environment.OSVersion.Platform == System.PlatformID.Win32NT) {
                 return WindowsIdentity.GetCurrent().Name;
             } else {
-                throw new NotImplementedException("CurrentUsername is only implemented for Windows");
+                return Environment.UserName; // mend: the Windows identity is not available here
             }
         } }
         
@@ -94,7 +94,7 @@ namespace Proxy.Mono.NETSDK.PrxPlatformInfoHandler_NETSDK
                         if (ipInfo.Address.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork) continue;
                         // Only addresses in the Preferred state count, which leaves out tentative,
                         // duplicate and deprecated ones.
-                        if (ipInfo.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred) continue;
+                        if (OperatingSystem.IsWindows() && ipInfo.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred) continue;
                         // Loopback is skipped so that only an address another host can reach is
                         // reported.
                         if (ipInfo.Address.Equals(new IPAddress(new byte[] { 127, 0, 0, 1 }))) continue;

@@ -9,6 +9,7 @@ using PrxConf = Proxy.Mono.Utility.PrxConfig.Global;
 using PrxPlatformGlobal = Proxy.Mono.Utility.PrxPlatformInfo.Global;
 using Proxy.Mono.Utility.PrxCom;
 using Proxy.Mono.Transport.PrxNetClient;
+using Asf = Proxy.Mono.Transport.PrxNetClient.Asf;
 using Proxy.Mono.Utility.PrxConfig;
 using Proxy.Mono.Utility.PrxLog;
 using Proxy.Mono.Transport.MsgServer;

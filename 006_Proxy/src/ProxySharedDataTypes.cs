@@ -73,7 +73,8 @@ namespace Proxy
 		/// </summary>
 		compTypeWebConsole,
 		compTypeAuthMgr,
-		compTypeTerminalClient
+		compTypeTerminalClient,
+		TerminalClient = compTypeTerminalClient
 	}
 
 	public enum ProxyUserCategory

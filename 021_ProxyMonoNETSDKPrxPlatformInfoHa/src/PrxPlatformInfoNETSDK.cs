@@ -94,7 +94,7 @@ namespace Proxy.Mono.NETSDK.PrxPlatformInfoHandler_NETSDK
                         if (ipInfo.Address.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork) continue;
                         // Only addresses in the Preferred state count, which leaves out tentative,
                         // duplicate and deprecated ones.
-                        if (ipInfo.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred) continue;
+                        if (OperatingSystem.IsWindows() && ipInfo.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred) continue;
                         // Loopback is skipped so that only an address another host can reach is
                         // reported.
                         if (ipInfo.Address.Equals(new IPAddress(new byte[] { 127, 0, 0, 1 }))) continue;

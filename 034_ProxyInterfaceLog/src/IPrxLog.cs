@@ -13,6 +13,7 @@ namespace Proxy.Interface.Log
         DebugDebug = 8,
         DebugInfo = 32,     // info or general purpose level
         DebugTrace = 64,
+        LogError = 2, LogWarn = 4, LogDebug = 8, LogInfo = 32, LogTrace = 64, eInfo = 32,  // the names the web apps (038) use
 
         // to have for .NET component
         None = 0,

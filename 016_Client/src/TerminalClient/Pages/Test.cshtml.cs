@@ -40,7 +40,7 @@ namespace TerminalClient.Pages
 
             return new JsonResult(null);
         }
-        public IActionResult OnGetConnectToHostViaGateway(string hostname, string protocol, string port, string gateway, string hostkey, bool minui
+        public IActionResult OnPostConnectToHostViaGateway(string hostname, string protocol, string port, string gateway, string hostkey, bool minui
             , string username, string password)
         {
             try
@@ -60,7 +60,7 @@ namespace TerminalClient.Pages
                 return Page();
             }
         }
-        public IActionResult OnGetConnectToHost(string hostname, string protocol, string port, string station, bool minui
+        public IActionResult OnPostConnectToHost(string hostname, string protocol, string port, string station, bool minui
             , string username, string password)
         {
             try

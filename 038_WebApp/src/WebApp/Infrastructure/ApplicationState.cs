@@ -215,7 +215,7 @@ namespace WebApp.Infrastructure
                 flags = LogConfig.LogFlags.EnableProxyDefaultLogging,
             };
             Guid guid = Guid.NewGuid();
-            Guid.TryParse(Proxy.ProxyUtils.GetWorkstationId(), out guid);
+            Guid.TryParse(ProxyUtils.GetWorkstationId(), out guid);
             PlatformState.GlobalInit(new Proxy.Mono.NETSDK.PrxPlatformInfoHandler_NETSDK.PrxPlatformInfoNETSDK(), logConfig, guid);
             Log.WriteInfo("ApplicationState::InitializeLogging complete");
         }

@@ -1,6 +1,7 @@
 namespace WebApp.Infrastructure
 {
     using Microsoft.Extensions.Logging;
+    using LogLevel = Microsoft.Extensions.Logging.LogLevel;
     using Proxy.Interface.Log;
     using System;
     using System.Reflection;

@@ -60,7 +60,7 @@ namespace WebApp.Infrastructure
                 }
                 finally
                 {
-                    if (proxyGW != null)
+                    if (proxyGW != null && Marshal.IsComObject(proxyGW))
                     {
                         // Releases the COM object on both success and failure paths.
                         Marshal.ReleaseComObject(proxyGW);

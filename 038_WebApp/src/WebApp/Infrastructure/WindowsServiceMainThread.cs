@@ -166,5 +166,10 @@ namespace WebApp.Infrastructure
         public global::Proxy.Interface.Log.IPrxLog logger;
         public global::Proxy.Interface.Log.LogLevel level;
         public ulong flags;
+
+        public static class LogFlags
+        {
+            public const ulong EnableProxyDefaultLogging = 1;
+        }
     }
 }

@@ -1,0 +1,4 @@
+// ProxyLogToILoggerAdapter.cs imports this namespace and uses none of its types.
+namespace ProxyWindowsEventLog
+{
+}

@@ -20,7 +20,7 @@ public class PrxPlatformInfoNETSDKTests
         }
         else
         {
-            Assert.Throws<NotImplementedException>(() => info.CurrentUsername);
+            Assert.Equal(Environment.UserName, info.CurrentUsername);
         }
     }
 

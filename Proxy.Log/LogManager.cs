@@ -36,24 +36,32 @@ namespace Proxy.Log
         }
 
         /// <summary>
+        /// The log file of the program, set by the logger that the program initializes with a file.
+        /// </summary>
+        internal static string ProgramLogFile { get; private set; }
+
+        /// <summary>
         /// Makes PrxLog write to the log file named after the program.
         /// </summary>
         public static IPrxLog InitializeFileLogger(string name)
         {
-            PrxLog = new PrxLogger(null, Path.Combine(LogDirectory, name + ".log"), null);
+            ProgramLogFile = Path.Combine(LogDirectory, name + ".log");
+            PrxLog = new PrxLogger(null, ProgramLogFile, null);
             return PrxLog;
         }
 
         /// <summary>
-        /// Creates a logger whose lines carry the prefix and go to the debug sink and the handler.
-        /// With useFileLogger they also go to the application's log file, and the logger becomes
-        /// PrxLog.
+        /// Creates a logger whose lines carry the prefix and go to the debug sink, the handler and
+        /// the program's log file. With useFileLogger the log file is named after the application
+        /// and becomes the program's, and the logger becomes PrxLog.
         /// </summary>
         public static IPrxLog InitializeDebugLogger(string appName, string prefix, Assembly assembly, bool useFileLogger = false, Action<LogLevel, string> logMessageHandler = null)
         {
-            PrxLogger logger = new PrxLogger(prefix, useFileLogger ? Path.Combine(LogDirectory, appName + ".log") : null, logMessageHandler);
+            string file = useFileLogger ? Path.Combine(LogDirectory, appName + ".log") : null;
+            PrxLogger logger = new PrxLogger(prefix, file, logMessageHandler);
             if (useFileLogger)
             {
+                ProgramLogFile = file;
                 PrxLog = logger;
                 logger.WriteInfo("{0} {1} logging started", appName, assembly?.GetName().Version);
             }

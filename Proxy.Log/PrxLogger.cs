@@ -59,12 +59,14 @@ namespace Proxy.Log
                 DateTime.Now, Thread.CurrentThread.ManagedThreadId, prefix == null ? "" : prefix + " ", LevelName(level), text);
 
             Trace.WriteLine(line);
-            if (filePath != null)
+            // A logger without a file of its own writes to the program's log file, once there is one.
+            string path = filePath ?? LogManager.ProgramLogFile;
+            if (path != null)
             {
                 lock (fileLock)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-                    File.AppendAllText(filePath, line + Environment.NewLine);
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    File.AppendAllText(path, line + Environment.NewLine);
                 }
             }
             messageHandler?.Invoke(level, line);

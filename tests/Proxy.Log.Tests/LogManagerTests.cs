@@ -61,7 +61,10 @@ public class LogManagerTests
         string app = "ProxyLogTestApp_" + Guid.NewGuid().ToString("N");
         IPrxLog log = LogManager.InitializeDebugLogger(app, "APP", typeof(LogManagerTests).Assembly, true);
         Assert.Same(log, LogManager.PrxLog);
-        Assert.Contains("APP INFO: " + app + " ", File.ReadAllText(Path.Combine(LogManager.LogDirectory, app + ".log")));
+        LogManager.InitializeDebugLogger("Category", "CAT", null).WriteWarning("from a category logger");
+        string text = File.ReadAllText(Path.Combine(LogManager.LogDirectory, app + ".log"));
+        Assert.Contains("APP INFO: " + app + " ", text);
+        Assert.Contains("CAT WARNING: from a category logger", text);
 
         IPrxLog hostLog = LogManager.InitializeDebugLogger("Host", "HST", null);
         Assert.Same(hostLog, LogManager.InitializeFromIPrxLog(hostLog));

@@ -7,7 +7,7 @@ using System.Security.Principal;
 using Microsoft.Win32;
 using Microsoft.Data.SqlClient;
 
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 
 namespace Proxy.Entity
 {

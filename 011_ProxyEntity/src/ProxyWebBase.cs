@@ -5,7 +5,7 @@ using Proxy.Common.Enums;
 using Proxy.Common.Exceptions;
 using Proxy.Common.Resources;
 using Proxy.Common.Utils;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 
 namespace Proxy.Entity
 {

@@ -7,7 +7,7 @@ using System.Web;
 
 using Proxy.Common;
 using Proxy.Common.Utils;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using Proxy.Entity.Web;
 
 namespace Proxy.Entity.Common

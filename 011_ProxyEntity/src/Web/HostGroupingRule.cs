@@ -1,7 +1,7 @@
 using System;
 using Proxy.Common.Enums;
 using System.ComponentModel.DataAnnotations;
-using Proxy.Common.Resources.LocalizeManager;
+using Proxy.Common.Resources;
 using Proxy.Common.Utils;
 
 namespace Proxy.Entity.Web

@@ -2232,7 +2232,7 @@ namespace Proxy.Entity.Web
                 // ParseAdditionalGateways. Only the parsed result is enumerated.
                 JArray result = new JArray();
                 int invalidGateways = 0;
-                new ProxyJsonUtils().ParseAdditionalGateways(jsonString, out result, out invalidGateways);
+                new ProxyJsonUtils().ParseAdditionalGateways(jsonString, ref result, ref invalidGateways);
                 string html = "";
 
                 // Each entry is cast to JObject. A missing "stationspecifier" or "protocol" key

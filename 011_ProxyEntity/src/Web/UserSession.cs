@@ -1,7 +1,7 @@
 using System;
 using Proxy.Common.Enums;
 using Proxy.Common.Utils;
-using Proxy.Common.Resources.LocalizeManager;
+using Proxy.Common.Resources;
 
 namespace Proxy.Entity.Web
 {

@@ -267,7 +267,7 @@ namespace Proxy.Entity.Web
 			{
 				// Each flag test requires all bits of the mask in Value, so a multi-bit mask is
 				// true only when every bit is set.
-				return ((Value & HostNotifications.ConnectDisconnect) == HostNotifications.ConnectDisconnect);
+				return ((Value & (int)HostNotifications.ConnectDisconnect) == (int)HostNotifications.ConnectDisconnect);
 			}
 		}
 		public string ConnectDisconnectDisplay
@@ -289,7 +289,7 @@ namespace Proxy.Entity.Web
 		{
 			get
 			{
-				return ((Value & HostNotifications.FileTransferOperations) == HostNotifications.FileTransferOperations);
+				return ((Value & (int)HostNotifications.FileTransferOperations) == (int)HostNotifications.FileTransferOperations);
 			}
 		}
 		public string FileTransferOperationsDisplay
@@ -312,7 +312,7 @@ namespace Proxy.Entity.Web
         {
             get
             {
-                return ((Value & HostNotifications.ShowActiveUsersAtConnect) == HostNotifications.ShowActiveUsersAtConnect);
+                return ((Value & (int)HostNotifications.ShowActiveUsersAtConnect) == (int)HostNotifications.ShowActiveUsersAtConnect);
             }
         }
         public string ShowActiveUsersAtConnectDisplay

@@ -7,6 +7,7 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostReportType
   {
+    sysinfoGateway = hostreportSysInfo,
     /// <summary>
     /// denotes sysinfo report
     /// </summary>
@@ -492,6 +493,7 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostType
   {
+    Physical = HostTypeWorkstation,
     /// <summary>
     /// Host type Invalid
     /// </summary>
@@ -540,6 +542,10 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostGroupingRuleType
   {
+    PreMappedGroup = hostgroupruleOrganizationalUnit,
+    Subnet = hostgroupruleIPv4Address,
+    DomainTag = hostgroupruleExtensionTag,
+    ADSubGroup = hostgroupruleSecurityGroups,
     /// <summary>
     /// host grouping rule per organizational unit
     /// </summary>
@@ -578,6 +584,8 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum LastHostStatus
   {
+    Ready = Ok,
+    neverConnected = New,
     /// <summary>
     /// last status of the host is ok
     /// </summary>
@@ -659,6 +667,9 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum ImageType
   {
+    Jpeg = imagetypeJPEG,
+    Hextile = imagetypeHextile,
+    H264 = imagetypeH264,
     /// <summary>
     /// image type JPEG
     /// </summary>
@@ -909,6 +920,16 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum GroupType : uint
   {
+    Normal = groupTypeNormal,
+    System = groupTypeSystem,
+    AD = groupTypeActiveDirectory,
+    Sticky = groupTypeSticky,
+    AllHosts = groupTypeManagedHosts,
+    SystemInfo = groupTypeSystemInfo,
+    TransientHosts = groupTypeTransientHosts,
+    TerminalServices = groupTypeTerminalServices,
+    UnmanagedHosts = groupTypeUnmanagedHosts,
+    MyHosts = groupTypeMyHosts,
     /// <summary>
     /// Normal group type
     /// </summary>
@@ -1014,4 +1035,27 @@ namespace Proxy.Common.Enums
   }
 
   #endregion
+
+  /// <summary>
+  /// Host transience as the recordings list names it; the values are HostTransience's.
+  /// </summary>
+  public enum TransienceTypes
+  {
+    TsRecording = HostTransience.hostTerminalServicesRecordingID,
+    HodRecording = HostTransience.hostHostOnDemandRecordingID,
+    VdiRecording = HostTransience.hostTransientVDIRecordingID,
+    NotTransient = HostTransience.hostNormal,
+    RdsHost = HostTransience.hostTerminalServicesSession,
+    HodHost = HostTransience.hostHostOnDemand,
+    VdiHost = HostTransience.hostTransientVDI,
+    PhodHost = HostTransience.hostHostOnDemandPinned
+  }
+
+  /// <summary>
+  /// Alert trigger rule types; the code names only the recording-completed rule.
+  /// </summary>
+  public enum RuleType
+  {
+    RecordingCompleted = 1
+  }
 }

@@ -38,6 +38,9 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostAccess
   {
+    AccessPermitted = accessPermit,
+    AccessLocked = accessLocked,
+    AccessTimezone = accessTime,
     /// <summary>
     /// Option that permits access and control of remote machine
     /// </summary>
@@ -59,6 +62,7 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum BlankScreen
   {
+    BlankPermitted = BlankPermit,
     /// <summary>
     /// Option to blank screen for all admin users switching to host by default
     /// </summary>
@@ -108,6 +112,9 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum ManageVisualEffectsMode
   {
+    ManageAlways = manageAlways,
+    ManagePermitted = managePermit,
+    ManageNever = manageNever,
     /// <summary>
     /// Option to display visual effects always
     /// </summary>
@@ -129,6 +136,9 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostNotifications
   {
+    ConnectDisconnect = NotifyOnConnectDisconnect,
+    FileTransferOperations = NotifyOnFileTransferOperations,
+    ShowActiveUsersAtConnect = NotifyShowActiveUsersAtConnect,
     /// <summary>
     /// Option to notify on connect & disconnect only
     /// </summary>
@@ -150,6 +160,9 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostPermission
   {
+    PermitNone = permitNone,
+    PermitGrant = permitGrant,
+    PermitRequest = permitRequest,
     /// <summary>
     /// Option to authenticate end user as none
     /// </summary>
@@ -193,6 +206,10 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum AccessMode
   {
+    AccessModeGrant = grantAllExcept,
+    AccessModeDeny = denyAllExcept,
+    granted = grantAllExcept,
+    denied = denyAllExcept,
     /// <summary>
     /// grant all except mentioned hosts
     /// </summary>
@@ -236,6 +253,33 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HostSettingGroup
   {
+    Information = About,
+    Screens = Screen,
+    TSUsers = TerminalServices,
+    HostSettingGroupHostStatus = Status,
+    HostSettingGroupConnected = Status,
+    HostSettingGroupLocalMode = General,
+    APPEARANCE = General,
+    HostSettingGroupAuthentication = Security,
+    SECURITY = Security,
+    HostSettingGroupSecurity = Options,
+    TSSETTINGS = Options,
+    HostSettingGroupConnection = Access,
+    CONNECTION = Access,
+    HostSettingGroupPerformance = Effects,
+    OS_PERFORMANCE = Effects,
+    HostSettingGroupProtocols = Protocols,
+    PEER_TO_PEER = Protocols,
+    HostSettingGroupGateways = Gateways,
+    GATEWAYS = Gateways,
+    HostSettingGroupScreenCapture = Screen,
+    ADVANCED_SETTINGS = Screen,
+    HostSettingGroupTerminalServices = TerminalServices,
+    TS_ADVANCED_SETTINGS = TerminalServices,
+    HostSettingGroupExtensionTags = Tags,
+    APPLICATION_TAGS = Tags,
+    HostStatusDiagnosticSoftware = Diagnostics,
+    HostSettingGroupLicenses = Licenses,
     /// <summary>
     /// Numbering starts at zero with no gaps, so inserting a member shifts the meaning of every
     /// later value.
@@ -302,6 +346,7 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum HODFileDeliveryMode
   {
+    Debug = 2,
     /// <summary>
     /// Return zipped file
     /// </summary>
@@ -407,6 +452,16 @@ namespace Proxy.Common.Enums
   /// </summary>
   public enum DataState
   {
+    None = original,
+    New = added,
+    eNew = added,
+    Add = added,
+    Deleted = removed,
+    Delete = removed,
+    eDelete = removed,
+    Update = updated,
+    eEdited = updated,
+    Edit = updated,
     /// <summary>
     /// item is unchanged
     /// </summary>

@@ -22,6 +22,7 @@ namespace Proxy.Common.Enums
     /// </summary>
     public enum ProxyAccessRightType
     {
+        PROXY_ACCESS_GROUP = 0x00040000,
         // IgnoreCase use to make name match DB
         // all right types are individual unless explicited mentioned like GENERAL
         // specific application access
@@ -56,7 +57,41 @@ namespace Proxy.Common.Enums
         OnDemadAppsUrl,
         PIMSettings,
         DataRetention,
-        SMTP
+        SMTP,
+        Audit = Auditing,
+        Logging = Auditing,
+        audit = Auditing,
+        Protocol = Protocols,
+        NetworkProtocols = Protocols,
+        protocols = Protocols,
+        Scheduele = Schedule,
+        MaintenanceSchedule = Schedule,
+        HostOnDemand = HostonDemand,
+        hod = HostonDemand,
+        InternalAccess = AccessInternal,
+        GWPInternalConnection = AccessInternal,
+        reverse = AccessInternal,
+        ExternalAccess = AccessExternal,
+        GWPExternalConnection = AccessExternal,
+        reverseExternal = AccessExternal,
+        GatewaySettings = General,
+        general = General,
+        computedSettings = Information,
+        SMTPSettings = SMTP,
+        smtp = SMTP,
+        Recordings = DataRetention,
+        desktopCapture = DataRetention,
+        RecordingOptions = Recording,
+        conference = Recording,
+        AccessControl = Network,
+        advanced = Network,
+        AdvancedSettings = Encryption,
+        GroupingRules = Grouping,
+        grouping = Grouping,
+        routing = AutoRecording,
+        webConsole = WebConsole,
+        OnDemandApps = OnDemadAppsUrl,
+        onDemandApps = OnDemadAppsUrl
     }
 
     // a bit mask corresponding to @Features on /Gateway/Settings
@@ -96,6 +131,14 @@ namespace Proxy.Common.Enums
 
     public enum ProxySecurityType
     {
+        GwyDataReports = sectypeGatewayDataServices,
+        GwySettings = sectypeGatewaySettings,
+        GwyOperations = sectypeGatewayOperations,
+        GroupGroupSecurity = sectypeGroupGroupAccess,
+        GroupHostSecurity = sectypeGroupHostAccess,
+        GroupSessionSecurity = sectypeGroupSessionAccess,
+        HostHostSecurity = sectypeWorkstationHostAccess,
+        HostSessionSecurity = sectypeWorkstationSessionAccess,
         sectypeGatewayDataServices = 1,
         sectypeGatewaySettings,
         sectypeGatewayOperations,
@@ -126,7 +169,10 @@ namespace Proxy.Common.Enums
         StationName,
         StartedBy,
         WorkstationUser,
-        MachineName
+        MachineName,
+        User = WorkstationUser,
+        Machine = MachineName,
+        AccessUser = StartedBy
     }
 
     /// <summary>
@@ -143,6 +189,11 @@ namespace Proxy.Common.Enums
 
     public enum ProxyAccountType
     {
+        Invalid = acctypeInvalid,
+        User = acctypeUser,
+        Group = acctypeGroup,
+        All = 2,
+        Interactive = 3,
         /// <summary>
         /// -1 marks an invalid account, separate from acctypeUnknown (99).
         /// </summary>
@@ -182,14 +233,17 @@ namespace Proxy.Common.Enums
     {
         SuppressAlways,
         SuppressPermit,
-        SuppressNever
+        SuppressNever,
+        SuppressPermitted = SuppressPermit
     }
 
     // don't change as these are stored in the database in that form
     public enum RequiredAdminPassword
     {
         requireSameAsConnect,
-        requireDifferent
+        requireDifferent,
+        RequireSameAsConnect = requireSameAsConnect,
+        RequireDifferent = requireDifferent
     }
 
     public enum TriggerParamType
@@ -201,6 +255,13 @@ namespace Proxy.Common.Enums
 
     public enum UserCategoryEnum : int
     {
+        HostBased = usercatPersonal,
+        Workstation = usercatPersonal,
+        GroupBased = usercatLimitedAdmin,
+        Subscription = usercatMaster,
+        Active_Directory = 9,
+        CreateGroup = 10,
+        EditGroup = 11,
         usercatUnknown = -1,
         usercatSystem = 0,
         usercatAdministrator = 1,
@@ -222,11 +283,24 @@ namespace Proxy.Common.Enums
     public enum PropagationType : byte
     {
         ThisObjectOnly,
-        ThisGroupSubGroupsAndHosts
+        ThisGroupSubGroupsAndHosts,
+        WithoutPermission = ThisObjectOnly,
+        WithPermission = ThisGroupSubGroupsAndHosts
     }
 
     public enum VisualEffectsFlags : int
     {
+        VeNone = veNone,
+        VeActiveDesktop = veActiveDesktop,
+        VeWallPaper = veWallPaper,
+        VeMouseEffects = veMouseEffects,
+        VeFontSmoothing = veFontSmoothing,
+        VeWindowEffects = veWindowEffects,
+        VeFullDrag = veFullDrag,
+        VeScreenSaver = veScreenSaver,
+        V50_VeAllEffects = v50_veAllEffects,
+        VeAeroGlass = veAeroGlass,
+        VeAllEffects = veAllEffects,
         veNone = 0,
         veActiveDesktop = 0x1,
         veWallPaper = 0x2,
@@ -258,6 +332,8 @@ namespace Proxy.Common.Enums
         /// <summary>
         /// windowHide is 0 and windowIcon is set to 2, so the value 1 is not defined.
         /// </summary>
-        windowIcon = 2
+        windowIcon = 2,
+        Hidden = windowHide,
+        Trayed = windowIcon
     }
 }

@@ -2,8 +2,11 @@ using Newtonsoft.Json;
 using Proxy.Common;
 using Proxy.Common.Enums;
 using Proxy.Common.Utils;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using ProxySDKv10;
+using HostTransience = Proxy.Common.Enums.HostTransience;
+using ProxyAccountType = Proxy.Common.Enums.ProxyAccountType;
+using UserCategoryEnum = Proxy.Common.Enums.UserCategoryEnum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,13 +32,13 @@ namespace Proxy.Common.Utils
     /// MD5 hash instance shared across request thread threads
     /// Create shared instance on first call.
     /// </summary>
-    private static MD5Managed hasher;
+    private static MD5 hasher;
 
     /// <summary>
     /// Double-checked lazy creation: the outer null test skips the lock once the instance exists,
     /// and the inner test stops two threads that both saw null from each creating one.
     /// </summary>
-    public static MD5Managed Hasher
+    public static MD5 Hasher
     {
       get
       {
@@ -44,7 +47,7 @@ namespace Proxy.Common.Utils
           lock (syncObj)
           {
             if (hasher == null)
-              hasher = new MD5Managed();
+              hasher = MD5.Create();
           }
         }
 

@@ -5,6 +5,5 @@ namespace Proxy.Common.Extensions { }
 namespace Proxy.Entity.Core { }
 namespace Proxy.Entity.DeviceManagement { }
 namespace Proxy.Entity.Gateway { }
-namespace Proxy.Entity.Security { }
 namespace Proxy.Entity.Version1 { }
 namespace Proxy.Entity.Web.UserModeProfiles { }

@@ -688,7 +688,7 @@ namespace ProxyHelperManaged
             while ((record = iISWebSiteView.Fetch()) != null)
             {
                 string row = "";
-                for( int i = 0; i < record.FieldCount; ++i )
+                for( int i = 1; i <= record.FieldCount; ++i )
                 {
                     row += string.Format("{0}: {1}", i, record[i]);
                 }

@@ -1,6 +1,6 @@
 using CERTENROLLLib;
 using Microsoft.Web.Administration;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using PrxCertificateLib;
 using ProxyDbHelper;
 using System;

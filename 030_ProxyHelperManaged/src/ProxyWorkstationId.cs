@@ -28,7 +28,7 @@ namespace ProxyHelperManaged
 							String GuidHexValue = (string)pwV;
 							// Only a string default value is decoded; a value of another kind
 							// leaves the result empty and may lead to a new ID being generated.
-							if (ClassesRoot.GetValueKind(null) == RegistryValueKind.String)
+							if (ClassesRoot.GetValueKind("") == RegistryValueKind.String)
 							{
 								// A default value that is not 32 hex characters throws here and is
 								// swallowed by the catch below, so a corrupt value is treated as

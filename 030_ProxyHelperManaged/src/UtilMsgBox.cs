@@ -90,5 +90,10 @@ namespace ProxyHelperManaged
 		MB_DEFMASK = 0x00000F00,
 		MB_MODEMASK = 0x00003000,
 		MB_MISCMASK = 0x0000C000,
+
+		None = MB_OK,
+		OkButton = MB_OK,
+		IsError = MB_ICONERROR,
+		DefaultButton1 = MB_DEFBUTTON1,
 	}
 }

@@ -34,7 +34,7 @@ namespace ProxyDbHelper
                 string login = Admin ? "SQLAdmin" : "SQLService";
                 DbInstanceName = (string)key.GetValue("SQLInstance");
                 DbName = (string)key.GetValue("SQLDatabase");
-                SqlAuthentication = (SqlAuthenticationType)int.Parse((string)key.GetValue(login + "AuthenticationType", "0"));
+                SqlAuthentication = (SqlAuthenticationType)Convert.ToInt32(key.GetValue(login + "AuthenticationType", 0));
                 Username = (string)key.GetValue(login + "Username", "");
                 Password = ProxyProtectMachineData.Decrypt((string)key.GetValue(login + "Password", ""));
             }

@@ -148,6 +148,11 @@ public class CommonHelperTests : MachineTest
         Assert.StartsWith("Database validation error: ", session["GenericErrorMessage"]);
         Assert.Equal("unchanged", session["PROXY_FARM_DB_VALID"]);
         Assert.StartsWith("Unable to access the database.  Reason = ", session["CHECK_COMPAT_DB_ERROR"]);
+
+        session.MessageAnswer = MessageResult.Cancel;
+        Assert.Throws<OperationCanceledException>(() => helper.ValidateFarmDatabaseOnUninstall(info));
+        session.MessageAnswer = MessageResult.OK;
+        helper.ValidateFarmDatabaseOnUninstall(info);
     }
 
     [Fact]

@@ -17,19 +17,23 @@ using Xunit;
 /// </summary>
 public class BundleSettingsTests
 {
-    private static readonly string Root = Path.Combine(Path.GetTempPath(), "ProxyBundleSettings.Tests." + Guid.NewGuid().ToString("N"));
+    private static readonly string Root = Path.Combine(Path.GetTempPath(), "ProxyBundleSettings.Tests");
     private static readonly string ProductKey = CommonHelper.REGKEY_SOFTWARE_PROXYV10_HKLM;
     private static readonly string DatabaseKey = ProductKey + "\\" + CommonHelper.PROXYV11_SERVERDATABASE_PATH;
     private static readonly string MsiexecArguments = Path.Combine(Root, "msiexec.args");
 
     static BundleSettingsTests()
     {
+        // What the last run left is cleared first.
+        if (Directory.Exists(Root))
+        {
+            Directory.Delete(Root, true);
+        }
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
         Directory.CreateDirectory(Path.Combine(Root, "bin"));
         File.WriteAllText(Path.Combine(Root, "bin", "msiexec.exe"), "#!/bin/sh\necho \"$@\" >> '" + MsiexecArguments + "'\n");
         Process.Start("chmod", "+x \"" + Path.Combine(Root, "bin", "msiexec.exe") + "\"").WaitForExit();
         Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
-        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Root, true);
     }
 
     public BundleSettingsTests()

@@ -15,13 +15,17 @@ using Xunit;
 /// </summary>
 public abstract class MachineTest
 {
-    protected static readonly string Root = Path.Combine(Path.GetTempPath(), "ProxyHelperManaged.Tests." + Guid.NewGuid().ToString("N"));
+    protected static readonly string Root = Path.Combine(Path.GetTempPath(), "ProxyHelperManaged.Tests");
 
     static MachineTest()
     {
+        // What the last run left is cleared first.
+        if (Directory.Exists(Root))
+        {
+            Directory.Delete(Root, true);
+        }
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
         ServerManager.ConfigurationFile = Path.Combine(Root, "applicationHost.xml");
-        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Root, true);
     }
 
     protected MachineTest()

@@ -14,6 +14,7 @@ using Microsoft.Web.Administration;
 using System.Linq;
 using Microsoft.Data.SqlClient;
 using System.Diagnostics.Eventing.Reader;
+using ProxyDbHelper;
 
 namespace Proxy.Utility.PrxSysInfoNetLib {
   [Guid("F632320D-2910-11E2-A0AC-005056C00008")]

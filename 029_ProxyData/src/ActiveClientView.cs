@@ -2,7 +2,6 @@ namespace Proxy.Data {
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using System.Data.Entity.Spatial;
     
     
     /// <summary>

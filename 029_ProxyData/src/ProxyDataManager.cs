@@ -13,7 +13,7 @@ using Proxy.Entity.Security;
 using Proxy.Entity.Sessions;
 using Proxy.Entity.Web;
 using Proxy.Interfaces;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using Proxy.PrxException;
 
 namespace Proxy.Data
@@ -320,7 +320,7 @@ namespace Proxy.Data
         /// Inserts or updates the account and returns its identity id through the output parameter.
         /// The account type is narrowed to a byte, and the two nulls fill unused columns.
         /// </summary>
-        public int SaveAccount(string AccountName, string accountId, string accountAuthority, ProxyAccountType accountType, DateTime? lastLogin)
+        public int SaveAccount(string AccountName, string accountId, string accountAuthority, ProxyAccountType accountType, DateTime? lastLogin = null)
         {
             ObjectParameter identityId = new ObjectParameter("IdentityId", 0);
             Db.SaveAccount(identityId, AccountName, accountId, accountAuthority, (byte)accountType, null, null, lastLogin);
@@ -368,7 +368,7 @@ namespace Proxy.Data
             Db.SetHostSessionSecurity(identityId, accessMask, hostId, inheritPemmissions);
         }
 
-        public void RemoveSecurity(int identityId, ProxySecurityType rightTypeId, Guid? contextId)
+        public void RemoveSecurity(int identityId, ProxySecurityType rightTypeId, Guid? contextId = null)
         {
             Db.RemoveSecurity(identityId, (byte)rightTypeId, contextId);
         }

@@ -536,7 +536,7 @@ namespace Proxy.Data
                     client.StartTime = view.StartTime.Add(localTimeOffset).ToDateTimeString(dateTimeFormat);
                     client.Id = view.Id;
                     client.IRP = view.IRP;
-                    client.GatewayId = view.GatewayId;
+                    client.GatewayId = view.GatewayId ?? Guid.Empty;
                     activeClientCollection.Add(client);
                 }
             }

@@ -16,7 +16,7 @@ using Proxy.Entity.Resolutions;
 using Proxy.Entity.Sessions;
 using Proxy.Entity.Web;
 using Proxy.Interfaces;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using Proxy.PrxException;
 
 namespace Proxy.Data

@@ -1058,4 +1058,49 @@ namespace Proxy.Common.Enums
   {
     RecordingCompleted = 1
   }
+
+  /// <summary>
+  /// Rights on a group, on the hosts in it and on their sessions, as the hosted-mode group list
+  /// grants them. The code gives no values; these are single bits of the specific-rights part
+  /// of the masks.
+  /// </summary>
+  public enum GroupAccess
+  {
+    Read = 0x1
+  }
+
+  [System.Flags]
+  public enum GroupHostAccess
+  {
+    None = 0,
+    ResolveHost = 0x1,
+    HostKeys = 0x2,
+    VncConnect = 0x4
+  }
+
+  [System.Flags]
+  public enum GroupSessionAccess
+  {
+    None = 0,
+    Control = 0x1,
+    Key = 0x2
+  }
+
+  /// <summary>
+  /// The user categories that hosted mode lets reach hosts; the values are UserCategoryEnum's.
+  /// </summary>
+  public enum IdentityCategories
+  {
+    Administrator = UserCategoryEnum.usercatAdministrator,
+    User = UserCategoryEnum.usercatMaster,
+    Web = UserCategoryEnum.usercatPersonal
+  }
+
+  /// <summary>
+  /// Host transience as the host list's pin marks it; the values are HostTransience's.
+  /// </summary>
+  public enum PersistenceType
+  {
+    Changing = HostTransience.hostHostOnDemandPinned
+  }
 }

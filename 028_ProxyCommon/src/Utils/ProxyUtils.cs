@@ -21,7 +21,7 @@ namespace Proxy.Common.Utils
   /// <summary>
   /// Implements all proxy common anonymous utility methods
   /// </summary>
-  public class ProxyUtils
+  public static class ProxyUtils
   {
     /// <summary>
     /// lock object to create MD5 hash instance that is shared across request threads
@@ -538,7 +538,7 @@ namespace Proxy.Common.Utils
     /// <param name="dt">Input DateTime value</param>
     /// <param name="dateTimeFormat">Format DateTime should be converted to string in</param>
     /// <returns>DateTime converted to string</returns>
-    public static string ToDateTimeString(DateTime dt, string dateTimeFormat)
+    public static string ToDateTimeString(this DateTime dt, string dateTimeFormat)
     {
       return dt.ToString(dateTimeFormat);
     }

@@ -189,7 +189,7 @@ namespace Proxy.Mono.Transport.PrxNetClient
         public int Command { get; set; }
     }
 
-    public static class NetSessionMgrDef
+    public static partial class NetSessionMgrDef
     {
         public enum ProgressState
         {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using SSP2007Protocol;
+using static Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
 
 // Hextile rectangular display data decode facilities for SSP remote control protocol.
 // SSP = Simplified Screen Protocol
@@ -577,7 +577,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             }
         }
 
-        public int BytesPerPixel { get { return 4; } }
+        public int BytesPerPixel { get { return 2; } }
 
         private bool bigEndian = false;
         public bool BigEndian

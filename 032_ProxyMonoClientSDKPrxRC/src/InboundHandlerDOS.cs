@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using static Proxy.Mono.ClientSDK.PrxRC.DOSProtocol;
+using Proxy.Mono.ClientSDK.PrxRC.DOSProtocol;
 
 namespace Proxy.Mono.ClientSDK.PrxRC
 {

@@ -9,5 +9,10 @@ namespace Proxy
         /// other components.
         /// </summary>
         public static Proxy.Mono.Utility.PrxLog.Logger Log = new Proxy.Mono.Utility.PrxLog.Logger("PrxRC");
+
+        /// <summary>
+        /// Debug category of the remote control application's own lines.
+        /// </summary>
+        public const ulong LOGGING_MAIN = (ulong)Proxy.Mono.Utility.PrxLog.DebugFlag.DebugClient;
     }
 }

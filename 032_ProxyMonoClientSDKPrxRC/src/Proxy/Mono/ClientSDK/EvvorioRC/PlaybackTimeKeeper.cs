@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Proxy.Mono.Utility;
 
-namespace Proxy.Mono.ClientSDK.EvvorioRC
+namespace Proxy.Mono.ClientSDK.PrxRC
 {
     /// <summary>
     /// Paces rendering of a queued session stream against a wall clock scaled by Multiplier. Byte

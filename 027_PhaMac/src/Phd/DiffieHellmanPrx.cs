@@ -23,17 +23,13 @@ namespace Phd
 
         int DhSessionId = WRONG_DH_SESSION;
 
-        [DllImport("libprxopenssl", EntryPoint = "prxopensll_dh_create")]
-        public static extern int prxopensll_dh_create(ref int dh_session_id, byte[] p, int p_size, byte[] g, int g_size, int l);
+        public static int prxopensll_dh_create(ref int dh_session_id, byte[] p, int p_size, byte[] g, int g_size, int l) => LibPrxOpenSsl.prxopensll_dh_create(ref dh_session_id, p, p_size, g, g_size, l);
 
-        [DllImport("libprxopenssl", EntryPoint = "prxopensll_dh_create_key_exchange")]
-        public static extern int prxopensll_dh_create_key_exchange(int dh_session_id, byte[] public_key_buf, int public_key_buf_size, ref int public_key_size);
+        public static int prxopensll_dh_create_key_exchange(int dh_session_id, byte[] public_key_buf, int public_key_buf_size, ref int public_key_size) => LibPrxOpenSsl.prxopensll_dh_create_key_exchange(dh_session_id, public_key_buf, public_key_buf_size, ref public_key_size);
 
-        [DllImport("libprxopenssl", EntryPoint = "prxopensll_dh_decrypt_key_exchange")]
-        public static extern int prxopensll_dh_decrypt_key_exchange(int dh_session_id, byte[] peer_public_key, int peer_public_key_size, byte[] pre_master_secret_buf, int pre_master_secret_buf_size, ref int pre_master_secret_size);
+        public static int prxopensll_dh_decrypt_key_exchange(int dh_session_id, byte[] peer_public_key, int peer_public_key_size, byte[] pre_master_secret_buf, int pre_master_secret_buf_size, ref int pre_master_secret_size) => LibPrxOpenSsl.prxopensll_dh_decrypt_key_exchange(dh_session_id, peer_public_key, peer_public_key_size, pre_master_secret_buf, pre_master_secret_buf_size, ref pre_master_secret_size);
 
-        [DllImport("libprxopenssl", EntryPoint = "prxopensll_dh_destroy")]
-        public static extern int prxopensll_dh_destroy(int dh_session_id);
+        public static int prxopensll_dh_destroy(int dh_session_id) => LibPrxOpenSsl.prxopensll_dh_destroy(dh_session_id);
 
         public bool Init(byte[] p, byte[] g, int l)
         {

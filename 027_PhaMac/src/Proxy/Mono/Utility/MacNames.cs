@@ -29,6 +29,9 @@ namespace Proxy.Mono.Utility
 
         internal static string GetComputerName()
         {
+            // Off macOS there is no SystemConfiguration framework: the name .NET reports.
+            if (!OperatingSystem.IsMacOS())
+                return Environment.MachineName;
             // Returns a retained string that must be released with CFRelease, which the outer
             // finally does on every path.
             IntPtr cfString = SCDynamicStoreCopyComputerName(IntPtr.Zero, IntPtr.Zero);

@@ -1,6 +1,6 @@
 using Grpc.Core;
 using Phd;
-using Proxy.Debug;
+using static Proxy.Debug;
 using Proxy.Mono.Common.Host;
 using Proxy.Mono.Host;
 using Proxy.Mono.Host.PhServer;
@@ -46,8 +46,7 @@ namespace Phs
 
         private ServiceHost host_;
 
-        [DllImport("libprxcapturing")]
-        public static extern void prxcap_setscreensaveractive(bool active, bool ispreloginsession);
+        public static void prxcap_setscreensaveractive(bool active, bool ispreloginsession) => RCMacNativeCapturing.prxcap_setscreensaveractive(active, ispreloginsession);
 
         /// <summary>
         /// Until the first StatusUpdate arrives, the agent reports itself as running, not sharing,

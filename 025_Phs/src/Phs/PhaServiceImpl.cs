@@ -3,10 +3,6 @@ using System.Runtime.InteropServices;
 using System.Timers;
 using Com = Proxy.Mono.Utility.PrxCom;
 using CapturingProfile = Proxy.Mono.Common.Host.CapturingProfile;
-using ProxyAppViewer = Proxy.Mono.Common.Host.ProxyAppViewer;
-using ProxyServer = Proxy.Mono.PhServer.ProxyServer;
-using Session = Proxy.Mono.Common.Host.Session;
-using TtyRow = Proxy.Mono.Common.Host.TtyRow;
 
 namespace Phs
 {
@@ -25,7 +21,7 @@ namespace Phs
         (HostState)request.State,
         (HostSharingState)request.Sharing,
         request.Waiting,
-        request.Reporting);
+        (Proxy.Mono.Common.Host.StatusReportingModuleState)request.Reporting);
     }
 
     public override Task<Google.Protobuf.WellKnownTypes.Empty> RequestPermissionToConnect (PermissionToConnectMessage request, Grpc.Core.ServerCallContext context)

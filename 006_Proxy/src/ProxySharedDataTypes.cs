@@ -96,6 +96,11 @@ namespace Proxy
 		/// usercatLast is the same value as usercatLimitedAdmin (4), not the highest member;
 		/// usercatGlobalUser through usercatLimitedSubAdmin (5 to 8) lie above it.
 		/// </summary>
-		usercatLast = usercatLimitedAdmin
+		usercatLast = usercatLimitedAdmin,
+		// The names the Authentication Manager (023) uses for the same categories, plus the three it adds.
+		None = usercatUnknown, SysInternal = usercatSystem, SysAdministrator = usercatAdministrator, SysUser = usercatMaster,
+		SysMeUser = usercatPersonal, SysLimitedAdministrator = usercatLimitedAdmin, GlobalUser = usercatGlobalUser,
+		SubscriptionAdministrator = usercatSubscriptionAdmin, ServerAdministrator = usercatServerAdmin,
+		SubscriptionLimitedAdministrator = usercatLimitedSubAdmin, AdminUser = 9, Trustee = 10, Denied = 11
 	}
 }

@@ -79,7 +79,7 @@ namespace AuthServer
         {
         }
 
-        public void PruneUnneededBadPasswordEntries(ProxyNameValuePairCollection uiCollection)
+        public void PruneUnneededBadPasswordEntries(ProxyNameValuePairCollection uiCollection = null)
         {
             //Without a collection to fill, pruning runs at most once every 5 minutes.
             //Entries are removed once their oldest recorded bad password is older than the longest delay.

@@ -1,8 +1,4 @@
-using AuthServer.Authentication.Providers;
 using AuthServer.CoreServices;
-using AuthServer.Data;
-using AuthServer.Providers.AD;
-using Duende.IdentityServer.EntityFramework.Entities;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Proxy.Identity.PIMInterfaceAbstract;

@@ -8,14 +8,13 @@ using Microsoft.Identity.Client;
 using Microsoft.Kiota.Abstractions;
 using Microsoft.Kiota.Abstractions.Authentication;
 using Microsoft.Kiota.Abstractions.Serialization;
-using ProxySharedDataTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using static LogManager;
+using static AuthServer.LogManager;
 
 namespace AuthServer.Providers
 {
@@ -246,7 +245,7 @@ namespace AuthServer.Providers
                 return err;
             }
             // Refresh the settings cache so that the console screens show proper current status
-            err = settings_.RefreshCachedData(forceRefresh: true);
+            err = settings_.RefreshCachedData(bForceRefresh: true);
             if (!string.IsNullOrEmpty(err))
             {
                 return err;

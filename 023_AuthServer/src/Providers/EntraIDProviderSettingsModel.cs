@@ -3,11 +3,9 @@ using System.Reflection.PortableExecutable;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
-using AuthServer.Authentication;
 using AuthServer.CoreServices;
 using Microsoft.IdentityModel.Tokens;
 using Proxy;
-using ProxySharedDataTypes;
 
 namespace AuthServer.Providers
 {

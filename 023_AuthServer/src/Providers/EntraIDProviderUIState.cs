@@ -1,13 +1,11 @@
 using System.Buffers;
 using System.Diagnostics.CodeAnalysis;
 using AuthServer.CoreServices;
-using AuthServer.Entities;
 using AuthServer.Providers;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Graph.Models;
 using Microsoft.Graph;
 using Proxy;
-using ProxySharedDataTypes;
 using static System.Net.Mime.MediaTypeNames;
 using AuthServer.Pages;
 

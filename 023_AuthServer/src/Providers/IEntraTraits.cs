@@ -1,7 +1,6 @@
 using Proxy.Identity.PIMInterfaceAbstract;
 
 using Microsoft.AspNetCore.Identity;
-using AuthServer.Models;
 
 namespace AuthServer.Providers
 {

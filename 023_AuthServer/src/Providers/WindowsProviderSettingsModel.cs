@@ -1,7 +1,5 @@
 using AuthServer.CoreServices;
 using AuthServer.Providers;
-using PrimaryInterop.PrxCmn;
-using ProxySharedDataTypes;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -9,7 +7,7 @@ using System.Reflection.Metadata;
 using System.Security.Authentication;
 using System.Security.Claims;
 using System.Text.Json;
-using static AuthServer.CoreServices.BaseProviderSettingsModel;
+using static AuthServer.Providers.BaseProviderSettingsModel;
 
 
 namespace AuthServer.Providers

@@ -1,7 +1,5 @@
 using AuthServer.CoreServices;
 
-using PrimaryInterop.PrxCmn;
-using ProxySharedDataTypes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

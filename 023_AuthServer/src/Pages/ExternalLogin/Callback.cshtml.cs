@@ -7,7 +7,6 @@ using Duende.IdentityServer.Events;
 using Duende.IdentityServer.Services;
 using Duende.IdentityServer.Models;
 using Duende.IdentityServer.Extensions;
-using Duende.IdentityServer.Test;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.OpenIdConnect;
 using Microsoft.AspNetCore.Authorization;
@@ -17,8 +16,7 @@ using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Logging;
 using System.Net.Http.Headers;
 using Microsoft.AspNetCore.WebUtilities;
-using ProxySharedDataTypes;
-using static Proxy;
+using Proxy;
 using AuthServer.Providers;
 
 namespace AuthServer.Pages.ExternalLogin
@@ -246,7 +244,7 @@ namespace AuthServer.Pages.ExternalLogin
                     // The provider name is cleared whether or not the check passed, so a repeated
                     // call with this session goes to the root.
                     HttpContext.Session.Remove("MFAprovider");
-                    HttpContext.Session.Remove("LocalLoginIntermediateState");
+                    HttpContext.Session.Remove("ExternalLoginIntermediateState");
 
                     // Only a non-null result from the processor counts as a passed second factor.
                     if (result != null)

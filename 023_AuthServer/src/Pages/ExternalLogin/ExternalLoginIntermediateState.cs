@@ -1,7 +1,5 @@
 using AuthServer.Providers;
 
-using Duende.IdentityServer.EntityFramework.Entities;
-using AuthServer.DuoServices;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Security.Claims;

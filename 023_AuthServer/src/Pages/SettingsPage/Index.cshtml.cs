@@ -2,14 +2,9 @@ using AuthServer.CoreServices;
 using AuthServer.Providers;
 using Duende.IdentityServer.Configuration;
 using ProxyOnDemandMgrLib;
-using static PrxCmn.ConfigFileFolderExt;
 
 using System.Text.Json;
-using Duende.IdentityServer.EntityFramework.Storage;
 using Microsoft.EntityFrameworkCore;
-using Duende.IdentityServer.EntityFramework.Entities;
-using PrxCmn;
-using AuthServer.DuoServices;
 using System.Text;
 using static AuthServer.Pages.LogoutMessage;
 using System.Collections.Generic;

@@ -3,9 +3,7 @@ using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
-using PrimaryInterop.PrxCmn;
 using Proxy;
-using ProxySharedDataTypes;
 using System.Security.Claims;
 
 namespace AuthServer.Pages.UserInfo

@@ -138,7 +138,7 @@ namespace WebApp.Infrastructure
         /// <param name="netAddrExcepList">Local network address exception configration</param>
         /// <param name="trustedDeviceList">Trusted device list configuration</param>
         /// <returns>Client ip address</returns>
-        private static string EvaluateClientIpAddress(string xForwardedFor, string remoteAddr, string netAddrList, string netAddrExcepList, string trustedDeviceList)
+        public static string EvaluateClientIpAddress(string xForwardedFor, string remoteAddr, string netAddrList, string netAddrExcepList, string trustedDeviceList)
         {
             var clientIpAddress = string.Empty;
             var clientIpAddressFromException = string.Empty;

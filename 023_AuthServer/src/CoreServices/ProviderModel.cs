@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
-namespace AuthServer.Models
+namespace AuthServer.CoreServices
 {
     public class ProviderModel
     {

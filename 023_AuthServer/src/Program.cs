@@ -3,6 +3,7 @@ using AuthServer.CoreServices;
 using AuthServer.Providers;
 using Duende.IdentityServer;
 using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.Cookies;
 using Proxy;
 using WebApp.Infrastructure;
 
@@ -41,7 +42,7 @@ namespace AuthServer
             }
             GlobalState.StartupConfiguration = SettingsModel.InitializeSettingsFromDatabase() ?? SettingsModel.CreateDefault();
 
-            WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+            WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ApplicationName = typeof(Program).Assembly.GetName().Name });
             builder.Host.UseWindowsService(options => options.ServiceName = cServiceName);
             builder.Services.AddRazorPages(options =>
             {
@@ -69,6 +70,8 @@ namespace AuthServer
                 .AddInMemoryClients(Config.Clients)
                 .AddProfileService<ProxyProfileService>();
             builder.Services.AddLocalApiAuthentication();
+            builder.Services.PostConfigure<CookieAuthenticationOptions>(IdentityServerConstants.DefaultCookieAuthenticationScheme,
+                options => options.Events.OnRedirectToAccessDenied = context => { context.Response.StatusCode = StatusCodes.Status403Forbidden; return Task.CompletedTask; });
             AuthenticationBuilder authBuilder = builder.Services.AddAuthentication();
             foreach (BaseProvider provider in GlobalState.StartupConfiguration.Providers.Where(p => p.GetProviderSettings().Enabled))
             {

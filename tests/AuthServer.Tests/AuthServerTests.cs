@@ -1,0 +1,199 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using AuthServer;
+using Proxy.Identity.PIMInterfaceAbstract;
+using Xunit;
+
+/// <summary>
+/// Each job of the started Authentication Manager, over HTTP.
+/// </summary>
+public class AuthServerTests : IClassFixture<AuthServerFixture>
+{
+    private readonly AuthServerFixture _server;
+    private static readonly JsonSerializerOptions CaseInsensitive = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+
+    public AuthServerTests(AuthServerFixture server)
+    {
+        _server = server;
+    }
+
+    private async Task<string> ClientCredentialsToken(string secret)
+    {
+        using HttpClient client = _server.Browser();
+        HttpResponseMessage response = await client.PostAsync("connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "client_credentials", ["client_id"] = Config.GatewayClientId, ["client_secret"] = secret, ["scope"] = "api.identity",
+        }));
+        string body = await response.Content.ReadAsStringAsync();
+        return response.IsSuccessStatusCode ? JsonDocument.Parse(body).RootElement.GetProperty("access_token").GetString()! : "error:" + body;
+    }
+
+    [Fact]
+    public async Task PagesAnswer()
+    {
+        using HttpClient browser = _server.Browser();
+        string home = await browser.GetStringAsync("");
+        Assert.Contains("Proxy Authentication Manager", home);
+        Assert.Contains("Version 1.0.0", home);
+
+        HttpRequestMessage ie = new HttpRequestMessage(HttpMethod.Get, "Home");
+        ie.Headers.UserAgent.ParseAdd("Mozilla/5.0 (Windows NT 10.0; Trident/7.0; rv:11.0)");
+        HttpResponseMessage redirected = await browser.SendAsync(ie);
+        Assert.Equal("/auth/Error/Unsupported", redirected.Headers.Location!.OriginalString);
+
+        Assert.Contains("HTTP status 404", await browser.GetStringAsync("Error/Index?httpresult=404"));
+        Assert.Contains("url=/auth/Home", await browser.GetStringAsync("Redirect/Index?redirectUri=/auth/Home"));
+        Assert.Equal("/auth/Error", (await browser.GetAsync("Redirect/Index?redirectUri=https://elsewhere.test/")).Headers.Location!.OriginalString);
+
+        // Signed out, the user pages send to the login page; signed in, they show the user.
+        Assert.StartsWith("http://127.0.0.1", (await browser.GetAsync("UserInfo")).Headers.Location!.OriginalString);
+        using HttpClient user = _server.Browser(AuthServerFixture.User(1));
+        string userInfo = await user.GetStringAsync("UserInfo");
+        Assert.Contains("EXAMPLE\\alice", userInfo);
+        Assert.Contains("Administrative (1)", userInfo);
+        Assert.Contains("127.0.0.1 (external)", userInfo);
+        Assert.Contains("CN=alice,DC=example,DC=test", await user.GetStringAsync("Diagnostics"));
+        Assert.Contains(Environment.MachineName, await user.GetStringAsync("SystemInfo"));
+    }
+
+    [Fact]
+    public async Task DiscoveryNamesTheEndpointsAndScopes()
+    {
+        using HttpClient browser = _server.Browser();
+        JsonElement discovery = JsonDocument.Parse(await browser.GetStringAsync(".well-known/openid-configuration")).RootElement;
+        Assert.EndsWith("/auth", discovery.GetProperty("issuer").GetString());
+        Assert.EndsWith("/auth/connect/token", discovery.GetProperty("token_endpoint").GetString());
+        Assert.EndsWith("/auth/connect/userinfo", discovery.GetProperty("userinfo_endpoint").GetString());
+        string[] scopes = discovery.GetProperty("scopes_supported").EnumerateArray().Select(s => s.GetString()!).ToArray();
+        Assert.Subset(scopes.ToHashSet(), new HashSet<string> { "openid", "profile", "email", "proxyidentity", "offline_access", "api.identity" });
+    }
+
+    [Fact]
+    public async Task TokenIsIssuedToTheClientCredentialsClientWithItsKeyOnly()
+    {
+        Assert.DoesNotContain("error:", await ClientCredentialsToken(AuthServerFixture.GatewayKey));
+        Assert.Contains("invalid_client", await ClientCredentialsToken("wrong-key"));
+    }
+
+    /// <summary>
+    /// The Terminal Client's sign-in: authorize (code with PKCE) for the signed-in user, the code for
+    /// tokens, then userinfo with the user's claims.
+    /// </summary>
+    [Fact]
+    public async Task AuthorizeCodeFlowAndUserInfo()
+    {
+        string verifier = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+        string challenge = Convert.ToBase64String(SHA256.HashData(Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        string authorize = "connect/authorize?response_type=code&client_id=TerminalClient&scope=openid%20profile%20email%20proxyidentity%20offline_access"
+            + "&redirect_uri=" + Uri.EscapeDataString(AuthServerFixture.RedirectUri) + "&code_challenge=" + challenge + "&code_challenge_method=S256&state=s1";
+
+        using HttpClient anonymous = _server.Browser();
+        string login = (await anonymous.GetAsync(authorize)).Headers.Location!.OriginalString;
+        Assert.Contains("/auth/Account/Login/Index?ReturnUrl=%2Fauth%2Fconnect%2Fauthorize", login);
+
+        using HttpClient user = _server.Browser(AuthServerFixture.User(2));
+        Uri callback = (await user.GetAsync(authorize)).Headers.Location!;
+        Assert.StartsWith(AuthServerFixture.RedirectUri, callback.ToString());
+        string code = System.Web.HttpUtility.ParseQueryString(callback.Query)["code"]!;
+        HttpResponseMessage tokens = await user.PostAsync("connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "authorization_code", ["code"] = code, ["redirect_uri"] = AuthServerFixture.RedirectUri, ["code_verifier"] = verifier,
+            ["client_id"] = Config.TerminalClientId, ["client_secret"] = AuthServerFixture.TerminalKey,
+        }));
+        JsonElement answer = JsonDocument.Parse(await tokens.Content.ReadAsStringAsync()).RootElement;
+        Assert.True(answer.TryGetProperty("refresh_token", out _));
+
+        HttpRequestMessage userinfo = new HttpRequestMessage(HttpMethod.Get, "connect/userinfo");
+        userinfo.Headers.Authorization = new AuthenticationHeaderValue("Bearer", answer.GetProperty("access_token").GetString());
+        JsonElement claims = JsonDocument.Parse(await (await user.SendAsync(userinfo)).Content.ReadAsStringAsync()).RootElement;
+        Assert.Equal("CN=alice,DC=example,DC=test", claims.GetProperty("sub").GetString());
+        Assert.Equal("EXAMPLE\\alice", claims.GetProperty("accountName").GetString());
+        Assert.Equal("EXAMPLE (example.test)", claims.GetProperty("PIMauthority").GetString());
+    }
+
+    [Fact]
+    public async Task LocalLoginChecksTheCredentialsAndThrottlesBadPasswords()
+    {
+        using HttpClient browser = _server.Browser();
+        // Accepted by the AD stand-in, the login goes on to the user category, where the database is not there.
+        string accepted = await (await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\alice"), ("Password", "alice-password"))).Content.ReadAsStringAsync();
+        Assert.DoesNotContain("Invalid user name or password", accepted);
+        Assert.Contains("SQL Server", accepted);
+
+        string refused = await (await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\alice"), ("Password", "wrong"))).Content.ReadAsStringAsync();
+        Assert.Contains("Invalid user name or password", refused);
+
+        // Four different bad passwords within 20 seconds: the right one is refused too.
+        for (int i = 0; i < 4; i++)
+        {
+            await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\bob"), ("Password", "wrong" + i));
+        }
+        string blocked = await (await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\bob"), ("Password", "bob-password"))).Content.ReadAsStringAsync();
+        Assert.Contains("Invalid user name or password", blocked);
+    }
+
+    /// <summary>
+    /// The settings editor: the cards, add a provider, edit a value with its type check, enabling runs
+    /// the provider test, cancel, delete, and apply up to the database.
+    /// </summary>
+    [Fact]
+    public async Task SettingsHandlersRoundTripUpToTheDatabase()
+    {
+        using HttpClient standard = _server.Browser(AuthServerFixture.User(2));
+        Assert.Equal(HttpStatusCode.Forbidden, (await standard.GetAsync("Settings")).StatusCode);
+
+        using HttpClient admin = _server.Browser(AuthServerFixture.User(1));
+        string cards = await admin.GetStringAsync("Settings");
+        Assert.Contains("Global settings (global)", cards);
+        Assert.Contains("Windows native authentication (windows)", cards);
+
+        HttpResponseMessage added = await AuthServerFixture.Post(admin, "Settings", "AddProvider", ("providerName", "entraid"));
+        Assert.Equal("/auth/Settings/Edit?card=entraid", added.Headers.Location!.OriginalString);
+        string edit = "Settings/Edit?card=entraid";
+        string badDomain = await (await AuthServerFixture.Post(admin, edit, "UpdateSingleSetting", ("settingName", "EntraID_Domain"), ("displayName", "Entra ID Domain"), ("settingValue", "bad domain!"))).Content.ReadAsStringAsync();
+        Assert.Contains("is a DNS name", badDomain);
+        string goodDomain = await (await AuthServerFixture.Post(admin, edit, "UpdateSingleSetting", ("settingName", "EntraID_Domain"), ("displayName", "Entra ID Domain"), ("settingValue", "contoso.onmicrosoft.com"))).Content.ReadAsStringAsync();
+        Assert.Contains("value=\"contoso.onmicrosoft.com\"", goodDomain);
+        string enable = await (await AuthServerFixture.Post(admin, edit, "UpdateEnabled", ("settingName", "Enabled"), ("settingValue", "on"))).Content.ReadAsStringAsync();
+        Assert.Contains("Cannot enable this provider: Entra ID configruation requires", enable);
+        Assert.Equal("/auth/Settings", (await AuthServerFixture.Post(admin, edit, "CancelSettingsChanges")).Headers.Location!.OriginalString);
+        Assert.DoesNotContain("(entraid)", await admin.GetStringAsync("Settings"));
+
+        string deleted = await (await AuthServerFixture.Post(admin, "Settings", "DeleteCard", ("card", "windows"), ("settingName", "DELETE"), ("settingValue", "on"))).Content.ReadAsStringAsync();
+        Assert.DoesNotContain("(windows)", deleted);
+        Assert.Contains("handler=ApplyAllSettings", deleted);
+        string applied = await (await AuthServerFixture.Post(admin, "Settings", "ApplyAllSettings")).Content.ReadAsStringAsync();
+        Assert.Contains("Unable to save settings.  No changes have been persisted.", applied);
+        Assert.Contains("(windows)", await (await AuthServerFixture.Post(admin, "Settings", "CancelSettingsChanges")).Content.ReadAsStringAsync());
+    }
+
+    /// <summary>
+    /// The routes of the gateway's identity library, with its bearer token: the directory queries and
+    /// the user management envelope (no Entra ID provider is configured here).
+    /// </summary>
+    [Fact]
+    public async Task ApiRoutesAnswerWithTheBearerToken()
+    {
+        using HttpClient api = _server.Browser();
+        Assert.Equal(HttpStatusCode.Unauthorized, (await api.GetAsync("api/AccountAuthorities")).StatusCode);
+        api.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", await ClientCredentialsToken(AuthServerFixture.GatewayKey));
+
+        List<string> authorities = JsonSerializer.Deserialize<List<string>>(await api.GetStringAsync("api/AccountAuthorities"))!;
+        Assert.Contains(Environment.MachineName, authorities);
+        Assert.Contains(Environment.MachineName, await api.GetStringAsync("api/ComputerAuthorities"));
+        List<PIMAccount> accounts = JsonSerializer.Deserialize<List<PIMAccount>>(await api.GetStringAsync($"api/SearchForAccounts?Authority={Environment.MachineName}&SearchText=a&Flags=Users,%20Groups&SizeLimit=10"))!;
+        Assert.Empty(accounts);
+        Assert.Equal(HttpStatusCode.OK, (await api.GetAsync("api/DistinguishedNameForComputer?Authority=EXAMPLE%20(example.test)&MachineName=PC1")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await api.GetAsync("api/MembershipsForComputer?Authority=EXAMPLE%20(example.test)&MachineName=PC1")).StatusCode);
+
+        ApiResult<string> authority = JsonSerializer.Deserialize<ApiResult<string>>(await api.GetStringAsync("api/usermgmt/Authority"), CaseInsensitive)!;
+        Assert.True(authority.Success);
+        ApiResult<DirectoryUserInfo[]> users = JsonSerializer.Deserialize<ApiResult<DirectoryUserInfo[]>>(await api.GetStringAsync("api/usermgmt/UsersEx"), CaseInsensitive)!;
+        Assert.False(users.Success);
+        Assert.Equal("NO_PROVIDER", users.ErrorCode);
+        Assert.True(users.NoRetry);
+    }
+}

@@ -72,7 +72,7 @@ public sealed class AuthServerFixture : IAsyncLifetime
             CookieAuthenticationOptions options = App.Services.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get("idsrv");
             ClaimsPrincipal user = new ClaimsPrincipal(new ClaimsIdentity(claims, "idsrv", "name", "role"));
             string ticket = options.TicketDataFormat.Protect(new AuthenticationTicket(user, new AuthenticationProperties(), "idsrv"));
-            cookies.Add(BaseUri, new Cookie(options.Cookie.Name!, ticket, "/"));
+            cookies.Add(BaseUri, new Cookie(options.Cookie.Name!, ticket, "/auth"));
         }
         return new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = cookies }) { BaseAddress = BaseUri, Timeout = TimeSpan.FromSeconds(60) };
     }

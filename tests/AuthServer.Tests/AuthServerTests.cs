@@ -60,6 +60,16 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
     }
 
     [Fact]
+    public async Task LogoutAsksThenEndsTheSession()
+    {
+        using HttpClient user = _server.Browser(AuthServerFixture.User(2));
+        Assert.Contains("Would you like to logout of Proxy ?", await user.GetStringAsync("Account/Logout/Index"));
+        HttpResponseMessage done = await AuthServerFixture.Post(user, "Account/Logout/Index", null!);
+        Assert.Equal("/auth/", done.Headers.Location!.OriginalString);
+        Assert.Equal(HttpStatusCode.Redirect, (await user.GetAsync("UserInfo")).StatusCode);
+    }
+
+    [Fact]
     public async Task DiscoveryNamesTheEndpointsAndScopes()
     {
         using HttpClient browser = _server.Browser();

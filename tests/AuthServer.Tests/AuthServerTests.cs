@@ -36,7 +36,7 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
     {
         using HttpClient browser = _server.Browser();
         string home = await browser.GetStringAsync("");
-        Assert.Contains("Proxy Authentication Manager", home);
+        Assert.Contains(BrandInfoManaged.Resource1.ProductName + " Authentication Manager", home);
         Assert.Contains("Version 1.0.0", home);
 
         HttpRequestMessage ie = new HttpRequestMessage(HttpMethod.Get, "Home");
@@ -63,7 +63,7 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
     public async Task LogoutAsksThenEndsTheSession()
     {
         using HttpClient user = _server.Browser(AuthServerFixture.User(2));
-        Assert.Contains("Would you like to logout of Proxy ?", await user.GetStringAsync("Account/Logout/Index"));
+        Assert.Contains("Would you like to logout of " + BrandInfoManaged.Resource1.ProductName + " ?", await user.GetStringAsync("Account/Logout/Index"));
         HttpResponseMessage done = await AuthServerFixture.Post(user, "Account/Logout/Index", null!);
         Assert.Equal("/auth/", done.Headers.Location!.OriginalString);
         Assert.Equal(HttpStatusCode.Redirect, (await user.GetAsync("UserInfo")).StatusCode);

@@ -1,7 +1,6 @@
 using System.Management;
 using System.Runtime.InteropServices;
 using Microsoft.Web.Administration;
-using ProxySDKLogging;
 
 namespace Proxy.OnDemandMgr.Helper
 {

@@ -301,6 +301,28 @@ namespace Microsoft.Web.Administration
         public ObjectState State { get; set; } = ObjectState.Started;
         public ApplicationPoolProcessModel ProcessModel { get; } = new ApplicationPoolProcessModel();
         public ApplicationPoolRecycling Recycling { get; } = new ApplicationPoolRecycling();
+
+        /// <summary>
+        /// IIS starts the pool's worker processes; there are none here, so the pool is marked
+        /// started for this ServerManager (the file keeps the configured state).
+        /// </summary>
+        public ObjectState Start()
+        {
+            State = ObjectState.Started;
+            return State;
+        }
+
+        /// <summary>
+        /// IIS replaces the worker processes of a started pool and refuses a stopped one.
+        /// </summary>
+        public ObjectState Recycle()
+        {
+            if (State != ObjectState.Started)
+            {
+                throw new InvalidOperationException(string.Format("Application pool '{0}' is not started", Name));
+            }
+            return State;
+        }
     }
 
     /// <summary>

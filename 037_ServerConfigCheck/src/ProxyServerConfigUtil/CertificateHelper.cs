@@ -1,4 +1,4 @@
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using System.Security.Cryptography.X509Certificates;
 using PrxCertificateLib;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceProcess;
 using System.Security.Principal;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using ProxyHelperManaged;
 using PrxCertificateLib;
 using ProxyDbHelper;

@@ -1,5 +1,5 @@
 using ProxyHelperManaged;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 
 namespace ProxyServerConfigUtil
 {

@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using static Proxy.Log.LogManager;
 using ProxyHelperManaged;
-using ProxyOnDemandMgrHelper;
+using Proxy.OnDemandMgr.Helper;
 using PrxCertificateLib;
 using System;
 using System.Collections.Generic;

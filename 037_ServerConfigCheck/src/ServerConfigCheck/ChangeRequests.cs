@@ -12,7 +12,7 @@ using ProxyHelperManaged;
 using System.Security.AccessControl;
 using System.Security.Principal;
 
-using PrxLog = Proxy.Log.LogManager.PrxLog;
+using static Proxy.Log.LogManager;
     
 
 namespace ServerConfigCheck

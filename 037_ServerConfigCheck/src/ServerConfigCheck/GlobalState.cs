@@ -3,7 +3,7 @@ using System.Windows;
 
 using PrxCertificateLib;
 using ProxyHelperManaged;
-using ProxyOnDemandMgrHelper;
+using Proxy.OnDemandMgr.Helper;
 using Microsoft.Win32;
 using ProxyDbHelper;
 using System.Resources;

@@ -34,8 +34,8 @@ namespace ServerConfigCheck.Pages
             {
                 // called from initial setup, we need to generate the dictionary of change requests by comparing current state to 
                 // proposed state.
-                ConfigInfo proposed = GlobalState._proposedConfiguration;
-                ConfigInfo current = GlobalState._currentConfiguration;
+                ConfigurationState proposed = GlobalState._proposedConfiguration;
+                ConfigurationState current = GlobalState._currentConfiguration;
                 if (proposed == null || current == null)
                 {
                     throw new Exception("Invalid state in ConfirmChanges");

@@ -64,6 +64,12 @@ namespace AuthServer
                     options.UserInteraction.LoginUrl = "/Account/Login/Index";
                     options.UserInteraction.LogoutUrl = "/Account/Logout/Index";
                     options.UserInteraction.ErrorUrl = "/Error/Index";
+                    // What the gateway's identity library reads from discovery: the operation mode of the
+                    // directory interface (Models/LocalMachineDirectoryInterface) and the Windows provider's settings.
+                    WindowsProviderSettingsModel windows = GlobalState.StartupConfiguration.Providers.GetProviderById("windows", true)?.GetProviderSettings() as WindowsProviderSettingsModel ?? new WindowsProviderSettingsModel();
+                    options.Discovery.CustomEntries["PIMOperationMode"] = "domain";
+                    options.Discovery.CustomEntries["PIMPreferUPNname"] = windows.PreferUPNname.ToString();
+                    options.Discovery.CustomEntries["PIMRequireLDAPS"] = windows.RequireLDAPS.ToString();
                 })
                 .AddInMemoryIdentityResources(Config.IdentityResources)
                 .AddInMemoryApiScopes(Config.ApiScopes)

@@ -315,6 +315,14 @@ namespace Microsoft.Extensions.DependencyInjection
                     o.UseAspNetCore().EnableAuthorizationEndpointPassthrough().EnableTokenEndpointPassthrough()
                         .EnableUserInfoEndpointPassthrough().EnableEndSessionEndpointPassthrough().EnableErrorPassthrough()
                         .DisableTransportSecurityRequirement();
+                    o.AddEventHandler<OpenIddict.Server.OpenIddictServerEvents.HandleConfigurationRequestContext>(handler => handler.UseInlineHandler(context =>
+                    {
+                        foreach (KeyValuePair<string, object> entry in options.Discovery.CustomEntries)
+                        {
+                            context.Metadata[entry.Key] = new OpenIddictParameter(System.Text.Json.JsonSerializer.SerializeToElement(entry.Value));
+                        }
+                        return default;
+                    }));
                 });
             services.AddHostedService<ClientRegistration>();
             return new Builder(services);

@@ -68,6 +68,15 @@ namespace Duende.IdentityServer.Configuration
     public class IdentityServerOptions
     {
         public UserInteractionOptions UserInteraction { get; set; } = new UserInteractionOptions();
+        public DiscoveryOptions Discovery { get; set; } = new DiscoveryOptions();
+    }
+
+    /// <summary>
+    /// Entries added to the discovery document.
+    /// </summary>
+    public class DiscoveryOptions
+    {
+        public Dictionary<string, object> CustomEntries { get; set; } = new Dictionary<string, object>();
     }
 
     public class UserInteractionOptions

@@ -23,6 +23,11 @@ namespace Proxy.Identity.Log
             get { return m_PrxLog; }
         }
 
+        public static IPrxLog EvvorioLog
+        {
+            get { return m_PrxLog; }
+        }
+
         /// <summary>
         /// Points the shared logger at the new sink and hands the same logger object to
         /// Proxy.Log.LogManager, so both log paths end at one sink.

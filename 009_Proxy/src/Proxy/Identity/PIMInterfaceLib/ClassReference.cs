@@ -117,7 +117,7 @@ namespace Proxy.Identity.PIMInterfaceLib
 			string refreshTokenIn,
 			out string refreshTokenOut);
 
-		BelreVan.IProxyNamedValues GetPIMSignonInfo();
+		PRXCMNLib.IProxyNamedValues GetPIMSignonInfo();
 
 		string GetPIMPreferUPNname { get; }
 		string GetPIMRequireLDAPS { get; }
@@ -146,7 +146,7 @@ namespace Proxy.Identity.PIMInterfaceLib
 		Task<string> GetPIMPreferUPNname();
 		Task<string> GetPIMRequireLDAPS();
 
-		Task<BelreVan.IProxyNamedValues> GetPIMSignonInfo();
+		Task<PRXCMNLib.IProxyNamedValues> GetPIMSignonInfo();
 
 		Task<string> GetMembershipsForComputer(string Authority, string MachineName);
 

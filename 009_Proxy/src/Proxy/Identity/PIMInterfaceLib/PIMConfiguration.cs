@@ -1,5 +1,4 @@
 using Proxy.Interface.Log;
-using Proxy.Identity.Const;
 using Proxy.Identity.Log;
 using Proxy.Identity.PIMInterfaceAbstract;
 

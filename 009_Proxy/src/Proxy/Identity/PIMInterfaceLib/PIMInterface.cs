@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-using PIMInterfaceAbstract;
+using Proxy.Identity.PIMInterfaceAbstract;
 using Proxy.Interface.Log;
 
 namespace Proxy.Identity.PIMInterfaceLib

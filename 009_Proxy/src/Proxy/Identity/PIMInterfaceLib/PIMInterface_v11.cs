@@ -380,7 +380,7 @@ namespace Proxy.Identity.PIMInterfaceLib
                 if (oidcHttpClient_ == null)
                 {
                     // Set TLS protocol once
-                    Proxy.Identity.Const.TLSEnvironment.ConfigureTLSSecureProtocol();
+                    TLSEnvironment.ConfigureTLSSecureProtocol();
 
                     HttpClient client = new HttpClient();
                     client.DefaultRequestHeaders.Add("User-Agent", "Chrome/142 (Windows NT) HttpClient/PIMInterfaceLib");

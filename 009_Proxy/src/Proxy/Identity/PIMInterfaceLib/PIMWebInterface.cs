@@ -209,7 +209,7 @@ namespace Proxy.Identity.PIMInterfaceLib
                         // This blocks on Init, so callers reach it through Task.Run to keep the
                         // blocking wait off their own thread. A failure is logged, and the
                         // discovery object is returned as it stands.
-                        PIMDiscoveryInformation result = this.pimdiscoveryinfo_.Init().Result;
+                        Int64 result = this.pimdiscoveryinfo_.Init().Result;
                     }
                     catch (Exception ex)
                     {

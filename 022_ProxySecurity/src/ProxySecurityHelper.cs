@@ -5,6 +5,7 @@ using Proxy.Common.Enums;
 using Proxy.Data;
 using Proxy.Entity.Security;
 using Proxy.PrxException;
+using Proxy.SDK;
 
 
 namespace Proxy.Security

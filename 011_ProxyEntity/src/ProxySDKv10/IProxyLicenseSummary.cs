@@ -70,5 +70,14 @@ namespace ProxySDKv10
 			[DispId(9)]
 			get;
 		}
+
+		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+		[DispId(101)]
+		void addLicense([In, MarshalAs(UnmanagedType.BStr)] string bstrLicense);
+
+		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+		[DispId(102)]
+		[return: MarshalAs(UnmanagedType.Interface)]
+		IActiveSummaryLicenses getLicenses();
 	}
 }

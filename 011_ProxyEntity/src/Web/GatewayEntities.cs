@@ -85,10 +85,10 @@ namespace Proxy.Entity.Web
     public class GatewayProtocolDescriptor : ProtocolDescriptor
     {
         public string StartupPort { get; set; }
-        public AccessMode ServerAccessMode { get; set; }
-        public AccessMode ServerAccessModeOrig { get; set; }
-        public AccessMode ServerAccessModeHost { get; set; }
-        public AccessMode ServerAccessModeHostOrig { get; set; }
+        public int ServerAccessMode { get; set; }
+        public int ServerAccessModeOrig { get; set; }
+        public int ServerAccessModeHost { get; set; }
+        public int ServerAccessModeHostOrig { get; set; }
         public string ServerRestrictionsList { get; set; }
         public string ServerRestrictionsListOrig { get; set; }
         public string ServerRestrictionsListGranted { get; set; }
@@ -105,8 +105,8 @@ namespace Proxy.Entity.Web
     {
         public int Transience { get; set; }
         public bool IsTSTemplateMode { get; set; }
-        public AccessMode HostAccessMode { get; set; }
-        public AccessMode HostAccessModeOrig { get; set; }
+        public int HostAccessMode { get; set; }
+        public int HostAccessModeOrig { get; set; }
         public string HostRestrictionsList { get; set; }
         public string HostRestrictionsListOrig { get; set; }
         public string HostRestrictionsListGranted { get; set; }
@@ -179,6 +179,7 @@ namespace Proxy.Entity.Web
         public string DaysOfWeek { get; set; }
         public string Months { get; set; }
         public string BrowserLocale { get; set; }
+        public bool Editable { get; set; }
 
         /// <summary>
         /// The fields that are set, e.g. "Hours: 2; Minutes: 30".
@@ -274,7 +275,7 @@ namespace Proxy.Entity.Web
         public string Locale { get; set; }
         public string CertName { get; set; }
         public byte[] CertData { get; set; }
-        public string CertThumbprint { get; set; }
+        public byte[] CertThumbprint { get; set; }
         public int Encoding { get; set; }
         public int CertAction { get; set; }
         public int CertErrorCode { get; set; }

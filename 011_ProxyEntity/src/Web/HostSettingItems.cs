@@ -4,6 +4,7 @@ using Proxy.Common.Enums;
 using Proxy.Common.Resources;
 using Proxy.Common.Utils;
 using Proxy.Entity.Common;
+using HostServicesEnabled = ProxySDKv10.HostServicesEnabledEnum;
 
 namespace Proxy.Entity.Web
 {

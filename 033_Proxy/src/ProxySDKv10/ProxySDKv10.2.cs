@@ -264,6 +264,7 @@ namespace ProxySDKv10
     public enum ProxyAccessRightType
     {
         PROXY_ACCESS_DESCRIPTION = 0,
+        PROXY_ACCESS_GROUP = PROXY_ACCESS_DESCRIPTION,
         /// <summary>
         /// 65536 and 131072 are bits 16 and 17, so these two can be combined with each other.
         /// </summary>

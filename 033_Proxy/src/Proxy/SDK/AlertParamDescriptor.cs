@@ -77,7 +77,7 @@ namespace Proxy.SDK
                 paramStr = ParamName;
             }
 
-            return Resources.LocalizeManager.Localize.LocalizeString(paramStr, browserLocale);
+            return Proxy.Common.Resources.LocalizeManager.Localize.LocalizeString(paramStr, browserLocale);
         }
     }
 }

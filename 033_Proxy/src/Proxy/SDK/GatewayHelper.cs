@@ -1,9 +1,5 @@
 using System;
 
-using Proxy.SDKEntity;
-using Proxy.SDKEntity.Base;
-using Proxy.SDKHelpers;
-using Proxy.SDKHelpers.CommonFunctions;
 using System.Runtime.InteropServices;
 
 namespace Proxy.SDK
@@ -26,7 +22,7 @@ namespace Proxy.SDK
             {
                 // Creates the COM object from its class ID at run time, so failing to find the
                 // registered component throws and falls through to the default text.
-                ProxySDKv10.ProxyErrorInfo errorInfo = (ProxySDKv10.ProxyErrorInfo)System.Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F63231E2-2910-11E2-A0AC-005056C00008")));
+                ProxySDKv10.ProxyErrorInfo errorInfo = new ProxySDKv10.ProxyErrorInfo();
                 // A negative code is cast to uint unchecked, so its bits are passed unchanged
                 // rather than throwing.
                 ret = errorInfo.MessageForID((uint)code);

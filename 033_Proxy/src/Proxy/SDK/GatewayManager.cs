@@ -14,6 +14,12 @@ using Proxy.Entity.Web;
 using Proxy.PrxException;
 using Proxy.Interface.Log;
 using Proxy.Log;
+using ProxySecurityType = ProxySDKv10.ProxySecurityType;
+using UserCategoryEnum = Proxy.Common.Enums.UserCategoryEnum;
+using HostReportType = Proxy.Common.Enums.HostReportType;
+using ProxyAccessRightType = ProxySDKv10.ProxyAccessRightType;
+using ProxyCertError = ProxySDKv10.ProxyCertError;
+using CertErrorAction = ProxySDKv10.CertErrorAction;
 
 namespace Proxy.SDK
 {
@@ -55,6 +61,28 @@ public sealed class GatewayManager
     private string m_accountId;
     private string m_authority;
     private string m_subscription;
+
+    #endregion
+
+    #region Constructor
+
+    public GatewayManager()
+    {
+        m_PrxLog = LogManager.PrxLog;
+        m_SettingHelper = new SettingHelper();
+        m_Helper = new CommonHelper();
+        m_GatewayRightsList = new Dictionary<string, Dictionary<int, string>>();
+        m_ProxyGW = new ProxyGW();
+        m_ProxyGW.onConnectSucceeded += m_ProxyGW_onConnectSucceeded;
+        m_ProxyGW.onConnectProgress += m_ProxyGW_onConnectProgress;
+        m_ProxyGW.onConnectFailed += m_ProxyGW_onConnectFailed;
+        m_ProxyGW.onDisconnect += m_ProxyGW_onDisconnect;
+        m_ProxyGW.onGroupDataChanged += m_ProxyGW_onGroupDataChanged;
+        m_ProxyGW.onRecordingDataChanged += m_ProxyGW_onRecordingDataChanged;
+        m_ProxyGW.onSettingsDataChanged += m_ProxyGW_onSettingsDataChanged;
+        m_ProxyGW.onGatewayReportDataChanged += m_ProxyGW_onGatewayReportDataChanged;
+        m_ProxyGW.onLicenseDataChanged += m_ProxyGW_onLicenseDataChanged;
+    }
 
     #endregion
 
@@ -132,6 +160,30 @@ public sealed class GatewayManager
     #endregion
 
     #region Event Handling
+    private void m_ProxyGW_onConnectSucceeded()
+    {
+        try
+        {
+            m_PrxLog.WriteInfo("Received onConnectSucceeded event");
+            m_GatewayRightsList.Clear();
+            ReadEnumerations();
+            m_GatewayName = ReadSettings().gatewayName;
+            lock (syncObj)
+            {
+                m_ConnectedState = GateWayConnectedState.Connected;
+            }
+            if (ProxyConnectSucceededEvent != null)
+                ProxyConnectSucceededEvent.Invoke(this, null);
+        }
+        catch (Exception ex)
+        {
+            int code = Marshal.GetHRForException(ex);
+            m_PrxLog.WriteException(new ProxySDKException("Error in onConnectSucceeded event handler.", ex, code,
+                    GatewayHelper.GetProxyErrorInfo(code)));
+            m_ProxyGW_onConnectFailed(code);
+        }
+    }
+
     private void m_ProxyGW_onGroupDataChanged(GroupProperty eFlags, IProxyGWGroup pGroup)
     {
         try
@@ -518,7 +570,7 @@ public sealed class GatewayManager
             IProxyGWGroup parentGroup = GetGWGroup(parentGroupId);
             if (parentGroup != null)
             {
-                return Guid.Parse(parentGroup.addGroup(groupName, groupDescription, groupType).groupID);
+                return Guid.Parse(parentGroup.addGroup(groupName, groupDescription, (ProxySDKv10.GroupType)groupType).groupID);
             }
             else
                 throw new ApplicationException(String.Format(
@@ -992,7 +1044,7 @@ public sealed class GatewayManager
                 item = new ProxySysInfo()
                 {
                     FileName = report.filename,
-                    ReportType = report.reportType,
+                    ReportType = (HostReportType)report.reportType,
                     SizeBytes = report.sizeBytes,
                     Status = report.status,
                     Generated = adjUtcTime,
@@ -1611,14 +1663,14 @@ public sealed class GatewayManager
                 {
                     if (rule.DataState == DataState.New)
                     {
-                        gwSettings.addHostGroupingRule(rule.RuleType, rule.Content, rule.Group);
+                        gwSettings.addHostGroupingRule((ProxySDKv10.HostGroupingRuleType)rule.RuleType, rule.Content, rule.Group);
                     }
                     else if (rule.DataState == DataState.Update)
                     {
                         IProxyGWHostGroupingRule gwRule = gwSettings.getHostGroupingRules().Item(rule.Key);
                         if (gwRule.content != rule.Content) { gwRule.content = rule.Content; }
                         if (gwRule.group != rule.Group) { gwRule.group = rule.Group; }
-                        if (gwRule.ruleType != rule.RuleType) { gwRule.ruleType = rule.RuleType; }
+                        if (gwRule.ruleType != (ProxySDKv10.HostGroupingRuleType)rule.RuleType) { gwRule.ruleType = (ProxySDKv10.HostGroupingRuleType)rule.RuleType; }
                     }
                     else if (rule.DataState == DataState.Delete)
                     {
@@ -1637,7 +1689,7 @@ public sealed class GatewayManager
                     ProxyUserAccounts users = new ProxyUserAccounts();
                     foreach (ProxyAccount user in gwSetting.AutoRecordingUsers.Value)
                     {
-                        users.addItemByName(user.AccountName, user.AccountId, user.AccountAuthority, user.AccountType, user.EmailAddress, user.DisplayName);
+                        users.addItemByName(user.AccountName, user.AccountId, user.AccountAuthority, (ProxySDKv10.ProxyAccountType)user.AccountType, user.EmailAddress, user.DisplayName);
                     }
                     gwSettings.autoRecordingUsers = users;
                 }
@@ -1803,20 +1855,20 @@ public sealed class GatewayManager
             AddGatewayRights(grpSecurity.GetProxyAccessRights(), ProxySecurityType.sectypeGroupGroupAccess);
             AddGatewayRights(hostSecurity.GetProxyAccessRights(), ProxySecurityType.sectypeGroupHostAccess);
             AddGatewayRights(sessionSecurity.GetProxyAccessRights(), ProxySecurityType.sectypeGroupSessionAccess);
-            Marshal.ReleaseComObject(grpSecurity);
+            if (Marshal.IsComObject(grpSecurity)) Marshal.ReleaseComObject(grpSecurity);
             grpSecurity = null;
-            Marshal.ReleaseComObject(hostSecurity);
+            if (Marshal.IsComObject(hostSecurity)) Marshal.ReleaseComObject(hostSecurity);
             hostSecurity = null;
-            Marshal.ReleaseComObject(sessionSecurity);
+            if (Marshal.IsComObject(sessionSecurity)) Marshal.ReleaseComObject(sessionSecurity);
             sessionSecurity = null;
         }
         else
             throw new Exception("A connection to the server was completed, but user has no access to any group.");
-        Marshal.ReleaseComObject(gwSecurity);
+        if (Marshal.IsComObject(gwSecurity)) Marshal.ReleaseComObject(gwSecurity);
         gwSecurity = null;
-        Marshal.ReleaseComObject(opSecurity);
+        if (Marshal.IsComObject(opSecurity)) Marshal.ReleaseComObject(opSecurity);
         opSecurity = null;
-        Marshal.ReleaseComObject(sttSecurity);
+        if (Marshal.IsComObject(sttSecurity)) Marshal.ReleaseComObject(sttSecurity);
         sttSecurity = null;
     }
     private void AddGatewayRights(IProxyAccessRights accessRights, ProxySecurityType secType)

@@ -11,6 +11,18 @@ using Proxy.Log;
 using Proxy.PrxException;
 using ProxySDKv10;
 using ProxyCertError = Proxy.Entity.Web.ProxyCertError;
+using ProxySecurityType = ProxySDKv10.ProxySecurityType;
+using ProxyAccessRightType = ProxySDKv10.ProxyAccessRightType;
+using HostReportType = ProxySDKv10.HostReportType;
+using CertErrorAction = ProxySDKv10.CertErrorAction;
+using HostAccess = ProxySDKv10.HostAccess;
+using HostServicesEnabled = ProxySDKv10.HostServicesEnabledEnum;
+using HostAppearance = ProxySDKv10.WindowAppearance;
+using HostAdminPasswordRequired = ProxySDKv10.RequireAdminPassword;
+using HostSuppression = ProxySDKv10.SuppressKeys;
+using HostManageVisualEffects = ProxySDKv10.ManageVisualEffectsMode;
+using HostVisualEffects = ProxySDKv10.VisualEffectsFlags;
+using ProxyImageType = ProxySDKv10.UserModeImageType;
 
 namespace Proxy.SDK
 {
@@ -61,6 +73,27 @@ namespace Proxy.SDK
 		private bool m_RefreshSettings;
 		private bool m_RefreshGatewayConfigs;
 		private bool m_TerminateConnectionCalled;
+
+		#region Constructor
+
+		public HostManager()
+		{
+			m_PrxLog = LogManager.PrxLog;
+			m_SettingHelper = new HostSettingHelper();
+			m_Helper = new CommonHelper();
+			m_HostRightsEnum = new Dictionary<string, Dictionary<int, string>>();
+			m_ProxyHA = new ProxyHA();
+			m_ProxyHA.onConnectSucceeded += m_ProxyHA_onConnectSucceeded;
+			m_ProxyHA.onConnectProgress += m_ProxyHA_onConnectProgress;
+			m_ProxyHA.onConnectFailed += m_ProxyHA_onConnectFailed;
+			m_ProxyHA.onDisconnect += m_ProxyHA_onDisconnect;
+			m_ProxyHA.onTestGatewayConnectionReport += m_ProxyHA_onTestGatewayConnectionReport;
+			m_ProxyHA.onHostStatusReportProgress += m_ProxyHA_onHostStatusReportProgress;
+			m_ProxyHA.onSettingsChanged += m_ProxyHA_onSettingsChanged;
+			m_ProxyHA.onHostReportChanged += m_ProxyHA_onHostReportChanged;
+		}
+
+		#endregion
 
 		#region Properties
 
@@ -557,7 +590,7 @@ namespace Proxy.SDK
 					sysInfo = new ProxySysInfo
 					{
 						FileName = hostReport.filename,
-						ReportType = hostReport.reportType,
+						ReportType = (Proxy.Common.Enums.HostReportType)hostReport.reportType,
 						SizeBytes = hostReport.sizeBytes,
 						Generated = (DateTime)hostReport.dateTime,
 						Status = hostReport.status,

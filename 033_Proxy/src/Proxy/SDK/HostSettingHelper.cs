@@ -6,7 +6,6 @@ using Proxy.Data;
 using Proxy.Entity.Common;
 using Proxy.Entity.Web;
 using Proxy.PrxException;
-using ProxySDKLogging;
 using ProxySDKv10;
 
 namespace Proxy.SDK
@@ -99,8 +98,8 @@ namespace Proxy.SDK
 
                     if (!hostPermissions.SupportNoAppearance)
                     {
-                        result.IdleAppearance = new WindowAppearanceSettingItem { Name = "idleAppearance", Group = HostSettingGroup.HostSettingGroupLocalMode, Value = settings.idleAppearance };
-                        result.ConnectedAppearance = new WindowAppearanceSettingItem { Name = "connectedAppearance", Group = HostSettingGroup.HostSettingGroupLocalMode, Value = settings.connectedAppearance };
+                        result.IdleAppearance = new WindowAppearanceSettingItem { Name = "idleAppearance", Group = HostSettingGroup.HostSettingGroupLocalMode, Value = (Common.Enums.WindowAppearance)settings.idleAppearance };
+                        result.ConnectedAppearance = new WindowAppearanceSettingItem { Name = "connectedAppearance", Group = HostSettingGroup.HostSettingGroupLocalMode, Value = (Common.Enums.WindowAppearance)settings.connectedAppearance };
                     }
 
                     if (!hostPermissions.SupportNoBeep)
@@ -133,7 +132,7 @@ namespace Proxy.SDK
                     result.UseWindowsSecurity = new HostBoolSettingItem("useWindowsSecurity", HostSettingGroup.HostSettingGroupAuthentication, hostPermissions.SupportUseWindowsSecurity ? settings.useWindowsSecurity != 0 : false, locale);
                     result.IsPasswordSet = new HostBoolSettingItem("isPasswordSet", HostSettingGroup.HostSettingGroupAuthentication, settings.isPasswordSet != 0, locale);
                     result.IsAdminPasswordSet = new HostBoolSettingItem("isAdminPasswordSet", HostSettingGroup.HostSettingGroupAuthentication, settings.isAdminPasswordSet != 0, locale);
-                    result.RequireAdminPasword = new RequireAdminPaswordSettingItem { Name = "adminPasswordRequired", Group = HostSettingGroup.HostSettingGroupAuthentication, Value = settings.adminPasswordRequired };
+                    result.RequireAdminPasword = new RequireAdminPaswordSettingItem { Name = "adminPasswordRequired", Group = HostSettingGroup.HostSettingGroupAuthentication, Value = (RequiredAdminPassword)settings.adminPasswordRequired };
                     result.AllowRemoteAdmin = new HostBoolSettingItem("allowRemoteAdmin", HostSettingGroup.HostSettingGroupAuthentication, settings.allowRemoteAdmin != 0, locale);
                     // Password items are built with only a name and a group, so no password value
                     // is copied into the model; only the isPasswordSet flags show whether one
@@ -142,8 +141,8 @@ namespace Proxy.SDK
                     result.SimplePassword = new HostSecureStringSettingItem("password", HostSettingGroup.HostSettingGroupAuthentication);
 
                     // Security settings
-                    result.KeySuppression = new SuppressKeysSettingItem { Name = "keySuppression", Group = HostSettingGroup.HostSettingGroupSecurity, Value = settings.keySuppression };
-                    result.BlankScreen = new BlankScreenSettingItem { Name = "blankScreen", Group = HostSettingGroup.HostSettingGroupSecurity, Value = settings.screenBlanking };
+                    result.KeySuppression = new SuppressKeysSettingItem { Name = "keySuppression", Group = HostSettingGroup.HostSettingGroupSecurity, Value = (Common.Enums.SuppressKeys)settings.keySuppression };
+                    result.BlankScreen = new BlankScreenSettingItem { Name = "blankScreen", Group = HostSettingGroup.HostSettingGroupSecurity, Value = (BlankScreen)settings.screenBlanking };
                     result.BlankScreenMessage = new HostStringSettingItem("hostBlankScreenMessage", HostSettingGroup.HostSettingGroupSecurity, hostPermissions.SupportScreenBlankingSettings ? settings4.hostBlankScreenMessage : string.Empty);
                     // Without screen-blanking settings support, an empty message and background
                     // 30720 are reported instead of reading settings4.
@@ -158,10 +157,10 @@ namespace Proxy.SDK
                     result.LogoutOnDisconnect = new HostBoolSettingItem("logoutOnDisconnect", HostSettingGroup.HostSettingGroupSecurity, settings.logoutOnDisconnect != 0, locale);
                     if (!hostPermissions.SupportNoAccess)
                     {
-                        result.HostAccess = new HostAccessSettingItem { Name = "access", Group = HostSettingGroup.HostSettingGroupConnection, Value = settings.access };
+                        result.HostAccess = new HostAccessSettingItem { Name = "access", Group = HostSettingGroup.HostSettingGroupConnection, Value = (Common.Enums.HostAccess)settings.access };
                     }
 
-                    result.HostConnectionPermission = new PermissionSettingItem { Name = "permission", Group = HostSettingGroup.HostSettingGroupConnection, Value = settings.permission };
+                    result.HostConnectionPermission = new PermissionSettingItem { Name = "permission", Group = HostSettingGroup.HostSettingGroupConnection, Value = (Common.Enums.HostPermission)settings.permission };
                     if (hostPermissions.SupportHostServicesEnabled)
                         result.HostServicesEnabled = new HostServicesEnabledItem() { Name = "hostServicesEnabled", Group = HostSettingGroup.HostSettingGroupConnection, Value = settings.hostServicesEnabled, HostServiesAllowed = hostServices, BrowserLocale = locale };
 
@@ -178,8 +177,8 @@ namespace Proxy.SDK
                     }
 
                     // Visual effect settings
-                    result.ManageVisualEffects = new ManageVisualEffectsSettingItem { Name = "manageVisualEffects", Group = HostSettingGroup.HostSettingGroupPerformance, Value = settings.manageVisualEffects };
-                    result.VisualEffects = new VisualEffectsFlagsSettingItem { Name = "visualEffects", Group = HostSettingGroup.HostSettingGroupPerformance, Value = settings.visualEffects };
+                    result.ManageVisualEffects = new ManageVisualEffectsSettingItem { Name = "manageVisualEffects", Group = HostSettingGroup.HostSettingGroupPerformance, Value = (Common.Enums.ManageVisualEffectsMode)settings.manageVisualEffects };
+                    result.VisualEffects = new VisualEffectsFlagsSettingItem { Name = "visualEffects", Group = HostSettingGroup.HostSettingGroupPerformance, Value = (Common.Enums.VisualEffectsFlags)settings.visualEffects };
                     result.VisualEffects.SupportAeroGlass = hostPermissions.SupportDisableAeroGlass;
 
                     // Protocols
@@ -406,7 +405,7 @@ namespace Proxy.SDK
                 CaptureFrequency = profile.captureFrequency,
                 Description = profile.description,
                 FpPollingFrequency = profile.fgPollingFrequency,
-                ImageType = profile.imageType,
+                ImageType = (ImageType)profile.imageType,
                 ImageQuality = profile.imageQuality
             };
         }
@@ -451,8 +450,8 @@ namespace Proxy.SDK
                 descriptor.HostRestrictionsListOrig = protocol.serverRestrictions;
                 // The same restriction list goes to the Granted or Denied slot depending on the
                 // access mode; the other slot is null, and both are null for any other mode.
-                descriptor.HostRestrictionsListGranted = descriptor.HostAccessMode == AccessMode.AccessModeGrant ? protocol.serverRestrictions : null;
-                descriptor.HostRestrictionsListDenied = descriptor.HostAccessMode == AccessMode.AccessModeDeny ? protocol.serverRestrictions : null;
+                descriptor.HostRestrictionsListGranted = descriptor.HostAccessMode == (int)AccessMode.AccessModeGrant ? protocol.serverRestrictions : null;
+                descriptor.HostRestrictionsListDenied = descriptor.HostAccessMode == (int)AccessMode.AccessModeDeny ? protocol.serverRestrictions : null;
 
                 descriptor.Status = protocol.status;
             }

@@ -538,7 +538,7 @@ namespace Proxy.SDK
                             EmailAddress = user.emailAddress,
                             AccountAuthority = user.accountAuthority,
                             AccountId = user.accountID,
-                            AccountType = user.accountType,
+                            AccountType = (Common.Enums.ProxyAccountType)user.accountType,
                             AccountImage = (int)user.accountType == 0 ? "windows-user" : "windows-group"
                         });
                     }
@@ -567,7 +567,7 @@ namespace Proxy.SDK
                             Content = rule.content,
                             Group = rule.group,
                             Key = rule.key,
-                            RuleType = rule.ruleType,
+                            RuleType = (Common.Enums.HostGroupingRuleType)rule.ruleType,
                             DataState = Common.Enums.DataState.original
                         });
                     }
@@ -843,13 +843,13 @@ namespace Proxy.SDK
             // and the host lists. For a mode that is neither granted nor denied, all four are
             // null.
             retDesc.ServerRestrictionsListGranted =
-                (retDesc.ServerAccessMode == Common.Enums.AccessMode.granted) ? protocol.serverRestrictions : null;
+                (retDesc.ServerAccessMode == (int)Common.Enums.AccessMode.granted) ? protocol.serverRestrictions : null;
             retDesc.ServerRestrictionsListDenied =
-                (retDesc.ServerAccessMode == Common.Enums.AccessMode.denied) ? protocol.serverRestrictions : null;
+                (retDesc.ServerAccessMode == (int)Common.Enums.AccessMode.denied) ? protocol.serverRestrictions : null;
             retDesc.ServerRestrictionsHostListGranted =
-                (retDesc.ServerAccessMode == Common.Enums.AccessMode.granted) ? protocol.serverRestrictionsHost : null;
+                (retDesc.ServerAccessMode == (int)Common.Enums.AccessMode.granted) ? protocol.serverRestrictionsHost : null;
             retDesc.ServerRestrictionsHostListDenied =
-                (retDesc.ServerAccessMode == Common.Enums.AccessMode.denied) ? protocol.serverRestrictionsHost : null;
+                (retDesc.ServerAccessMode == (int)Common.Enums.AccessMode.denied) ? protocol.serverRestrictionsHost : null;
 
             // Stored as a string for the console.
             retDesc.StartupPort = protocol.startupPort.ToString();

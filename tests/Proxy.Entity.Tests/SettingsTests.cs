@@ -135,7 +135,7 @@ namespace Proxy.Entity.Tests
                 StationName = new HostStringSettingItem("stationName", HostSettingGroup.HostSettingGroupLocalMode, "PC1"),
                 StationNameEvaluated = new HostStringSettingItem("stationNameEvaluated", HostSettingGroup.HostSettingGroupLocalMode, ""),
                 HostConnectionPermission = new PermissionSettingItem { Value = HostPermission.PermitNone },
-                HostServicesEnabled = new HostServicesEnabledItem { Value = HostServicesEnabled.servicesEnabledChat | HostServicesEnabled.servicesEnabledFileTransfer, BrowserLocale = "en-US" },
+                HostServicesEnabled = new HostServicesEnabledItem { Value = ProxySDKv10.HostServicesEnabledEnum.servicesEnabledChat | ProxySDKv10.HostServicesEnabledEnum.servicesEnabledFileTransfer, BrowserLocale = "en-US" },
                 CurrentUserModeProfile = new HostProfileSettingItem { Value = new HostUserModeProfile { ProfileId = "1", Description = "Fast" } },
                 HostVersion = new HostStringSettingItem("hostVersion", HostSettingGroup.HostSettingGroupHostStatus, "10.1"),
                 HostLicenses = new HostLicenseItem { Value = new HostLicense { IsLicenseValid = true, IsTrialLicense = true, TrialInfo = "30 days left" } },

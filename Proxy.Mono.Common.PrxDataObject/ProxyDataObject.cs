@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Text;
+using System.Threading.Tasks;
 using Proxy.Mono.Utility.PrxLog;
 
 namespace Proxy.Mono.Common.PrxDataObject
@@ -89,6 +91,46 @@ namespace Proxy.Mono.Common.PrxDataObject
             }
         }
 
+        /// <summary>
+        /// The announced formats, in order, for the platform classes to walk.
+        /// </summary>
+        protected List<FormatEtc> formats_
+        {
+            get { lock (formats) return new List<FormatEtc>(formats); }
+        }
+
+        /// <summary>
+        /// The announced entry of the format and item (index) asked for, or null.
+        /// </summary>
+        public FormatEtc GetCacheEntry(FormatEtc fmt)
+        {
+            lock (formats)
+            {
+                return formats.Find(f => f.format_ == fmt.format_ && f.index_ == fmt.index_);
+            }
+        }
+
+        private IClipboardDataset dataset;
+
+        /// <summary>
+        /// Announces the formats of a peer's clipboard; their data is rendered when asked for,
+        /// through the same dataset (RenderDataViaDataset).
+        /// </summary>
+        public async Task DelayRenderDataset(IClipboardDataset dataset)
+        {
+            this.dataset = dataset;
+            foreach (FormatEtc fmt in await dataset.GetFormats().ConfigureAwait(false))
+                DelayRenderData(fmt);
+        }
+
+        /// <summary>
+        /// Fetches an announced format's data from the peer's clipboard and caches it.
+        /// </summary>
+        public async Task RenderDataViaDataset(FormatEtc fmt)
+        {
+            CacheData(fmt, await dataset.GetData(fmt).ConfigureAwait(false));
+        }
+
         public void BeginEnumFormats()
         {
             enumIndex = 0;
@@ -112,6 +154,85 @@ namespace Proxy.Mono.Common.PrxDataObject
         public abstract byte[] EnumNextData(int n);
         public abstract int EndEnumData();
         public abstract InstanceLogger Log { get; }
+    }
+}
+
+namespace Proxy.Mono.Common.PrxDataObject
+{
+    /// <summary>
+    /// A peer's clipboard as a clipboard connection offers it: its formats, and a format's data
+    /// when asked for.
+    /// </summary>
+    public interface IClipboardDataset
+    {
+        Task<List<FormatEtc>> GetFormats();
+        Task<byte[]> GetData(FormatEtc fmt);
+    }
+
+    /// <summary>
+    /// One file of a file group descriptor (the Windows FILEDESCRIPTORW, 592 bytes, little endian):
+    /// flags, class id, size and point (left zero), attributes, the three times, the size and the
+    /// name in UTF-16 (at most 259 characters and the terminating zero).
+    /// </summary>
+    public class FileDescriptor
+    {
+        public uint dwFlags;
+        public uint dwFileAttributes;
+        public uint nFileSizeLow;
+        public uint nFileSizeHigh;
+        public long ftCreationTime;
+        public long ftLastAccessTime;
+        public long ftLastWriteTime;
+        public string cFileName = "";
+
+        public static uint SizeBytes()
+        {
+            return 592;
+        }
+
+        public byte[] GetBytes()
+        {
+            var data = new byte[SizeBytes()];
+            BitConverter.GetBytes(dwFlags).CopyTo(data, 0);
+            BitConverter.GetBytes(dwFileAttributes).CopyTo(data, 36);
+            BitConverter.GetBytes(ftCreationTime).CopyTo(data, 40);
+            BitConverter.GetBytes(ftLastAccessTime).CopyTo(data, 48);
+            BitConverter.GetBytes(ftLastWriteTime).CopyTo(data, 56);
+            BitConverter.GetBytes(nFileSizeHigh).CopyTo(data, 64);
+            BitConverter.GetBytes(nFileSizeLow).CopyTo(data, 68);
+            byte[] name = Encoding.Unicode.GetBytes(cFileName ?? "");
+            Array.Copy(name, 0, data, 72, Math.Min(name.Length, 518));
+            return data;
+        }
+    }
+
+    /// <summary>
+    /// The header of a dropped-files list (the Windows DROPFILES, 20 bytes): the offset of the
+    /// names, the drop point, the non-client flag and whether the names are UTF-16.
+    /// </summary>
+    public class DropFiles
+    {
+        public uint pFiles;
+        public int pt_x;
+        public int pt_y;
+        public int fNC;
+        public int fWide;
+
+        public static uint SizeBytes()
+        {
+            return 20;
+        }
+
+        public byte[] GetBytes()
+        {
+            var data = new byte[SizeBytes()];
+            BitConverter.GetBytes(pFiles).CopyTo(data, 0);
+            BitConverter.GetBytes(pt_x).CopyTo(data, 4);
+            BitConverter.GetBytes(pt_y).CopyTo(data, 8);
+            BitConverter.GetBytes(fNC).CopyTo(data, 12);
+            BitConverter.GetBytes(fWide).CopyTo(data, 16);
+            return data;
+        }
     }
 }
 

@@ -16,6 +16,11 @@ namespace Proxy.Mono.ClientSDK.PrxRC
         BigEndian	= 0x10000000,
 
         FormatMask	= 0xFFFF,
-        FlagMask	= 0xFFFF0000
+        FlagMask	= 0xFFFF0000,
+
+        // The names of the web client (039).
+        BitmapFormat565 = RGB16Bit,
+        BitmapFormat888 = RGB24Bit,
+        BitmapFormatARGB = RGB32Bit
     }
 }

@@ -9,6 +9,13 @@ namespace Proxy.Mono.ClientSDK.PrxRC
         Stopped,
         Playing,
         Paused,
-        Seeking
+        Seeking,
+
+        // The names of the web client (039).
+        PlaybackStateNoConnection = NoConnection,
+        PlaybackStateStopped = Stopped,
+        PlaybackStatePlaying = Playing,
+        PlaybackStatePaused = Paused,
+        PlaybackStateSeeking = Seeking
     };
 }

@@ -1,10 +1,26 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 namespace Proxy.WebApps.ClientSDK.WebRC
 {
 	public class BitmapUtils
 	{
+		/// <summary>
+		/// An image of raw pixels: rows of width pixels in the format, without padding.
+		/// </summary>
+		public static Bitmap FromRawData(byte[] data, int width, int height, PixelFormat format)
+		{
+			var image = new Bitmap(width, height, format);
+			int rowBytes = width * Image.GetPixelFormatSize(format) / 8;
+			BitmapData bits = image.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, format);
+			for (int row = 0; row < height; row++)
+				Marshal.Copy(data, row * rowBytes, bits.Scan0 + row * bits.Stride, rowBytes);
+			image.UnlockBits(bits);
+			return image;
+		}
+
 		/// <summary>
 		/// Copies the whole source bitmap onto the destination device context at the origin. The
 		/// coordinate and size arguments are not used by the copy.

@@ -1,5 +1,5 @@
 using Proxy.Mono.ClientSDK.PrxRC;
-using Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
+using static Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

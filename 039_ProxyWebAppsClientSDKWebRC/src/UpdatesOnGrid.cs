@@ -196,6 +196,13 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 			// consecutive and can be joined into horizontal strips.
 			cells = CollapseXStacks(cells);
 
+			// gdi32 is Windows only: elsewhere the strips are merged vertically as they are.
+			if (!OperatingSystem.IsWindows())
+			{
+				ResetGrid();
+				return CollapseYStacks(cells);
+			}
+
 			var header = new RGNDATAHEADER();
 			header.dwSize = Marshal.SizeOf(header);
 			header.iType = RDH_RECTANGLES;

@@ -4,9 +4,9 @@
 using Nito.AsyncEx;
 using Proxy.Mono.CommonInterfaces.VersionNumbering;
 using Proxy.Mono.Transport.PrxNetClient;
+using Proxy.Mono.Transport.PrxNetClient.Asf;
 using Proxy.Mono.Utility.PrxCom;
 using Proxy.Mono.Utility.PrxLog;
-using ProxyPortRC;
 using System;
 using System.IO;
 using System.Threading;
@@ -646,16 +646,16 @@ namespace Proxy.WebApps.ClientSDK.WebRC
         {
             switch (pkt.PacketType)
             {
-                case (Proxy.Mono.Common.MediaDataStream.MediaPacketType)Proxy.Mono.Common.MediaDataStream.MiralorPacketType.ERROR:
+                case Proxy.Mono.Common.MediaDataStream.MediaPacketType.ERROR:
                     await QueueFromIncomingDataTask.EnqueueAsync(new InternalMessage(InternalMessage.InternalMessageType.Error, pkt));
                     return false;
-                case (Proxy.Mono.Common.MediaDataStream.MediaPacketType)Proxy.Mono.Common.MediaDataStream.MiralorPacketType.VIDEO_PARAMETERS:
+                case Proxy.Mono.Common.MediaDataStream.MediaPacketType.VIDEO_DESCRIPTOR:
                     await QueueFromIncomingDataTask.EnqueueAsync(new InternalMessage(InternalMessage.InternalMessageType.VideoParameters, pkt));
                     break;
-                case (Proxy.Mono.Common.MediaDataStream.MediaPacketType)Proxy.Mono.Common.MediaDataStream.MiralorPacketType.VIDEO_DATA:
+                case Proxy.Mono.Common.MediaDataStream.MediaPacketType.VIDEO_DATA:
                     await QueueFromIncomingDataTask.EnqueueAsync(new InternalMessage(InternalMessage.InternalMessageType.VideoData, pkt));
                     break;
-                case (Proxy.Mono.Common.MediaDataStream.MediaPacketType)Proxy.Mono.Common.MediaDataStream.MiralorPacketType.VIDEO_DATA_BATCH:
+                case Proxy.Mono.Common.MediaDataStream.MediaPacketType.VIDEO_DATA_BATCH:
                     await QueueFromIncomingDataTask.EnqueueAsync(new InternalMessage(InternalMessage.InternalMessageType.VideoDataBatch, pkt));
                     break;
             }

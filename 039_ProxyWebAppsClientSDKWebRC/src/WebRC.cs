@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 using Nito.AsyncEx;
 using Proxy.Mono.ClientSDK.PrxRC;
 using Proxy.Mono.ClientSDK.PrxRC.DOSProtocol;
-using Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
+using static Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
 using MouseKeyState = Proxy.Mono.ClientSDK.PrxRC.MouseKeyState;
-using Point = Proxy.Mono.ClientSDK.PrxRC.Point;
+using Point = System.Drawing.Point;
 
 using Proxy.Mono.Utility.PrxLog;
 
@@ -202,7 +202,7 @@ namespace Proxy.WebApps.ClientSDK.WebRC
             RCSession.ConnectionProgress += SessionConnectionProgress;
             RCSession.HostVersionAvailable += SessionHostVersionAvailable;
 
-            ClipboardMsgServer = new Proxy.Mono.Common.PrxClipboard.ClipboardMessageServer(AppSpecificProcessId);
+            ClipboardMsgServer = new Proxy.Mono.Transport.MsgServer.ClipboardMessageServer(AppSpecificProcessId);
             ClipboardMsgServer.AutoStart = false;
             ClipboardMsgServer.AutoShareClipboard = false;
             ClipboardMsgServer.ConnectSucceeded += ClipboardMsgServerConnectSucceeded;
@@ -628,7 +628,7 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 
             RCSession.RequestDisableVisualEffects(
                 (manage ? Proxy.Mono.Common.Host.VisualEffectsFlags.AllEffects : Proxy.Mono.Common.Host.VisualEffectsFlags.NoEffects),
-                onlyIfPermanent: true);
+                Force: false);
         }
 
         public void RequestSuppressHostConsoleInput(bool suppress)
@@ -985,7 +985,7 @@ namespace Proxy.WebApps.ClientSDK.WebRC
         private bool HasClipboardConnection { get; set; }
         private bool ConnectingClipboard { get; set; }
         private RemoteControlApplication RCSession { get; set; }
-        private Proxy.Mono.Common.PrxClipboard.ClipboardMessageServer ClipboardMsgServer { get; set; }
+        private Proxy.Mono.Transport.MsgServer.ClipboardMessageServer ClipboardMsgServer { get; set; }
         private Proxy.Mono.Common.PrxClipboard.ClipboardServicesForWindows ClipboardService { get; set; }
 
         public class HostServiceFeatures
@@ -1823,6 +1823,19 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 
         private void CalculateFontExtents(System.Drawing.Font font)
         {
+            // HFONTs and gdi32 are Windows only: elsewhere GDI+ measures the same extents.
+            if (!OperatingSystem.IsWindows())
+            {
+                using (Bitmap measureBmp = new Bitmap(1, 1))
+                using (System.Drawing.Graphics measure = System.Drawing.Graphics.FromImage(measureBmp))
+                {
+                    SizeF one = measure.MeasureString("A", font, PointF.Empty, StringFormat.GenericTypographic);
+                    SizeF three = measure.MeasureString("AAA", font, PointF.Empty, StringFormat.GenericTypographic);
+                    TextCharSize = new SizeF((three.Width - one.Width) / 2.0f, one.Height);
+                    TextChargap = (one.Width - TextCharSize.Width) / 2.0f;
+                }
+                return;
+            }
             // The HFONT made by ToHfont is a GDI object and is freed with DeleteObject after
             // measuring.
             IntPtr hFont = font.ToHfont();

@@ -1,9 +1,6 @@
 using Proxy.Mono.AppLogs;
 using Proxy.Mono.ClientSDK.PrxRC;
-using Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
-using Proxy.Mono.Core.PrxConnection;
-using Proxy.Mono.Core.PrxServer;
-using Proxy.Mono.Core.PrxTransport;
+using static Proxy.Mono.ClientSDK.PrxRC.SSP2007Protocol;
 using Proxy.Mono.Transport.Security;
 using Proxy.Mono.Transport.PrxNetClient;
 using Proxy.Mono.Transport.TransportDisk;

@@ -27,14 +27,22 @@ namespace Proxy.Mono.Transport.PrxNetClient.Asf
     {
         None = 0,
         DISPLAY = 1,
-        KEYBOARD_MOUSE = 2
+        KEYBOARD_MOUSE = 2,
+        Runtime = 3,
+        ClipboardApp = 4,
+        Asf_MEDIUM_GUI_WEBTMCLIENT_READ = 5,
+        Asf_MEDIUM_GUI_WEBTMCLIENT_WRITE = 6,
+        Stream30 = 30,
+        Stream31 = 31
     }
 
     public enum ItemNameType : byte
     {
         SIGNON_KEY = 0,
         SESSION_KEY = 1,
-        SESSION_PATH = 2
+        SESSION_PATH = 2,
+        relay = 3,
+        Proxyport = 4
     }
 
     public enum CompressionType : byte
@@ -153,7 +161,8 @@ namespace Proxy.Mono.Transport.PrxNetClient.Asf
         Connect = 1, Connected, Error, AppSinkAttached, ReqConnect, ReqStart, ReqStop, MediumStart, MediumStop,
         SetCompression, ActualProtocol, Data, ReqGrantControl, ReqReleaseControl, ControlId, ControlIdGuid,
         SetPlayLimit, SetPlayPosition, ReqAppOptions, FyiAppOptions, CommandSuppress, CommandBlank,
-        Time, Tick, SessionLength, EndOfSession, HostMessage, TrialInformation, VersionDetail, PeerInfo
+        Time, Tick, SessionLength, EndOfSession, HostMessage, TrialInformation, VersionDetail, PeerInfo,
+        ClipboardEnable, ClipboardGetFormats, ClipboardFormats, ClipboardGetData, ClipboardData, ClipboardPut
     }
 
     /// <summary>

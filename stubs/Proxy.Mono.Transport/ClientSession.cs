@@ -154,9 +154,9 @@ namespace Proxy.Mono.Transport.PrxNetClient
             string p = (protocol ?? "").ToLowerInvariant();
             if (p == "diskread")
                 return TransportProtocols.VodNet;
-            if (p.Contains("ssl"))
+            if (p.Contains("ssl") || p == "wss")
                 return TransportProtocols.SSL;
-            if (p.StartsWith("pcsockets") || p.Contains("websocket"))
+            if (p == "ws" || p.StartsWith("pcsockets") || p.Contains("websocket"))
                 return TransportProtocols.WebSocket;
             return p == "tcp" ? TransportProtocols.TCP : TransportProtocols.Unknown;
         }
@@ -289,6 +289,9 @@ namespace Proxy.Mono.Transport.PrxNetClient
                         throw error;
                     FyiNonFatalError?.Invoke(this, new ErrorEventArgs(error));
                     break;
+                default:
+                    OtherFrame?.Invoke(f);
+                    break;
             }
         }
 
@@ -317,7 +320,13 @@ namespace Proxy.Mono.Transport.PrxNetClient
             });
         }
 
-        private void Send(AsfFrame frame)
+        /// <summary>
+        /// The frames of the messages that the session does not handle itself (a clipboard
+        /// connection's requests and answers).
+        /// </summary>
+        internal event Action<AsfFrame> OtherFrame;
+
+        internal void Send(AsfFrame frame)
         {
             lock (sendLock)
             {
@@ -357,6 +366,15 @@ namespace Proxy.Mono.Transport.PrxNetClient
         }
         public void SendSysReqConnect(ItemNameType itemType, string item) { Send(AsfMessage.ReqConnect, MediumType.None, w => { w.Write((byte)itemType); w.Write(item ?? ""); }); }
         public void SendMediumControlReqStart(MediumType medium, int protocolVersion) { Send(AsfMessage.ReqStart, medium, w => w.Write(protocolVersion)); }
+        public void SendMediumControlFyiActualProtocol(MediumType medium, ushort protocolNumber) { Send(AsfMessage.ActualProtocol, medium, w => w.Write(protocolNumber)); }
+
+        /// <summary>
+        /// Tells the peer of an error that ends the connection.
+        /// </summary>
+        public void SendError(int hr)
+        {
+            Send(AsfMessage.Error, MediumType.None, w => { w.Write(hr); w.Write(Utility.PrxCom.HRESULT.GetProxyErrorString(hr)); w.Write(true); });
+        }
 
         /// <summary>
         /// Reports the transport's progress as it happens, in the connecting thread.

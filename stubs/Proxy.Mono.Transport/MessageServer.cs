@@ -294,7 +294,7 @@ namespace Proxy.Mono.Transport.MsgServer
     /// <summary>
     /// The message server of a clipboard connection; it carries the data object being exchanged.
     /// </summary>
-    public class ClipboardMessageServer : MessageServer
+    public partial class ClipboardMessageServer : MessageServer
     {
         public ProxyDataObject DataObject { get; set; }
         public bool DataObjectUsesMessageServer { get; set; }

@@ -15,7 +15,7 @@ namespace Proxy.Mono.Transport.PrxNetClient
     /// <summary>
     /// One connection of a viewer to an application of this host.
     /// </summary>
-    public class ClientApplication
+    public partial class ClientApplication
     {
         public static ICryptoV6Factory CryptoV6Factory { get; set; }
         public static ushort[] InteroperabilityIds { get; set; } = new ushort[] { 2 };
@@ -55,6 +55,7 @@ namespace Proxy.Mono.Transport.PrxNetClient
         /// </summary>
         public void SendError(int hr)
         {
+            session?.SendError(hr);
             LastError = hr;
             Close(hr);
         }
@@ -76,6 +77,7 @@ namespace Proxy.Mono.Transport.PrxNetClient
                     return;
                 Closed = true;
             }
+            CloseSession();
             Disconnected?.Invoke(this, new DisconnectedEventArgs(hr));
         }
 

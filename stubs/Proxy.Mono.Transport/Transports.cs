@@ -237,6 +237,15 @@ namespace Proxy.Mono.Transport.Security
         public object SspiProviderFactory { get; private set; }
     }
 
+    /// <summary>
+    /// The factory of Windows' SSPI (integrated sign-on) providers that a connection's
+    /// cryptography may carry; the stand-in transport signs on with user name and password only,
+    /// so it makes none.
+    /// </summary>
+    public class SSPIProviderWindowsFactory
+    {
+    }
+
     public class CryptoV6Factory : ICryptoV6Factory
     {
         private readonly IDiffieHellmanPrxFactory diffieHellmanFactory;

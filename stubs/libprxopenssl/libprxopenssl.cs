@@ -1,5 +1,6 @@
 // Stand-in for the product's native library libprxopenssl, of which the Mac agent calls the
-// Diffie-Hellman functions. The key exchange is handed on to the framework: BigInteger does the
+// Diffie-Hellman functions, and for the same functions of the native web renderer library
+// (webopenssl_dh_*, which the web terminal 024 calls). The key exchange is handed on to the framework: BigInteger does the
 // modular arithmetic, RandomNumberGenerator makes the private keys. Numbers travel as unsigned
 // big-endian bytes. A call with no output buffer, or one too small, answers PRXOPENSSL_ERR_BUFFER
 // (1003) with the size needed.

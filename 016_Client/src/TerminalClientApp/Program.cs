@@ -335,6 +335,11 @@ namespace TerminalClientApp
 
                 app.MapRazorPages();
                 app.MapControllers();
+                IEndpointConventionBuilder terminal = TerminalSocket.Map(app);
+                if (_applicationState.localhostMode == false)
+                {
+                    terminal.RequireAuthorization();
+                }
 
                 app.Lifetime.ApplicationStarted.Register(_applicationState.ApplicationStartedHandler);
                 app.Lifetime.ApplicationStopping.Register(_applicationState.ApplicationStoppingHandler);

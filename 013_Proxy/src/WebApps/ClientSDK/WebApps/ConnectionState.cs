@@ -12,5 +12,9 @@ namespace Proxy.WebApps.ClientSDK.WebApps
         ConnectFailed = 4,
         Disconnecting = 5,
         Disconnected = 6,
+        // The names the remote control clients use (039): a failed connect, and the state before
+        // any connect.
+        ConnectError = ConnectFailed,
+        Idle = NotConnected,
     }
 }

@@ -26,7 +26,7 @@ namespace Proxy.Mono.Common.PrxClipboard
     /// <summary>
     /// Windows clipboard services.
     /// </summary>
-    public class ClipboardServicesForWindows : ClipboardServices
+    public class ClipboardServicesForWindows : ClipboardServices, IClientClipboardServices
     {
         /// <summary>
         /// Holds the data object from the most recent Send call. Each call replaces it with a fresh
@@ -127,7 +127,7 @@ namespace Proxy.Mono.Common.PrxClipboard
 
             // Only formats 1, 7 and 13 (ANSI, OEM and Unicode text) are rendered. Other formats
             // stay listed with null data, which RenderToString skips.
-            while (dataset.EnumNext(ref fmtetc))
+            while (dataset.EnumNext(out fmtetc))
             {
                 switch (fmtetc.format_)
                 {

@@ -439,8 +439,18 @@ namespace Proxy.Mono.Common.PrxClipboard
 
         public override uint RegisterFormat (string formatName)
         {
+            // user32 is Windows only: elsewhere each name gets the next id of the process's own
+            // table, after the registered ids fixed above.
+            if (!OperatingSystem.IsWindows ())
+                lock (RegisteredFormats) {
+                    if (!RegisteredFormats.TryGetValue (formatName, out uint id))
+                        RegisteredFormats[formatName] = id = (uint)(NativeMethods.CF_CSV + 1 + RegisteredFormats.Count);
+                    return id;
+                }
             return NativeMethods.RegisterClipboardFormatW (formatName);
         }
+
+        private static readonly Dictionary<string, uint> RegisteredFormats = new Dictionary<string, uint> ();
 
         /// <summary>
         /// Unicode text wins as soon as it is reached. Otherwise CF_TEXT is preferred over

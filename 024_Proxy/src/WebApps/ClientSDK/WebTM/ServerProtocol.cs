@@ -23,7 +23,7 @@ namespace Proxy.WebApps.ClientSDK.WebTM
         }
     }
 
-    public class CPTerminalDataText : WebApps.ClientSDK.WebApps.CPMessage
+    public class CPTerminalDataText : Proxy.WebApps.ClientSDK.WebApps.CPMessage
     {
         public CPTerminalDataText(string terminalDataText)
         {
@@ -62,7 +62,7 @@ namespace Proxy.WebApps.ClientSDK.WebTM
         }
     }
 
-    public class CPTerminalConfiguration : WebApps.ClientSDK.WebApps.CPMessage
+    public class CPTerminalConfiguration : Proxy.WebApps.ClientSDK.WebApps.CPMessage
     {
         public CPTerminalConfiguration(int _width, int _height)
         {
@@ -101,7 +101,7 @@ namespace Proxy.WebApps.ClientSDK.WebTM
         public int height { get; private set; }
     }
 
-    public class CPTerminalError : WebApps.ClientSDK.WebApps.CPMessage
+    public class CPTerminalError : Proxy.WebApps.ClientSDK.WebApps.CPMessage
     {
         public CPTerminalError(int errorCode, string errorText)
         {
@@ -150,7 +150,7 @@ namespace Proxy.WebApps.ClientSDK.WebTM
         public string error_text { get; private set; }
     }
 
-    public class CPTerminalReset : WebApps.ClientSDK.WebApps.CPMessage
+    public class CPTerminalReset : Proxy.WebApps.ClientSDK.WebApps.CPMessage
     {
         public CPTerminalReset()
         {

@@ -4,7 +4,7 @@ using Proxy.Mono.Utility.PrxConfig;
 namespace Proxy.WebApps.ClientSDK.WebTM
 {
     // Implementation of the IPrxConfigHandler interface.
-    internal class WebCommonConfig : IPrxConfigHandler
+    public class WebCommonConfig : IPrxConfigHandler
     {
         private Dictionary<string, string> StringValues { get; set; }
 

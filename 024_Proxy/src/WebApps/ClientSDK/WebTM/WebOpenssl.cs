@@ -22,46 +22,30 @@ namespace Proxy.WebApps.ClientSDK.WebTM
         /// All native calls use cdecl and return zero on success; the session id is written back
         /// through the ref argument.
         /// </summary>
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_create",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_create_(ref int dh_session_id, 
-                        byte[] p, int p_size, byte[] g, int g_size, int l);
+        private static int webopenssl_dh_create_(ref int dh_session_id, 
+                        byte[] p, int p_size, byte[] g, int g_size, int l)
+            => LibPrxOpenSsl.prxopensll_dh_create(ref dh_session_id, p, p_size, g, g_size, l);
 
         /// <summary>
         /// Passing a null buffer with size 0 asks only for the needed public key size.
         /// </summary>
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_create_key_exchange",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_create_key_exchange_(int dh_session_id, 
+        private static int webopenssl_dh_create_key_exchange_(int dh_session_id, 
                         byte[] public_key_buf, int public_key_buf_size, 
-                        ref int public_key_size);
+                        ref int public_key_size)
+            => LibPrxOpenSsl.prxopensll_dh_create_key_exchange(dh_session_id, public_key_buf, public_key_buf_size, ref public_key_size);
 
         /// <summary>
         /// Called with null buffers, this reports the needed premaster secret size in the last
         /// argument.
         /// </summary>
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_decrypt_key_exchange",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_decrypt_key_exchange_(int dh_session_id, 
+        private static int webopenssl_dh_decrypt_key_exchange_(int dh_session_id, 
                         byte[] peer_public_key, int peer_public_key_size, 
                         byte[] pre_master_secret_buf, int pre_master_secret_buf_size, 
-                        ref int pre_master_secret_size);
+                        ref int pre_master_secret_size)
+            => LibPrxOpenSsl.prxopensll_dh_decrypt_key_exchange(dh_session_id, peer_public_key, peer_public_key_size, pre_master_secret_buf, pre_master_secret_buf_size, ref pre_master_secret_size);
 
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_destroy",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_destroy_(int dh_session_id);
+        private static int webopenssl_dh_destroy_(int dh_session_id)
+            => LibPrxOpenSsl.prxopensll_dh_destroy(dh_session_id);
 
         /// <summary>
         /// Each public method forwards to the native call unchanged so callers can use either
@@ -102,39 +86,23 @@ namespace Proxy.WebApps.ClientSDK.WebTM
     {
         const string DLL_Filename = "WebRenderer_x64.dll";
 
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_create",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_create_(ref int dh_session_id, 
-                    byte[] p, int p_size, byte[] g, int g_size, int l);
+        private static int webopenssl_dh_create_(ref int dh_session_id, 
+                    byte[] p, int p_size, byte[] g, int g_size, int l)
+            => LibPrxOpenSsl.prxopensll_dh_create(ref dh_session_id, p, p_size, g, g_size, l);
 
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_create_key_exchange",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_create_key_exchange_(int dh_session_id,
+        private static int webopenssl_dh_create_key_exchange_(int dh_session_id,
                 byte[] public_key_buf, int public_key_buf_size, 
-                ref int public_key_size);
+                ref int public_key_size)
+            => LibPrxOpenSsl.prxopensll_dh_create_key_exchange(dh_session_id, public_key_buf, public_key_buf_size, ref public_key_size);
 
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_decrypt_key_exchange",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_decrypt_key_exchange_(int dh_session_id, 
+        private static int webopenssl_dh_decrypt_key_exchange_(int dh_session_id, 
                 byte[] peer_public_key, int peer_public_key_size, 
                 byte[] pre_master_secret_buf, int pre_master_secret_buf_size, 
-                ref int pre_master_secret_size);
+                ref int pre_master_secret_size)
+            => LibPrxOpenSsl.prxopensll_dh_decrypt_key_exchange(dh_session_id, peer_public_key, peer_public_key_size, pre_master_secret_buf, pre_master_secret_buf_size, ref pre_master_secret_size);
 
-        [DllImport(DLL_Filename,
-            EntryPoint = "webopenssl_dh_destroy",
-            CharSet = CharSet.Auto,
-            SetLastError = true,
-            CallingConvention = CallingConvention.Cdecl)]
-        private static extern int webopenssl_dh_destroy_(int dh_session_id);
+        private static int webopenssl_dh_destroy_(int dh_session_id)
+            => LibPrxOpenSsl.prxopensll_dh_destroy(dh_session_id);
 
         public int webopenssl_dh_create(ref int dh_session_id, 
             byte[] p, int p_size, byte[] g, int g_size, int l)

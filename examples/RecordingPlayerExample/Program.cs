@@ -1,37 +1,58 @@
-// Plays a recording from disk with the remote control client (032) and the disk transport (005),
-// as a viewer program does: it registers the disk transport, sets a display and connects.
-// Without an argument it first writes a short demo recording with the gateway's recorder
-// (stand-in). The product's display surface is 039's WebRC, which comes with issue 039; until then
-// the console surface below only reports what reaches it.
+// Plays a recording from disk into the remote control for the web (039's WebRC), which decodes it
+// with the remote control client (032) over the disk transport (005), as a web front end's host
+// does: it sets up the process, connects, takes the key frame of the first screen (its tiles as
+// JPEG, from the example's encoder, which plays the front end's part) and writes it to
+// keyframe-N.jpg in the current folder, then plays to the end. Without an argument it first
+// writes a short demo recording (a 40x12 text screen a second, one tile) with the gateway's
+// recorder (stand-in).
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
-using System.Text;
 using System.Threading;
-using Proxy.Mono.ClientSDK.PrxRC;
-using Proxy.Mono.ClientSDK.PrxRC.DOSProtocol;
+using Proxy.Mono.AppLogs;
+using Proxy.Mono.NETSDK.PrxPlatformInfoHandler_NETSDK;
 using Proxy.Mono.Transport.PrxNetClient.Asf;
-using Proxy.Mono.Transport.TransportDisk;
+using Proxy.WebApps.ClientSDK.WebRC;
 
 string path = args.Length > 0 ? args[0] : WriteDemoRecording();
 Console.WriteLine("Recording: " + path);
-Console.WriteLine("The display surface (039's WebRC) comes with issue 039; this console surface reports what reaches it.");
 
-TransportDiskReader.Initialize();
+WebRCCommon.Initialize(new PrxPlatformInfoNETSDK(), new LogConfig { level = Proxy.Mono.Utility.PrxLog.LogLevel.Info }, Guid.NewGuid());
+var rc = new WebRC("RecordingPlayerExample", "127.0.0.1");
 var ended = new ManualResetEventSlim();
-var rc = new RemoteControlApplication { Display = new ConsoleSurface() };
-rc.PlaybackStateChanged += (s, e) =>
+WebRC.EncodedUpdates keyFrame = null;
+rc.ScreenParametersChanged += (s, e) => Console.WriteLine("Screen {0}x{1}, {2} monitor(s)", e.ScreenSize.Width, e.ScreenSize.Height, e.Monitors.Count);
+rc.ImageUpdatesAvailable += (s, e) => keyFrame = keyFrame ?? rc.GetEncodedUpdates(new JpegTiles());
+rc.PlaybackStateChanged += (s, state) =>
 {
-    Console.WriteLine("Playback: " + e.PlaybackState);
-    if (e.PlaybackState == PlaybackStateEnum.Stopped || e.PlaybackState == PlaybackStateEnum.NoConnection)
+    Console.WriteLine("Playback: " + state);
+    if (state == PlaybackState.Stopped || state == PlaybackState.NoConnection)
         ended.Set();
 };
-rc.ConnectFailed += (s, e) => { Console.WriteLine("Cannot open: " + e.Exception.Message); ended.Set(); };
-rc.GeneralFailureError += (s, e) => { Console.WriteLine("Failed: " + e.Exception.Message); ended.Set(); };
+rc.ConnectionError += (s, e) => { Console.WriteLine("Cannot open: " + e.ErrorMessage); ended.Set(); };
+rc.GeneralFailureError += (s, e) => { Console.WriteLine("Failed: " + e.ErrorMessage); ended.Set(); };
 rc.ConnectToRecordingSessionOnDisk(path);
 ended.Wait(TimeSpan.FromMinutes(10));
-Console.WriteLine("Length: {0} ms, position: {1:0.0} s", rc.RecordingSessionLength, rc.PlaybackPosition);
+for (int i = 0; keyFrame == null && i < 50; i++)
+{
+    keyFrame = rc.GetEncodedUpdates(new JpegTiles());
+    Thread.Sleep(100);
+}
+Console.WriteLine("Length: {0} ms", rc.GetRecordingSessionLength());
 rc.Close();
+
+if (keyFrame == null)
+{
+    Console.WriteLine("No screen was complete.");
+    return 1;
+}
+for (int n = 0; n < keyFrame.Updates.Count; n++)
+{
+    File.WriteAllBytes("keyframe-" + n + ".jpg", keyFrame.Updates[n]);
+    Console.WriteLine("Key frame of {0}: keyframe-{1}.jpg, {2} bytes", keyFrame.CurrentRectangle, n, keyFrame.Updates[n].Length);
+}
+return 0;
 
 static string WriteDemoRecording()
 {
@@ -41,8 +62,8 @@ static string WriteDemoRecording()
     recorder.Write(0, AsfFrame.Create(AsfMessage.MediumStart, MediumType.DISPLAY));
     for (uint second = 0; second < 4; second++)
     {
-        var screen = new List<byte> { 240, 0x0d, 80, 25, 0, 0, 0 };
-        foreach (char c in ("Recorded host screen, second " + second).PadRight(80))
+        var screen = new List<byte> { 240, 0x0d, 40, 12, 0, 0, 0 };
+        foreach (char c in ("Recorded host screen, second " + second).PadRight(40))
             screen.AddRange(new[] { (byte)c, (byte)7 });
         screen.Add(3);
         recorder.Write(second * 1000, new AsfFrame(AsfMessage.Data, MediumType.DISPLAY, screen.ToArray()));
@@ -52,32 +73,13 @@ static string WriteDemoRecording()
 }
 
 /// <summary>
-/// Reports what the decoders hand to the display.
+/// The front end's encoding: each part of the screen as a JPEG image.
 /// </summary>
-class ConsoleSurface : PrxGraphicsDisplay
+class JpegTiles : IImageEncoder
 {
-    private int columns;
+    private static readonly JpegCodecInfo Jpeg = new JpegCodecInfo(80);
 
-    public void SetTextMode(int rows, int columns) { this.columns = columns; Console.WriteLine("Text mode {0}x{1}", columns, rows); }
-    public void SetTextScreenData(CHARATTR[] data)
-    {
-        var row = new StringBuilder();
-        for (int i = 0; i < columns && i < data.Length; i++)
-            row.Append((char)data[i].ch);
-        Console.WriteLine("Screen: " + row.ToString().TrimEnd());
-    }
-    public void SetGraphicsMode(int width, int height, int bytesPerPixel) { Console.WriteLine("Graphics mode {0}x{1}, {2} bytes per pixel", width, height, bytesPerPixel); }
-    public BitmapFormatEnum GetBitmapFormat(int bytesPerPixel) { return bytesPerPixel == 2 ? BitmapFormatEnum.RGB16Bit : bytesPerPixel == 3 ? BitmapFormatEnum.RGB24Bit : BitmapFormatEnum.RGB32Bit; }
-    public void SetDisplayJPEG(byte[] data, SSP2007Protocol.RECT rect) { Console.WriteLine("JPEG {0}x{1}", rect.Width, rect.Height); }
-    public void SetDisplayBitmap(byte[] data, SSP2007Protocol.RECT rect, BitmapFormatEnum format) { Console.WriteLine("Bitmap {0}x{1}", rect.Width, rect.Height); }
-    public void SetDesktopClipRegion(SSP2007Protocol.RECT bounds, List<SSP2007Protocol.RECT> rects) { }
-    public void DefineCursor(int id, SSP2007Protocol.CURSORSHAPE16 shape, bool alpha, int version) { }
-    public void SetCurrentCursor(int id) { }
-    public void MoveCursor(int x, int y, bool sameAsMaster) { }
-    public void SetCaretPosition(SSP2007Protocol.RECT caret) { }
-    public void MoveRect(SSP2007Protocol.POINT from, SSP2007Protocol.RECT to) { }
-    public void Render() { }
-    public void DisableRender() { }
-    public void EnableRender() { }
-    public void ScreenComplete() { }
+    public byte[] EncodeImage(Rectangle rect, Rectangle viewRectangle, IEncodingWebSurface surface) { return surface.Encode(rect, Jpeg); }
+
+    public byte[] EncodeMoveRect(Point from, Rectangle to, Rectangle viewRectangle) { return new byte[0]; }
 }

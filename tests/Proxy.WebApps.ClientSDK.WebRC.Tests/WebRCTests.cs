@@ -248,3 +248,25 @@ namespace WebClientTests
         }
     }
 }
+
+namespace WebClientTests
+{
+    public class UpdatesOnGridTests
+    {
+        [Fact]
+        public void ChangedAreasAreSnappedToTheGridAndMerged()
+        {
+            var grid = new UpdatesOnGrid(new Rectangle(0, 0, 100, 100), 32, 32);
+            grid.AddRectangle(new Rectangle(1, 1, 2, 2));
+            grid.AddRectangle(new Rectangle(1, 40, 2, 2));
+            Assert.Equal(new[] { new Rectangle(0, 0, 32, 64) }, grid.GetUpdatedRectangles());
+
+            // Past ten areas the marked cells are merged, with the last cell cut at the edge.
+            for (int i = 0; i < 10; i++)
+                grid.AddRectangle(new Rectangle(i, i, 2, 2));
+            grid.AddRectangle(new Rectangle(97, 5, 2, 2));
+            Assert.Equal(new[] { new Rectangle(0, 0, 32, 32), new Rectangle(96, 0, 4, 32) }, grid.GetUpdatedRectangles());
+            Assert.Null(grid.GetUpdatedRectangles());
+        }
+    }
+}

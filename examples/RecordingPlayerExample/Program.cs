@@ -1,6 +1,6 @@
 // Plays a recording from disk into the remote control for the web (039's WebRC), which decodes it
 // with the remote control client (032) over the disk transport (005), as a web front end's host
-// does: it sets up the process, connects, takes the key frame of the first screen (its tiles as
+// does: it sets up the process, connects, takes the first key frame of a complete screen (its tiles as
 // JPEG, from the example's encoder, which plays the front end's part) and writes it to
 // keyframe-N.jpg in the current folder, then plays to the end. Without an argument it first
 // writes a short demo recording (a 40x12 text screen a second, one tile) with the gateway's

@@ -164,7 +164,7 @@ namespace ProxySDKv10
     /// </summary>
     public class ProxyGatewayServer
     {
-        public static readonly Dictionary<string, ProxyGatewayServer> Servers = new Dictionary<string, ProxyGatewayServer>(StringComparer.OrdinalIgnoreCase);
+        public static readonly System.Collections.Concurrent.ConcurrentDictionary<string, ProxyGatewayServer> Servers = new System.Collections.Concurrent.ConcurrentDictionary<string, ProxyGatewayServer>(StringComparer.OrdinalIgnoreCase);
 
         public ProxyGatewayServer(string stationSpecifier)
         {

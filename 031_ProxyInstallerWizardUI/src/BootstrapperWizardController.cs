@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 
 using Proxy.Log;
-using Proxy.Util;
 using ProxyHelperManaged;
 
 using WixToolset.BootstrapperApplicationApi;
@@ -668,6 +667,12 @@ namespace ProxyInstallerWizardUI
                 {
                 wizardContainer.NotificationView.HideBusyMessage();
                 }
+
+            // Nobody answers the error page of a quiet run: it closes with the failure's code.
+            if (wizardState.Quiet)
+                {
+                await OnWizardRequestCancel();
+                }
             } // DisplayErrorPage
 
 
@@ -753,7 +758,8 @@ namespace ProxyInstallerWizardUI
                 // nothing other than copying files
                 LogManager.PrxLog.WriteInfo("SetupInitialWizardPageOrder: Layout");
                 wizardState.wizardPageOrder = new List<WizardPages>() {
-                    WizardPages.Layout   
+                    WizardPages.Layout,
+                    WizardPages.Finish
                     };
                 }
             else 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Proxy.Log;
 using PrxCertificateLib;
-using ProxyInstallerSharedLib;
 using System.IO;
 using System.Diagnostics;
 using System.Reflection;

@@ -348,7 +348,7 @@ namespace ProxyInstallerWizardUI
                     authValidation = SqlCredentialsValidation.NoCredentialsValidation,
                 };
 
-                SqlConnectionParameters parametersToUse = model.PreLoadDbData(bForPreDBUser, prelimParams);
+                FarmDbInfo parametersToUse = model.PreLoadDbData(bForPreDBUser, prelimParams);
                 // A null result from PreLoadDbData skips this second planning pass. The new-farm
                 // branch has already run one with the same connection values.
                 if (parametersToUse != null)

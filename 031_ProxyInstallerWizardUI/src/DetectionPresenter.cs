@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using WixToolset.BootstrapperApplicationApi;
-using PrxLog = Proxy.Log.LogManager.PrxLog;
+using static Proxy.Log.LogManager;
 using ProxyDbHelper;
 using System.Threading;
 using System.Collections.Generic;

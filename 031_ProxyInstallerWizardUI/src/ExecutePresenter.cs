@@ -10,8 +10,8 @@ using WixToolset.BootstrapperApplicationApi;
 
 using ProxyHelperManaged;
 using ProxyDbHelper;
+using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 
-using Proxy.Admin.Security.WindowsIdentity;
 
 using Log = Proxy.Log;
 

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ProxyHelperManaged;
 using ProxyDbHelper;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 
 namespace ProxyInstallerWizardUI
 {

@@ -18,5 +18,6 @@ namespace ProxyInstallerWizardUI
     ContinueInstallation,
     ModifyExistingInstallation,
 
+    DetectInstallationMode,
   }
 }

@@ -2,7 +2,6 @@
 using System;
 using Proxy.Log;
 using ProxyHelperManaged;
-using Proxy.Utilities;
 using System.Windows.Forms;
 using System.Diagnostics;
 #endregion

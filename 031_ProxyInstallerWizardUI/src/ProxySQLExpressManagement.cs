@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using Microsoft.Data.SqlClient;
 using System.Net.NetworkInformation;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 
 using System.Xml.Serialization;
 using System.Security.Cryptography.X509Certificates;

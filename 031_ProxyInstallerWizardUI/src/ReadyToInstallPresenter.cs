@@ -180,6 +180,8 @@ namespace ProxyInstallerWizardUI
             {
                 // Get the path to the system folder
                 string systemDir = System.Environment.SystemDirectory;
+                // Off Windows (under Mono) there is no system directory; the root holds the system.
+                if (systemDir == "") systemDir = "/";
 
                 // Get the drive letter of the system drive from the path
                 string systemDriveLetter = System.IO.Path.GetPathRoot(systemDir);

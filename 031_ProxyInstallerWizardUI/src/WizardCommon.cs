@@ -1,6 +1,4 @@
 using ProxyDbHelper;
-using ProxyInstallerSharedLib;
-using ProxySDKLogging;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

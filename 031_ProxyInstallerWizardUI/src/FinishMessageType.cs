@@ -1,0 +1,12 @@
+namespace ProxyInstallerWizardUI
+{
+  /// <summary>
+  /// The message of the finish page.
+  /// </summary>
+  public enum FinishMessageType
+  {
+    Complete,
+    CompleteRebootRequired,
+    ResumeRebootRequired,
+  }
+}

@@ -14,6 +14,7 @@ namespace ProxyInstallerWizardUI
         private readonly Label fqdn;
         private readonly ListView certificates;
         private List<CertificateInfo> availableCertificates = new List<CertificateInfo>();
+        private int selectedIndex = -1;
 
         public event EventHandler RequestRefresh;
         public event EventHandler RequestWizard;
@@ -25,6 +26,7 @@ namespace ProxyInstallerWizardUI
             certificates = table.Row(null, new ListView { View = View.Details, Height = 300, FullRowSelect = true, MultiSelect = false, HideSelection = false });
             certificates.Columns.Add("Certificate", 420);
             certificates.Columns.Add("Usable", 300);
+            certificates.SelectedIndexChanged += (sender, e) => selectedIndex = certificates.SelectedIndices.Count > 0 ? certificates.SelectedIndices[0] : -1;
             table.Row(null, new Button { Text = "Refresh" }).Click += (sender, e) => RequestRefresh?.Invoke(this, EventArgs.Empty);
             table.Row(null, new Button { Text = "Certificate wizard..." }).Click += (sender, e) => RequestWizard?.Invoke(this, EventArgs.Empty);
         }
@@ -46,14 +48,14 @@ namespace ProxyInstallerWizardUI
 
         public int SelectedCertificateIndex
         {
-            get { return this.OnUIThread(() => certificates.SelectedIndices.Count > 0 ? certificates.SelectedIndices[0] : -1); }
+            get { return selectedIndex; }
             set
             {
+                selectedIndex = value;
                 this.OnUIThread(() =>
                 {
-                    certificates.SelectedIndices.Clear();
-                    if (value >= 0)
-                        certificates.SelectedIndices.Add(value);
+                    foreach (ListViewItem item in certificates.Items)
+                        item.Selected = item.Index == value;
                 });
             }
         }

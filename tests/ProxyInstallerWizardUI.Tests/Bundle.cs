@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using ProxyInstallerWizardUI;
@@ -24,6 +26,27 @@ public static class Bundle
             Directory.Delete(Root, true);
         Directory.CreateDirectory(Root);
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+
+        // Mono posts every Windows Forms continuation to the first thread that set up Windows
+        // Forms, so that thread runs every wizard window of the tests.
+        ManualResetEventSlim ready = new ManualResetEventSlim();
+        Thread windows = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            ready.Set();
+            foreach (Action job in windowsJobs.GetConsumingEnumerable())
+                job();
+        }) { IsBackground = true };
+        windows.SetApartmentState(ApartmentState.STA);
+        windows.Start();
+        ready.Wait();
+    }
+
+    static readonly BlockingCollection<Action> windowsJobs = new BlockingCollection<Action>();
+
+    public static void OnWindowsThread(Action job)
+    {
+        windowsJobs.Add(job);
     }
 
     /// <summary>

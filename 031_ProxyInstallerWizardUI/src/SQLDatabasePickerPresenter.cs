@@ -32,7 +32,7 @@ namespace ProxyInstallerWizardUI
             view.StartupMessage = string.Format("Reading the databases of {0}...", model.SqlAdmin.SqlServerAndInstance);
             view.UIBusy = true;
             SqlConnectionParameters server = model.SqlAdmin;
-            Loading = Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {
@@ -58,10 +58,5 @@ namespace ProxyInstallerWizardUI
         }
 
         public string PageName { get; }
-
-        /// <summary>
-        /// The listing started by the constructor.
-        /// </summary>
-        public Task Loading { get; }
     }
 }

@@ -29,7 +29,7 @@ namespace ProxyInstallerWizardUI
             view.RequestCancel += (sender, e) => RequestClose?.Invoke(this, EventArgs.Empty);
             view.StartupMessage = "Searching for SQL Server instances...";
             view.UIBusy = true;
-            Loading = Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {
@@ -44,10 +44,5 @@ namespace ProxyInstallerWizardUI
         }
 
         public string PageName { get; }
-
-        /// <summary>
-        /// The search started by the constructor.
-        /// </summary>
-        public Task Loading { get; }
     }
 }

@@ -103,6 +103,18 @@ public class EngineTests
         Assert.Equal("11.1.5196.0", Bundle.Installed(bundle, "proxygwsinstaller"));
         Assert.Equal("15.0.4430.1", Bundle.Installed(bundle, "sqlexpresscleaninstall"));
         Assert.Null(Bundle.Installed(bundle, "sqlexpressupgradeinstall"));
+
+        // The next run of the registered bundle resumes with the choices saved before the apply.
+        Bundle.Run(application =>
+        {
+            ProxyGWSBundleWizardStateModel model = Bundle.Model(application);
+            new DetectionPresenter(null, new RecordingNotificationView(), model).Load().Wait();
+
+            Assert.Equal(ResumeType.Arp, application.Command.Resume);
+            Assert.Equal("CORP\\gateway", model.GatewayUserAccount);
+            Assert.Equal(".\\SQLEXPRESS", model.SqlAdmin.SqlServerAndInstance);
+            Assert.Equal(InstallationModeEnum.ModifyExistingInstallation, model.InstallationMode);
+        }, bundle);
     }
 
     [Fact]

@@ -1,9 +1,19 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http.Headers;
+using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using AuthServer;
+using AuthServer.CoreServices;
+using AuthServer.Providers;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Authentication.OpenIdConnect;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using Proxy.Identity.PIMInterfaceAbstract;
 using Xunit;
 
@@ -205,5 +215,78 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
         Assert.False(users.Success);
         Assert.Equal("NO_PROVIDER", users.ErrorCode);
         Assert.True(users.NoRetry);
+    }
+
+    /// <summary>
+    /// The external login with an Entra ID provider configured: the login page offers it, its
+    /// challenge goes to the authority's metadata (the HTTP call, which fails here), and the callback,
+    /// given the external cookie the provider's sign-in leaves, maps the claims and asks the database
+    /// for the user category, which fails at the connection. Without that cookie it stops at once.
+    /// (The optional Duo factor follows the category, so here it lies beyond the database.)
+    /// </summary>
+    [Fact]
+    public async Task ExternalLoginGoesToTheAuthorityThenToTheUserCategory()
+    {
+        // The settings as the database would give them; the provider's scheme as Program adds it.
+        BaseProvider entra = ProviderCollection.CreateNewProvider("entraid", "entraid", true, null)!;
+        EntraIDProviderSettingsModel settings = (EntraIDProviderSettingsModel)entra.GetProviderSettings();
+        (settings.EntraID_Domain, settings.EntraID_ClientId, settings.EntraID_ApplicationKey) = ("Contoso.onmicrosoft.com", "Client-1", "key");
+        ServiceCollection services = new ServiceCollection();
+        services.AddLogging().AddDataProtection();
+        entra.AddAuthProviderToBuilder(services.AddAuthentication());
+        // Entra ID can't be reached from here: its HTTP calls fail at the connection, at once.
+        services.Configure<OpenIdConnectOptions>("entraid", o => o.BackchannelHttpHandler = new SocketsHttpHandler
+        {
+            ConnectCallback = (_, _) => throw new HttpRequestException("no network here"),
+        });
+        IServiceProvider server = _server.App.Services;
+        server.GetRequiredService<IOptionsMonitorCache<OpenIdConnectOptions>>().TryAdd("entraid", services.BuildServiceProvider().GetRequiredService<IOptionsMonitor<OpenIdConnectOptions>>().Get("entraid"));
+        server.GetRequiredService<IAuthenticationSchemeProvider>().AddScheme(new AuthenticationScheme("entraid", null, typeof(OpenIdConnectHandler)));
+        GlobalState.StartupConfiguration.Providers.Add(entra);
+        LoggedErrors errors = new LoggedErrors();
+        server.GetRequiredService<ILoggerFactory>().AddProvider(errors);
+        try
+        {
+            using HttpClient anonymous = _server.Browser();
+            Assert.Contains("scheme=entraid", await anonymous.GetStringAsync("Account/Login/Index"));
+            Assert.Equal(HttpStatusCode.InternalServerError, (await anonymous.GetAsync("Account/Login/Index?handler=External&scheme=entraid")).StatusCode);
+            Assert.Contains("https://login.microsoftonline.com/contoso.onmicrosoft.com/v2.0/.well-known/openid-configuration", errors.Last().Message);
+
+            Assert.Equal(HttpStatusCode.InternalServerError, (await anonymous.GetAsync("ExternalLogin/Callback")).StatusCode);
+            Assert.Contains("External authentication error", errors.Last().Message);
+
+            CookieAuthenticationOptions external = server.GetRequiredService<IOptionsMonitor<CookieAuthenticationOptions>>().Get("idsrv.external");
+            ClaimsPrincipal outside = new ClaimsPrincipal(new ClaimsIdentity(
+                [new Claim("sub", "oid-1"), new Claim("name", "Carol"), new Claim("preferred_username", "carol@contoso.onmicrosoft.com"), new Claim("groups", "group-1")], "entraid"));
+            AuthenticationProperties properties = new AuthenticationProperties(new Dictionary<string, string?> { ["scheme"] = "entraid", ["returnUrl"] = "~/" });
+            CookieContainer cookies = new CookieContainer();
+            cookies.Add(_server.BaseUri, new Cookie(external.Cookie.Name!, external.TicketDataFormat.Protect(new AuthenticationTicket(outside, properties, "idsrv.external")), "/auth"));
+            using HttpClient browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = cookies }) { BaseAddress = _server.BaseUri, Timeout = TimeSpan.FromSeconds(60) };
+            Assert.Equal(HttpStatusCode.InternalServerError, (await browser.GetAsync("ExternalLogin/Callback")).StatusCode);
+            Assert.IsType<Microsoft.Data.SqlClient.SqlException>(errors.Last());
+        }
+        finally
+        {
+            GlobalState.StartupConfiguration.Providers.Remove(entra);
+            server.GetRequiredService<IAuthenticationSchemeProvider>().RemoveScheme("entraid");
+        }
+    }
+
+    /// <summary>
+    /// The exceptions the server logs, a request's unhandled exception among them.
+    /// </summary>
+    private sealed class LoggedErrors : ConcurrentQueue<Exception>, ILoggerProvider, ILogger
+    {
+        public ILogger CreateLogger(string categoryName) => this;
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+        public bool IsEnabled(Microsoft.Extensions.Logging.LogLevel logLevel) => logLevel >= Microsoft.Extensions.Logging.LogLevel.Error;
+        public void Log<TState>(Microsoft.Extensions.Logging.LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter)
+        {
+            if (exception != null)
+            {
+                Enqueue(exception);
+            }
+        }
+        public void Dispose() { }
     }
 }

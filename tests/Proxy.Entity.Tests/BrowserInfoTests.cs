@@ -41,6 +41,9 @@ namespace Proxy.Entity.Tests
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             context.Session["UAClientHints"] = clientHints;
+            // Trace reads its configuration on first use, through the current request if there
+            // is one; read it before this request (which has no application path) is current.
+            _ = System.Diagnostics.Trace.Listeners;
             HttpContext.Current = context;
             return new BrowserInfo(false, false);
         }

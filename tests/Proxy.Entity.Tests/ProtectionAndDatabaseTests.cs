@@ -4,6 +4,10 @@ using Proxy.Entity.Web;
 using ProxyProtection;
 using Xunit;
 
+// Mono makes its DPAPI keys on first use without a lock: on a machine with no key yet, two test
+// classes running at once would each make their own.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Proxy.Entity.Tests
 {
     public class ProtectionAndDatabaseTests

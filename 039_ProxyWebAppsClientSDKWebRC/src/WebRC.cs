@@ -1360,10 +1360,16 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 
         public void ScreenComplete()
         {
+            bool firstComplete;
             lock (ScreenUpdatesSync)
             {
+                firstComplete = !GotScreenComplete;
                 GotScreenComplete = true;
             }
+
+            // The updates announced before the first complete screen could not be encoded yet.
+            if (firstComplete)
+                NotifyImageUpdatesAvailable();
         }
 
         /// <summary>

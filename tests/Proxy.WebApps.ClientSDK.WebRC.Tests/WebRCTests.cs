@@ -246,6 +246,32 @@ namespace WebClientTests
             Assert.Contains(Enumerable.Range(0, 60), x => PixelOf(key.Updates[0], x, 8).R > 100);
             Assert.True(PixelOf(key.Updates[3], 10, 10).R < 30);
         }
+
+        [Fact]
+        public void AFrontEndThatReadsWhenToldGetsTheFirstScreenBeforeALaterOne()
+        {
+            Initialize();
+            string file = Path.Combine(Path.GetTempPath(), "webrc-" + Guid.NewGuid().ToString("N") + ".rec");
+            using (var recorder = new AsfRecordingWriter(File.Create(file)))
+            {
+                recorder.Write(0, AsfFrame.Create(AsfMessage.MediumStart, MediumType.DISPLAY));
+                recorder.Write(0, new AsfFrame(AsfMessage.Data, MediumType.DISPLAY, TextScreen("HHHHHHHH FIRST")));
+                recorder.Write(500, new AsfFrame(AsfMessage.Data, MediumType.DISPLAY, TextScreen("")));
+                recorder.Close(1000);
+            }
+            var rc = new WebRC("Tests", "127.0.0.1");
+            WebRC.EncodedUpdates key = null;
+            rc.ImageUpdatesAvailable += (s, e) => key = key ?? rc.GetEncodedUpdates(new TestEncoder());
+            rc.ConnectToRecordingSessionOnDisk(file);
+
+            Until.True(() => key != null, "key frame when told");
+            rc.Close();
+            File.Delete(file);
+
+            // The first screen's grey letters, not the later blank screen.
+            Assert.True(key.KeyFrame);
+            Assert.Contains(Enumerable.Range(0, 60), x => PixelOf(key.Updates[0], x, 8).R > 100);
+        }
     }
 }
 

@@ -3,14 +3,14 @@
 // are JWTs signed (HS512) with the client secret, the health check and the code exchange are HTTP
 // POSTs, and the returned id_token is checked (signature, audience, user) before it is handed back.
 using System;
+using System.Buffers.Text;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
-using Microsoft.IdentityModel.JsonWebTokens;
-using Microsoft.IdentityModel.Tokens;
 
 namespace DuoUniversal
 {
@@ -53,19 +53,14 @@ namespace DuoUniversal
     {
         private static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly string _clientId, _apiHost, _redirectUri;
-        private readonly SymmetricSecurityKey _key;
+        private readonly byte[] _key;
 
         internal Client(string clientId, string clientSecret, string apiHost, string redirectUri)
         {
-            if (clientSecret.Length < 16)
-            {
-                // HS512 needs a key of at least 128 bits; Duo secrets are 40 characters.
-                throw new DuoException("Invalid client secret");
-            }
             _clientId = clientId;
             _apiHost = apiHost;
             _redirectUri = redirectUri;
-            _key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(clientSecret));
+            _key = Encoding.UTF8.GetBytes(clientSecret);
         }
 
         private string Endpoint(string name) => $"https://{_apiHost}/oauth/v1/{name}";
@@ -78,14 +73,35 @@ namespace DuoUniversal
             return Convert.ToHexString(RandomNumberGenerator.GetBytes(18)).ToLowerInvariant();
         }
 
+        // HS512 over header.payload with the secret as it is: Duo's 40-character secrets are
+        // shorter than the 512 bits that token libraries ask of an HS512 key.
+        private byte[] Mac(string signedPart) => HMACSHA512.HashData(_key, Encoding.ASCII.GetBytes(signedPart));
+
         private string Sign(Dictionary<string, object> claims)
         {
-            return new JsonWebTokenHandler().CreateToken(new SecurityTokenDescriptor
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            (claims["iat"], claims["exp"]) = (now, now + 300);
+            string signedPart = Base64Url.EncodeToString(Encoding.UTF8.GetBytes("{\"alg\":\"HS512\",\"typ\":\"JWT\"}")) + "." + Base64Url.EncodeToString(JsonSerializer.SerializeToUtf8Bytes(claims));
+            return signedPart + "." + Base64Url.EncodeToString(Mac(signedPart));
+        }
+
+        /// <summary>
+        /// The claims of an HS512 JWT whose signature verifies with the secret.
+        /// </summary>
+        private JsonElement Verify(string? jwt)
+        {
+            string[] parts = (jwt ?? string.Empty).Split('.');
+            try
             {
-                Claims = claims,
-                Expires = DateTime.UtcNow.AddMinutes(5),
-                SigningCredentials = new SigningCredentials(_key, SecurityAlgorithms.HmacSha512),
-            });
+                if (parts.Length == 3 && CryptographicOperations.FixedTimeEquals(Mac(parts[0] + "." + parts[1]), Base64Url.DecodeFromChars(parts[2])))
+                {
+                    return JsonDocument.Parse(Base64Url.DecodeFromChars(parts[1])).RootElement;
+                }
+            }
+            catch (Exception ex) when (ex is FormatException or JsonException)
+            {
+            }
+            throw new DuoException("Duo id_token is not valid: its signature does not verify");
         }
 
         private string ClientAssertion(string audience)
@@ -111,13 +127,21 @@ namespace DuoUniversal
         {
             form["client_assertion_type"] = "urn:ietf:params:oauth:client-assertion-type:jwt-bearer";
             form["client_assertion"] = ClientAssertion(Endpoint(name));
-            using HttpResponseMessage response = await http.PostAsync(Endpoint(name), new FormUrlEncodedContent(form));
-            string body = await response.Content.ReadAsStringAsync();
-            if (!response.IsSuccessStatusCode)
+            try
             {
-                throw new DuoException($"Duo {name} answered {(int)response.StatusCode}: {body}");
+                using HttpResponseMessage response = await http.PostAsync(Endpoint(name), new FormUrlEncodedContent(form));
+                string body = await response.Content.ReadAsStringAsync();
+                if (!response.IsSuccessStatusCode)
+                {
+                    throw new DuoException($"Duo {name} answered {(int)response.StatusCode}: {body}");
+                }
+                return JsonDocument.Parse(body).RootElement;
             }
-            return JsonDocument.Parse(body).RootElement;
+            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException)
+            {
+                // 023's callers catch DuoException only.
+                throw new DuoException($"Duo {name} could not be reached: {ex.Message}", ex);
+            }
         }
 
         /// <summary>
@@ -151,20 +175,19 @@ namespace DuoUniversal
             {
                 throw new DuoException("Duo token answer has no id_token");
             }
-            TokenValidationResult check = await new JsonWebTokenHandler().ValidateTokenAsync(idToken.GetString(), new TokenValidationParameters
-            {
-                IssuerSigningKey = _key,
-                ValidAudience = _clientId,
-                ValidIssuer = Endpoint("token"),
-            });
-            if (!check.IsValid)
-            {
-                throw new DuoException("Duo id_token is not valid: " + check.Exception?.Message);
-            }
+            JsonElement claims = Verify(idToken.GetString());
             IdToken token = new IdToken { IssuedAt = DateTime.UtcNow };
-            foreach (KeyValuePair<string, object> claim in check.Claims)
+            foreach (JsonProperty claim in claims.EnumerateObject())
             {
-                token.Claims[claim.Key] = claim.Value?.ToString() ?? string.Empty;
+                token.Claims[claim.Name] = claim.Value.ToString();
+            }
+            // Audience, issuer and lifetime (five minutes' clock skew allowed).
+            bool audience = claims.TryGetProperty("aud", out JsonElement aud)
+                && (aud.ValueKind == JsonValueKind.Array ? aud.EnumerateArray().Any(a => a.ToString() == _clientId) : aud.ToString() == _clientId);
+            if (!audience || token.Claims.GetValueOrDefault("iss") != Endpoint("token")
+                || !(claims.TryGetProperty("exp", out JsonElement exp) && exp.TryGetInt64(out long expires) && expires > DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 300))
+            {
+                throw new DuoException("Duo id_token is not valid: wrong audience or issuer, or expired");
             }
             token.Username = token.Claims.GetValueOrDefault("preferred_username");
             token.AuthResult = token.Claims.GetValueOrDefault("auth_result");

@@ -1,3 +1,4 @@
+using System.Buffers.Text;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http.Headers;
@@ -8,9 +9,13 @@ using System.Text.Json;
 using AuthServer;
 using AuthServer.CoreServices;
 using AuthServer.Providers;
+using DuoUniversal;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Authentication.OpenIdConnect;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Session;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -153,6 +158,34 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
         }
         string blocked = await (await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\bob"), ("Password", "bob-password"))).Content.ReadAsStringAsync();
         Assert.Contains("Invalid user name or password", blocked);
+    }
+
+    /// <summary>
+    /// The Duo second factor as the login page drives it (its session keys are written after the
+    /// user category, beyond the database here), with a 40-character secret like Duo's: the redirect
+    /// carries a request JWT signed HS512 with that secret; Duo's host not answering, the code
+    /// exchange fails with the DuoException that the page's callback turns into "The second factor
+    /// check did not succeed".
+    /// </summary>
+    [Fact]
+    public async Task DuoSecondFactorSignsWithTheSecretAndFailsAsDuoException()
+    {
+        BaseProvider duo = ProviderCollection.CreateNewProvider("duomfa", "duomfa", true, null)!;
+        DuoMFAProviderSettingsModel settings = (DuoMFAProviderSettingsModel)duo.GetProviderSettings();
+        string secret = "0123456789abcdefghij0123456789ABCDEFGHIJ";
+        // Duo's API host: a closed port of this machine, so every call fails at the connection.
+        (settings.DuoMFA_ClientId, settings.DuoMFA_Secret, settings.DuoMFA_APIhostname) = ("DIAAAAAAAAAAAAAAAAAA", secret, "127.0.0.1:1");
+        BaseMFAOnlyProcessor processor = duo.GetMFAOnlyProcessor(_server.BaseUri + "Account/Login/Index?handler=MFAcallback")!;
+        ISession session = _server.App.Services.GetRequiredService<ISessionStore>().Create("duo", TimeSpan.FromMinutes(1), TimeSpan.FromMinutes(1), () => true, true);
+
+        RedirectResult redirect = (RedirectResult)await processor.BeginEndUserMFA(session, "alice", new object());
+        string[] jwt = System.Web.HttpUtility.ParseQueryString(new Uri(redirect.Url).Query)["request"]!.Split('.');
+        Assert.Equal(HMACSHA512.HashData(Encoding.UTF8.GetBytes(secret), Encoding.ASCII.GetBytes(jwt[0] + "." + jwt[1])), Base64Url.DecodeFromChars(jwt[2]));
+        JsonElement request = JsonDocument.Parse(Base64Url.DecodeFromChars(jwt[1])).RootElement;
+        Assert.Equal("alice", request.GetProperty("duo_uname").GetString());
+
+        string state = request.GetProperty("state").GetString()!;
+        await Assert.ThrowsAsync<DuoException>(() => processor.CompleteEndUserMFA(session, "alice", new object(), state, "code-1"));
     }
 
     /// <summary>

@@ -228,6 +228,7 @@ namespace AuthServer
         {
             BadPasswordStruct bdStruct = GetBadPasswordEntry(username.ToLower(), passwordHash, true);
             OnBadPassword( bdStruct, passwordHash );
+            bdStruct.passwordHash = passwordHash; // the next wrong password is compared with this one
         }
 
         public bool BlockConnectionOnSuccessfulAuthentication(string username)

@@ -35,7 +35,7 @@ public sealed class AuthServerFixture : IAsyncLifetime
         SetStatic(typeof(AppConfiguration), "_pimGWSAPIKey", GatewayKey);
         SetStatic(typeof(AppConfiguration), "_isFullyInitialized", true);
         string accounts = Path.Combine(Path.GetTempPath(), "AuthServerTests-" + Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(accounts, "[" + Account("alice") + "," + Account("bob") + "]");
+        File.WriteAllText(accounts, "[" + Account("alice") + "," + Account("bob") + "," + Account("dave") + "]");
         Environment.SetEnvironmentVariable("PRXADLIB_ACCOUNTS", accounts);
 
         App = Program.BuildWebApplication(new[] { "localhost" });

@@ -161,6 +161,23 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
     }
 
     /// <summary>
+    /// Only a change of wrong password counts: one wrong password, then another typed four times,
+    /// is two failures, so the right one is accepted.
+    /// </summary>
+    [Fact]
+    public async Task RepeatingTheLastWrongPasswordDoesNotCount()
+    {
+        using HttpClient browser = _server.Browser();
+        await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\dave"), ("Password", "wrong"));
+        for (int i = 0; i < 4; i++)
+        {
+            await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\dave"), ("Password", "wrong again"));
+        }
+        string accepted = await (await AuthServerFixture.Post(browser, "Account/Login/Index", null!, ("Username", "EXAMPLE\\dave"), ("Password", "dave-password"))).Content.ReadAsStringAsync();
+        Assert.Contains("SQL Server", accepted);
+    }
+
+    /// <summary>
     /// The Duo second factor as the login page drives it (its session keys are written after the
     /// user category, beyond the database here), with a 40-character secret like Duo's: the redirect
     /// carries a request JWT signed HS512 with that secret; Duo's host not answering, the code

@@ -11,6 +11,7 @@ using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -114,6 +115,11 @@ namespace PrxCertificateLib
                 pfx = stream.ToArray();
             }
             X509Certificate2 certificate = new X509Certificate2(pfx, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.Exportable);
+            // Mono's machine store keeps only the certificate; it finds the key in the machine's key
+            // container named after the hash of the certificate's signed part.
+            RSACryptoServiceProvider key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(generated.GetTbsCertificate())).Replace("-", ""), Flags = CspProviderFlags.UseMachineKeyStore });
+            key.ImportParameters(DotNetUtilities.ToRSAParameters((RsaPrivateCrtKeyParameters)keys.Private));
+            key.PersistKeyInCsp = true;
 
             AddToStore(StoreName.My, certificate);
             if (AddToTrustedRoots)

@@ -301,9 +301,9 @@ public class PageTests
             string thumbprint = new CertificateUtils().CreateSelfSignedCertificate(subject, new List<string> { fqdn }, "Proxy test certificate", false);
             try
             {
-                // Validate would also want the private key, which Mono's machine store does not
-                // keep for it.
+                // Validate also wants the private key, which the machine's store keeps with it.
                 Do(presenter.Load);
+                Do(presenter.Validate);
                 Do(presenter.SaveState);
                 Assert.Equal(thumbprint.ToLower(), model.CertificateThumbprint);
                 Assert.Equal(OnDemandApplicationAccessType.Disabled, model.OnDemandApplicationAccess);

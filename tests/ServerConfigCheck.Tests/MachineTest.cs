@@ -2,16 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto;
-using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Crypto.Parameters;
-using Org.BouncyCastle.Math;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
+using CERTENROLLLib;
 using Microsoft.Web.Administration;
 using Microsoft.Win32;
 using ProxyDbHelper;
@@ -89,40 +81,18 @@ public abstract class MachineTest
 
     /// <summary>
     /// A self-signed server certificate for the name, with its private key, in the machine's
-    /// store; Dispose removes both.
+    /// store, made as the installer makes it; Dispose removes it from the store.
     /// </summary>
     protected sealed class TestCertificate : IDisposable
     {
         public readonly CertificateInfo Info;
-        private readonly CspParameters container;
 
         public TestCertificate(string fqdn)
         {
-            SecureRandom random = new SecureRandom();
-            RsaKeyPairGenerator generator = new RsaKeyPairGenerator();
-            generator.Init(new KeyGenerationParameters(random, 2048));
-            AsymmetricCipherKeyPair keys = generator.GenerateKeyPair();
-            X509V3CertificateGenerator certificate = new X509V3CertificateGenerator();
-            certificate.SetSerialNumber(BigInteger.ValueOf(DateTime.Now.Ticks));
-            certificate.SetIssuerDN(new X509Name("CN=" + fqdn));
-            certificate.SetSubjectDN(new X509Name("CN=" + fqdn));
-            certificate.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-            certificate.SetNotAfter(DateTime.UtcNow.AddDays(7));
-            certificate.SetPublicKey(keys.Public);
-            Org.BouncyCastle.X509.X509Certificate made = certificate.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private, random));
-
-            X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(new X509Certificate2(made.GetEncoded()));
-            store.Close();
-            // Mono's machine store finds a certificate's private key in the key container named
-            // after the hash of the certificate's signed part (SHA-256 here).
-            container = new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(made.GetTbsCertificate())).Replace("-", ""), Flags = CspProviderFlags.UseMachineKeyStore };
-            using (RSACryptoServiceProvider key = new RSACryptoServiceProvider(container) { PersistKeyInCsp = true })
-            {
-                key.ImportParameters(DotNetUtilities.ToRSAParameters((RsaPrivateCrtKeyParameters)keys.Private));
-            }
-            Info = new CertificateUtils().GetCertificateInfo(new X509Certificate2(made.GetEncoded()).Thumbprint, fqdn);
+            CX500DistinguishedName subject = new CX500DistinguishedName();
+            subject.Encode("CN=" + fqdn);
+            CertificateUtils certificates = new CertificateUtils();
+            Info = certificates.GetCertificateInfo(certificates.CreateSelfSignedCertificate(subject, new List<string> { fqdn }, "Proxy test certificate", false), fqdn);
         }
 
         public void Dispose()
@@ -131,7 +101,6 @@ public abstract class MachineTest
             store.Open(OpenFlags.ReadWrite);
             store.Remove(store.Certificates.Find(X509FindType.FindByThumbprint, Info.Thumbprint, false)[0]);
             store.Close();
-            new RSACryptoServiceProvider(container) { PersistKeyInCsp = false }.Clear();
         }
     }
 }

@@ -48,11 +48,12 @@ namespace Microsoft.Web.Administration
 
         public SiteCollection Sites { get; }
 
-        public ApplicationPoolCollection ApplicationPools { get; } = new ApplicationPoolCollection();
+        public ApplicationPoolCollection ApplicationPools { get; }
 
         public ServerManager()
         {
             Sites = new SiteCollection(this);
+            ApplicationPools = new ApplicationPoolCollection(this);
             XElement root = File.Exists(ConfigurationFile) ? XElement.Load(ConfigurationFile) : new XElement("configuration");
             foreach (XElement p in root.Elements("applicationPools").Elements("add"))
             {
@@ -278,6 +279,13 @@ namespace Microsoft.Web.Administration
 
     public class ApplicationPoolCollection : Collection<ApplicationPool>
     {
+        private readonly ServerManager manager;
+
+        internal ApplicationPoolCollection(ServerManager manager)
+        {
+            this.manager = manager;
+        }
+
         public ApplicationPool this[string name]
         {
             get { return this.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)); }
@@ -285,7 +293,7 @@ namespace Microsoft.Web.Administration
 
         public ApplicationPool Add(string name)
         {
-            ApplicationPool pool = new ApplicationPool { Name = name };
+            ApplicationPool pool = new ApplicationPool(manager) { Name = name };
             Add(pool);
             return pool;
         }
@@ -293,6 +301,13 @@ namespace Microsoft.Web.Administration
 
     public class ApplicationPool
     {
+        private readonly ServerManager manager;
+
+        internal ApplicationPool(ServerManager manager)
+        {
+            this.manager = manager;
+        }
+
         public string Name { get; set; }
         public string ManagedRuntimeVersion { get; set; } = "v4.0";
         public ManagedPipelineMode ManagedPipelineMode { get; set; }
@@ -304,11 +319,12 @@ namespace Microsoft.Web.Administration
 
         /// <summary>
         /// IIS starts the pool's worker processes; there are none here, so the pool is marked
-        /// started for this ServerManager (the file keeps the configured state).
+        /// started in the file.
         /// </summary>
         public ObjectState Start()
         {
             State = ObjectState.Started;
+            manager.CommitChanges();
             return State;
         }
 

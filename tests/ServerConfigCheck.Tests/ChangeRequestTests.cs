@@ -113,11 +113,6 @@ public class ChangeRequestTests : MachineTest
         Assert.False(helper.RecycleApplicationPool(Pool));
         Assert.True(helper.EnsureApplicationPoolStarted(Pool));
         Assert.False(helper.EnsureApplicationPoolStarted("Missing"));
-        using (ServerManager iis = new ServerManager())
-        {
-            iis.ApplicationPools[Pool].State = ObjectState.Started;
-            iis.CommitChanges();
-        }
         Assert.True(helper.RecycleApplicationPool(Pool));
     }
 }

@@ -27,16 +27,16 @@ namespace TerminalClient.Pages
             {
                 Expires = DateTime.Now.AddYears(1),
             };
-            HttpContext.Response.Cookies.Append("hostname", hostname, cookieOptions);
-            HttpContext.Response.Cookies.Append("hostname2", hostname2, cookieOptions);
-            HttpContext.Response.Cookies.Append("gateway", gateway, cookieOptions);
-            HttpContext.Response.Cookies.Append("station", station, cookieOptions);
-            HttpContext.Response.Cookies.Append("protocol", protocol, cookieOptions);
-            HttpContext.Response.Cookies.Append("protocol2", protocol2, cookieOptions);
-            HttpContext.Response.Cookies.Append("port", port, cookieOptions);
-            HttpContext.Response.Cookies.Append("port2", port2, cookieOptions);
-            HttpContext.Response.Cookies.Append("username", username, cookieOptions);
-            HttpContext.Response.Cookies.Append("username2", username2, cookieOptions);
+            HttpContext.Response.Cookies.Append("hostname", hostname ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("hostname2", hostname2 ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("gateway", gateway ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("station", station ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("protocol", protocol ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("protocol2", protocol2 ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("port", port ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("port2", port2 ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("username", username ?? "", cookieOptions);
+            HttpContext.Response.Cookies.Append("username2", username2 ?? "", cookieOptions);
 
             return new JsonResult(null);
         }

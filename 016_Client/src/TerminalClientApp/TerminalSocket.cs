@@ -1,5 +1,7 @@
 using System.Net.WebSockets;
 using System.Text;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
 using Proxy.WebApps.ClientSDK.WebTM;
 using WebApp.Infrastructure;
 
@@ -9,7 +11,7 @@ namespace TerminalClientApp
     /// The web terminal's WebSocket endpoint, where the Test page's connect redirect leads:
     /// /{protocol}:{port}?gateway=...&amp;hostkey=...&amp;username=(base64)&amp;password=(base64),
     /// or station= in place of gateway and hostkey for a host reached directly. Each connection
-    /// gets its own WebTM session.
+    /// gets its own WebTM session; a plain GET there gets the terminal's view (Pages/Terminal.cshtml).
     /// </summary>
     public static class TerminalSocket
     {
@@ -22,6 +24,13 @@ namespace TerminalClientApp
         {
             if (!context.WebSockets.IsWebSocketRequest)
             {
+                if (HttpMethods.IsGet(context.Request.Method))
+                {
+                    // A plain GET gets the terminal's view, which opens the WebSocket here.
+                    await new ViewResult { ViewName = "/Pages/Terminal.cshtml" }.ExecuteResultAsync(
+                        new ActionContext(context, context.GetRouteData(), new ActionDescriptor()));
+                    return;
+                }
                 context.Response.StatusCode = StatusCodes.Status400BadRequest;
                 return;
             }

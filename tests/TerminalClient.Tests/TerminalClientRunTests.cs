@@ -168,16 +168,27 @@ public class TestPageTests : IClassFixture<TestPageTests.Running>
     [Fact]
     public async Task SaveSettingsStoresTheTenCookiesForAYear()
     {
+        // The user filled the gateway form; the other form's fields are empty.
         string[] names = { "hostname", "hostname2", "protocol", "protocol2", "port", "port2", "gateway", "station", "username", "username2" };
-        string query = string.Join("&", names.Select(n => n + "=" + n + "-value"));
+        Func<string, string> value = n => n.EndsWith("2") || n == "station" ? "" : n + "-value";
+        string query = string.Join("&", names.Select(n => n + "=" + value(n)));
 
         HttpResponseMessage response = await http.GetAsync("/Test?handler=SaveSettings&" + query);
 
         Assert.Equal("null", await response.Content.ReadAsStringAsync());
         CookieCollection saved = cookies.GetCookies(address);
         Assert.Equal(names.OrderBy(n => n), saved.Select(c => c.Name).OrderBy(n => n));
-        Assert.All(saved, c => Assert.Equal(c.Name + "-value", c.Value));
+        Assert.All(saved, c => Assert.Equal(value(c.Name), c.Value));
         Assert.All(saved, c => Assert.InRange(c.Expires, DateTime.Now.AddDays(364), DateTime.Now.AddDays(366)));
+    }
+
+    [Fact]
+    public async Task ThePlainGetOfTheConnectRedirectGetsTheTerminalView()
+    {
+        string view = await http.GetStringAsync("/tcp:2303?gateway=gw1&hostkey=K1&username=Ym9i&password=cA%3D%3D&remote=True&minui=False");
+
+        Assert.Contains("<title>Terminal</title>", view);
+        Assert.Contains("new WebSocket(", view);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Proxy.Log;
@@ -64,8 +65,23 @@ namespace ProxyInstallerWizardUI
                         if (exitCode == 0 && e.Reboot) exitCode = 3010;
                         container.CloseWizard();
                     };
-                    container.Shown += (sender, e) => controller.MoveForward();
-                    Application.Run(container);
+                    if (command.Display == Display.Full)
+                    {
+                        container.Shown += (sender, e) => controller.MoveForward();
+                        Application.Run(container);
+                    }
+                    else
+                    {
+                        // A quiet or passive run opens no window: the wizard goes through its
+                        // pages unseen and ends the message loop when it closes. The pages hand
+                        // the engine the page host's handle from worker threads, so it is made
+                        // here, on the thread that runs the loop.
+                        controller.RequestClose += (sender, e) => Application.ExitThread();
+                        _ = container.NotificationView.WindowHandle;
+                        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                        SynchronizationContext.Current.Post(state => controller.MoveForward(), null);
+                        Application.Run();
+                    }
                 }
                 catch (Exception ex)
                 {

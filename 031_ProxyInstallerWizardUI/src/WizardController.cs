@@ -48,7 +48,8 @@ namespace ProxyInstallerWizardUI
                 {
                     // Validation may leave its busy message up.
                     wizardContainer.NotificationView.HideBusyMessage();
-                    if (ex is FailInstallException)
+                    // Nobody answers a refusal in a quiet or passive run: it fails the installation.
+                    if (ex is FailInstallException || (model is IGWSystemInstallationModel gws && gws.Quiet))
                     {
                         OnWizardFailure(ex);
                     }

@@ -202,6 +202,17 @@ public class WalkTests
     }
 
     [Fact]
+    public void QuietInstallEndsWithAFailureCodeInsteadOfWaiting()
+    {
+        // Nobody accepts the licence agreement in a quiet run: its refusal fails the installation.
+        using (Wizard wizard = new Wizard(Bundle.Copy(), "PROXYTESTSKIPFEATURES=OSVersion,PreviousVersions", "-quiet"))
+        {
+            Assert.Equal(unchecked((int)0x80131500), wizard.Exit());
+            Assert.Empty(wizard.Messages);
+        }
+    }
+
+    [Fact]
     public void QuietLayoutFinishesAndQuietRepairIsRefused()
     {
         string bundle = Bundle.Copy();

@@ -20,11 +20,13 @@ namespace WixToolset.BootstrapperApplicationApi
     {
         /// <summary>
         /// Runs the application with the process's command line; the process exits with the code
-        /// the application quits with.
+        /// the application quits with, or 1 where that code's low byte (all that a process keeps
+        /// on Linux) is 0, so that a failure such as 0x80131500 does not reach the shell as 0.
         /// </summary>
         public static void Run(BootstrapperApplication application)
         {
-            Environment.ExitCode = Run(application, Environment.GetCommandLineArgs().Skip(1).ToArray());
+            int exitCode = Run(application, Environment.GetCommandLineArgs().Skip(1).ToArray());
+            Environment.ExitCode = exitCode != 0 && (exitCode & 0xFF) == 0 ? 1 : exitCode;
         }
 
         /// <summary>

@@ -250,10 +250,13 @@ namespace Proxy.WebApps.ClientSDK.WebRC
                 ClipboardMsgServer = null;
             }
 
-            if (RendererSurface != null)
+            lock (ScreenUpdatesSync)
             {
-                RendererSurface.Dispose();
-                RendererSurface = null;
+                if (RendererSurface != null)
+                {
+                    RendererSurface.Dispose();
+                    RendererSurface = null;
+                }
             }
         }
 

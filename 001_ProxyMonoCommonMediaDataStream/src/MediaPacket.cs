@@ -67,7 +67,7 @@ namespace Proxy.Mono.Common.MediaDataStream
 
         static public MediaPacket Parse( Stream stream, int protocolVersion )
         {
-            using (BinaryReader reader = new BinaryReader( stream ))
+            using (BinaryReader reader = new BinaryReader( stream, new System.Text.UTF8Encoding(), true ))
             {
                 return Parse( reader, protocolVersion );
             }

@@ -37,6 +37,9 @@ namespace Proxy.Mono.Common.MediaDataStream
         public List<PacketVideoData> VideoDataBatch { get; private set; }
         public int BatchDataSize { get; private set; }
 
+        [ThreadStatic]
+        private static bool parsingBatch;
+
         public override int PacketSize
         {
             get { return MinSize + BatchDataSize; }
@@ -63,12 +66,25 @@ namespace Proxy.Mono.Common.MediaDataStream
                 throw new Exception( string.Format( "Wrong size of serialized PacketVideoDataBatch: {0}", packetSize ) );
             }
 
+            if (parsingBatch)
+            {
+                throw new Exception( "Nested PacketVideoDataBatch is not allowed." );
+            }
+
             int size = reader.ReadInt32();
             List<PacketVideoData> list = new List<PacketVideoData>( size );
 
-            for (int count = 0; count < size; ++ count)
+            parsingBatch = true;
+            try
             {
-                list.Add( (PacketVideoData)MediaPacket.Parse( reader, protocolVersion ) );
+                for (int count = 0; count < size; ++ count)
+                {
+                    list.Add( (PacketVideoData)MediaPacket.Parse( reader, protocolVersion ) );
+                }
+            }
+            finally
+            {
+                parsingBatch = false;
             }
 
             return new PacketVideoDataBatch( list );

@@ -237,7 +237,7 @@ namespace ProxyBundleSettings
             // if upgrading, remove any obsolete MSIs (PIM/WC)
             if (!string.IsNullOrEmpty(removeOnUpgrade))
             {
-                string unInst = (string)key.OpenSubKey(CommonHelper.PROXYV10_WC_REG_PATH).GetValue("SilentUninstall", "");
+                string unInst = (string)key.OpenSubKey(CommonHelper.PROXYV10_WC_REG_PATH)?.GetValue("SilentUninstall", "");
                 // Only msiexec command lines are run. Substring(11) drops "msiexec.exe", so
                 // "msiexec.exe /x {id}" becomes " /x {id}".
                 if (!string.IsNullOrEmpty(unInst) && unInst.StartsWith("msiexec.exe "))
@@ -248,7 +248,7 @@ namespace ProxyBundleSettings
                     Proxy.Log.LogManager.PrxLog.WriteInfo("Uninstalling Web Console result = {0}", process?.ExitCode);
                 }
 
-                unInst = (string)key.OpenSubKey(CommonHelper.PROXYV10_PIM_REG_PATH).GetValue("SilentUninstall", "");
+                unInst = (string)key.OpenSubKey(CommonHelper.PROXYV10_PIM_REG_PATH)?.GetValue("SilentUninstall", "");
                 if (!string.IsNullOrEmpty(unInst) && unInst.StartsWith("msiexec.exe "))
                 {
                     Proxy.Log.LogManager.PrxLog.WriteInfo("Uninstalling Identity Manager via '{0}'", unInst);

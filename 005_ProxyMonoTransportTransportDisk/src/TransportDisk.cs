@@ -150,9 +150,9 @@ public class TransportDiskReader : ITransport, IDisposable
                 }
             }
 
-            // This is read outside the lock and relies on OpenAsync having set
+            // This is read outside the lock and reports false until OpenAsync has set
             // RecordingFileStream.
-            return RecordingFileStream.Connected;
+            return RecordingFileStream?.Connected ?? false;
         }
     }
 

@@ -176,10 +176,11 @@ namespace Proxy.Windows.Utilities
                 using (var eventLog = new EventLog("Application"))
                 {
                     eventLog.Source = _sourceName;
-                    // Category 0 and the default entry type are used. The id is passed whole, so
+                    // Category 0 is used and the entry type follows the id's severity bits. The id is passed whole, so
                     // the viewer finds its text in the source's message file by the full 32-bit
                     // value, severity bits included.
-                    EventInstance eventInstance = new EventInstance((long)eventId, 0);
+                    EventInstance eventInstance = new EventInstance((long)eventId, 0,
+                        rgwEventTypes[(eventId & SEVERITY_MASK) >> 30]);
 
                     eventLog.WriteEvent(eventInstance, insertionStrings);
                 }

@@ -64,11 +64,11 @@ namespace Proxy.Identity.PIMInterfaceLib
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("User-Agent", @"Chrome/142 (Windows NT) HttpClient/PIMInterfaceLib");
+                    // The default Authorization header is set only while the client is being built;
+                    // each request also carries the current token on its own message.
+                    sharedHttpClient_.SetBearerToken(bearerToken);
                 }
 
-                // The Authorization header is rewritten on every call, so a token refreshed since
-                // the client was built reaches the shared client too.
-                sharedHttpClient_.SetBearerToken(bearerToken);
                 return sharedHttpClient_;
             }
         }
@@ -239,10 +239,13 @@ namespace Proxy.Identity.PIMInterfaceLib
                 while (retryCount < 2)
                 {
                     HttpClient client = await GetSharedHttpClient();
+                    string bearerToken = await ComputeBearerTokenValue();
                     // serverURL is joined directly to the suffix, so it must end with a slash for
                     // paths like "api/..." to resolve. The same applies to "connect/token".
                     Uri uri = new Uri(this.pimconfiguration_.serverURL + urlSuffix);
-                    HttpResponseMessage rsp = await client.GetAsync(uri);
+                    HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Get, uri);
+                    req.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearerToken);
+                    HttpResponseMessage rsp = await client.SendAsync(req);
 
                     // Check for 401 Unauthorized - invalidate token and retry
                     if (rsp.StatusCode == HttpStatusCode.Unauthorized)
@@ -482,8 +485,8 @@ namespace Proxy.Identity.PIMInterfaceLib
             {
                 string url = $"api/DistinguishedNameForComputer?Authority={WebUtility.UrlEncode(Authority)}&MachineName={WebUtility.UrlEncode(MachineName)}";
                 string retVal = await GetStringResultFromIdMgr(url);
-                // Strip surrounding quotes from the plain JSON string response
-                return retVal.Trim('"');
+                // Decode the plain JSON string response; JSON null gives a null reference
+                return retVal.Length == 0 ? retVal : JsonSerializer.Deserialize<string>(retVal);
             }
             catch (Exception exp)
             {

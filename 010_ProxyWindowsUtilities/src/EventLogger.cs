@@ -500,9 +500,12 @@ namespace Proxy.Windows.Utilities
                     // entry. It must match the name the message file was registered under.
                     log.Source = _sourceName;
                     // The full 32-bit code is passed, severity bits included, so the stored ID
-                    // matches the message file entry. Category is 0. The entry type is left at
-                    // EventInstance's default rather than taken from the code's severity bits.
-                    EventInstance eventInstance = new EventInstance((long)eventId, 0);
+                    // matches the message file entry. Category is 0. The entry type is taken
+                    // from the code's severity bits.
+                    uint severity = (eventId & SEVERITY_MASK) >> 30;
+                    EventLogEntryType entryType = severity == (uint)PGEVTSRC.STATUS_SEVERITY_ERROR ? EventLogEntryType.Error :
+                        severity == (uint)PGEVTSRC.STATUS_SEVERITY_WARNING ? EventLogEntryType.Warning : EventLogEntryType.Information;
+                    EventInstance eventInstance = new EventInstance((long)eventId, 0, entryType);
                     log.WriteEvent(eventInstance, insertionStrings);
                 }
             }

@@ -305,13 +305,13 @@ namespace Proxy.Entity.Common
             browserSettings.Add(new GatewayStatsItem
             {
                 SettingDescription = "Browser",
-                SettingValue = BrowserName,
+                SettingValue = ProxyUtils.EncodeString(BrowserName),
                 SettingSortOrder = 1
             });
             browserSettings.Add(new GatewayStatsItem
             {
                 SettingDescription = "Browser Version",
-                SettingValue = BrowserVersionStr,
+                SettingValue = BrowserVersionStr == null ? null : ProxyUtils.EncodeString(BrowserVersionStr),
                 SettingSortOrder = 2
             });
 
@@ -320,7 +320,7 @@ namespace Proxy.Entity.Common
                 browserSettings.Add(new GatewayStatsItem
                 {
                     SettingDescription = "Operating System",
-                    SettingValue = BrowserOS,
+                    SettingValue = ProxyUtils.EncodeString(BrowserOS),
                     SettingSortOrder = 3
                 });
             }

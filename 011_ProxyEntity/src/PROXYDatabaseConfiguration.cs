@@ -157,7 +157,7 @@ namespace Proxy.Entity
 
                         case SqlAuthenticationType.SqlAccountExplicitCredentials:
                             // Connecting to SQL Server using SQL authentication
-                            SqlAccount = string.Format(@"Authentication=Sql Password;User ID={0};Password={1}", SQLServiceUsername, dbSQLServicePassword);
+                            SqlAccount = string.Format(@"Authentication=Sql Password;User ID={0};{1}", SQLServiceUsername, new SqlConnectionStringBuilder { Password = dbSQLServicePassword }.ConnectionString);
                             dbAuthentication = string.Format(@"SQL Account Authentication as account = {0}", SQLServiceUsername);
                             break;
 

@@ -1,5 +1,6 @@
 using Proxy.Common.Utils;
 using System;
+using System.Net;
 
 namespace Proxy.Entity.Web
 {
@@ -16,9 +17,9 @@ namespace Proxy.Entity.Web
 
         /// <summary>
         /// Builds markup that calls DisconnectService with the workstation id in braced "B" format.
-        /// Host name and address are not encoded, so they go into the markup as they are.
+        /// Host name and address are HTML-encoded before they go into the markup.
         /// </summary>
-        public String HostNameKeyExt => HostNameKey + " <a href=\"javascript:void(0)\" onclick=\"this.blur();DisconnectService('" + WorkstationId.ToString("B") + "');\" class=\"k-link\">Disconnect</a>";
+        public String HostNameKeyExt => WebUtility.HtmlEncode(HostNameKey) + " <a href=\"javascript:void(0)\" onclick=\"this.blur();DisconnectService('" + WorkstationId.ToString("B") + "');\" class=\"k-link\">Disconnect</a>";
 
         public String HostName { get; set; }
         public String Subscription { get; set; }

@@ -343,8 +343,7 @@ namespace Proxy.Entity.Web
 			get
 			{
 				// Lock is checked before reboot, so if both flags are true the display says lock.
-				// LogoutOnDisconnect is never looked at, so a host set to log out shows the "none"
-				// text. Both items must be non-null.
+				// Logout is checked last and may be null. Lock and reboot items must be non-null.
 				if (LockWorkstationOnDisconnect.Value)
 				{
 					return LocalizeManager.Localize.LocalizeString("IDC_LOCK_ON_DISC", this.browserLocale);
@@ -352,6 +351,10 @@ namespace Proxy.Entity.Web
 				else if (RebootComputerOnDisconnect.Value)
 				{
 					return LocalizeManager.Localize.LocalizeString("IDC_REBOOT_ON_DISC", this.browserLocale);
+				}
+				else if (LogoutOnDisconnect != null && LogoutOnDisconnect.Value)
+				{
+					return LocalizeManager.Localize.LocalizeString("IDC_LOGOUT_ON_DISC", this.browserLocale);
 				}
 				else
 				{

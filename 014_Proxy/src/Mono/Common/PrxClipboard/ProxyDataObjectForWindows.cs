@@ -584,12 +584,18 @@ namespace Proxy.Mono.Common.PrxClipboard
         }
 
         /// <summary>
-        /// Disposes the current stream, even one taken from FileContentsCache, and allows the next
-        /// BeginEnumData.
+        /// Disposes the current stream, or rewinds it when it was taken from FileContentsCache, and
+        /// allows the next BeginEnumData.
         /// </summary>
         public override Int32 EndEnumData()
         {
-            fileStream_.Dispose();
+            if (FileContentsCache.ContainsValue(fileStream_))
+            {
+                if (fileStream_.CanSeek)
+                    fileStream_.Position = 0;
+            }
+            else
+                fileStream_.Dispose();
             fileStream_ = null;
 
             return NativeMethods.S_OK;
@@ -612,6 +618,12 @@ namespace Proxy.Mono.Common.PrxClipboard
         {
             if (!disposedValue)
             {
+                if (disposing)
+                {
+                    foreach (var cached in FileContentsCache.Values)
+                        cached.Dispose();
+                    FileContentsCache.Clear();
+                }
                 disposedValue = true;
             }
         }

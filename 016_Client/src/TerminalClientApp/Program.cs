@@ -226,7 +226,7 @@ namespace TerminalClientApp
                     {
                         options.Cookie.Name = "auth.Terminal";
                         options.Cookie.HttpOnly = true;
-                        options.Cookie.SameSite = SameSiteMode.Strict;
+                        options.Cookie.SameSite = SameSiteMode.Lax;
                         // Tickets are kept server side in memory and the cookie carries only a
                         // key, so every session is lost when the service restarts.
                         options.SessionStore = Program._ticketStore;
@@ -350,6 +350,15 @@ namespace TerminalClientApp
                 // web app keeps running until stoppingToken is cancelled; faults after startup do
                 // not reach the catch below.
                 Task appTask = app.RunAsync(stoppingToken);
+                _ = appTask.ContinueWith(t =>
+                {
+                    Exception hostEx = t.Exception.GetBaseException();
+                    LogManager.PrxLog.WriteError("TerminalClient WebApp host faulted:");
+                    LogManager.PrxLog.WriteException(hostEx);
+                    string[] hostEventStrings = new string[4];
+                    hostEventStrings[3] = hostEx.HResult.ToString();
+                    Program.EventLogger.LogEvent((uint)SystemEvents.TERMINAL_CLIENT_DIDNT_RUN, hostEventStrings);
+                }, TaskContinuationOptions.OnlyOnFaulted);
                 Proxy.Debug.Log.WriteInfo("TerminalClient WebApp RunAsync returned Task.Status = {0}", appTask.Status);
             }
             catch (Exception ex)

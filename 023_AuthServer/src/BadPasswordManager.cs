@@ -226,9 +226,12 @@ namespace AuthServer
 
         public void UpdateBlacklistOnFailedAuthentication(string username, string passwordHash)
         {
-            BadPasswordStruct bdStruct = GetBadPasswordEntry(username.ToLower(), passwordHash, true);
-            OnBadPassword( bdStruct, passwordHash );
-            bdStruct.passwordHash = passwordHash; // the next wrong password is compared with this one
+            lock(_badPasswordCollection)
+            {
+                BadPasswordStruct bdStruct = GetBadPasswordEntry(username.ToLower(), passwordHash, true);
+                OnBadPassword( bdStruct, passwordHash );
+                bdStruct.passwordHash = passwordHash; // the next wrong password is compared with this one
+            }
         }
 
         public bool BlockConnectionOnSuccessfulAuthentication(string username)

@@ -207,11 +207,13 @@ namespace AuthServer.Models
 
                                     // The friendly name falls back from displayname to cn to the
                                     // account name, so it is only empty when all three are.
-                                    var displayName = userResult.Properties["displayname"]?[0] ?? string.Empty;
+                                    var displayNameValues = userResult.Properties["displayname"];
+                                    var displayName = (displayNameValues != null && displayNameValues.Count > 0 ? displayNameValues[0] : null) ?? string.Empty;
                                     string displayNameText = displayName.ToString();
                                     if (string.IsNullOrEmpty(displayNameText))
                                     {
-                                        var cn = userResult.Properties["cn"]?[0] ?? string.Empty;
+                                        var cnValues = userResult.Properties["cn"];
+                                        var cn = (cnValues != null && cnValues.Count > 0 ? cnValues[0] : null) ?? string.Empty;
                                         displayNameText = cn.ToString();
                                     }
                                     if (string.IsNullOrEmpty(displayNameText))

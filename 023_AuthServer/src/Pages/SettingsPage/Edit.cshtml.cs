@@ -555,7 +555,7 @@ namespace AuthServer.Pages.SettingsPage
                 {
                     if (uiDataType == UIDataType.isURI)
                     {
-                        IsEncoded = true;
+                        IsEncoded = false;
 
                         // The value is decoded and trimmed before validation, so the check applies
                         // to the decoded text.

@@ -108,8 +108,8 @@ namespace AuthServer.Providers
             catch(Exception exc) 
             {   // value isn't a proper parameter string; log it
                 LogManager.PrxLog.WriteError("EntraIDProviderSettingsModel.UpdateSettingsFromParameters exception");
-                // The whole JSON, client secret included, goes to the error log.
-                LogManager.PrxLog.WriteError("trying to process JSON = {0}", value);
+                // Only the length of the JSON goes to the error log.
+                LogManager.PrxLog.WriteError("trying to process JSON of length {0}", value.Length);
                 LogManager.PrxLog.WriteException(exc);
             }
         }

@@ -226,7 +226,14 @@ namespace Pha_Mac
                 {
                     // watch for unexpected termination of the our parent process
                     int parentProcId = CmdLineState.FromOtherInstance;
-                    Process parentProcess = Process.GetProcessById(parentProcId);
+                    Process parentProcess = null;
+                    try
+                    {
+                        parentProcess = Process.GetProcessById(parentProcId);
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
                     Log.WriteInfo((UInt64)((UInt64)1 << ProxyTrace.SourceID_Mac_AppDelegate), "AppDelegate.DidFinishLaunching looking for parent process {0}, found {1}", parentProcId, parentProcess?.ProcessName ?? "nothing");
                     if (parentProcess != null)
                     {
@@ -823,8 +830,11 @@ namespace Pha_Mac
 
         CertificateValidationInfo LastCertificateValidationInfo { get; set; } = null;
 
+        readonly System.Threading.SemaphoreSlim settingsDownloadLock = new System.Threading.SemaphoreSlim(1, 1);
+
         private async Task<string> DownloadSettings(string url)
         {
+            await settingsDownloadLock.WaitAsync();
             LastCertificateValidationInfo = null;
             System.Net.ServicePointManager.ServerCertificateValidationCallback += RemoteCertificateValidationCallback;
             try
@@ -870,6 +880,7 @@ namespace Pha_Mac
             {
                 LastCertificateValidationInfo = null;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback -= RemoteCertificateValidationCallback;
+                settingsDownloadLock.Release();
             }
         }
 
@@ -886,6 +897,7 @@ namespace Pha_Mac
                     using (var response = await httpClient.GetAsync(url))
                     using (var content = response.Content)
                     {
+                        response.EnsureSuccessStatusCode();
                         return await content.ReadAsStringAsync();
                     }
                 }

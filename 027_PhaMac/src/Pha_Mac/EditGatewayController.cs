@@ -148,6 +148,15 @@ namespace Pha_Mac
 
 		async void HandleOk (object sender, EventArgs e)
 		{
+            string portText = comboPort.StringValue;
+            if (portText == StandardPort.ToString())
+                Port = 0;
+            else if (int.TryParse(portText, out int parsedPort))
+                Port = parsedPort;
+            Protocol = comboProtocol.StringValue ?? "";
+            StationSpecifier = txtStationSpecifier.StringValue ?? "";
+            IsChanged = Port != OriginalPort || Protocol != OriginalProtocol || StationSpecifier != OriginalStationSpecifier;
+
             //Test connection to Gateway
             //--------------------------
 

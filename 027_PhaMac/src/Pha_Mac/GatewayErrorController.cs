@@ -326,17 +326,19 @@ namespace Pha_Mac
                 return;
             }
 
-            GatewayCertificateController gatewayCertificateController = new GatewayCertificateController (currentConfig.StationSpecifier, currentConfig.CertError);
+            GatewayConfig sheetConfig = currentConfig;
+            var sheetCertError = sheetConfig.CertError;
+            GatewayCertificateController gatewayCertificateController = new GatewayCertificateController (sheetConfig.StationSpecifier, sheetCertError);
             // The sheet callback runs after the certificate dialog closes. It only changes
             // anything if the user chose an action, because an Action of 0 means the dialog was
             // dismissed.
             Window.BeginSheet (gatewayCertificateController.Window, async (nint nint) => 
             {
-                if (currentConfig.CertError.Action != 0)
+                if (sheetCertError.Action != 0)
                 {
                     // Marks this config as handled so FindBestErrorMatch skips it on the next
                     // pass.
-                    currentConfig.LastStatus = 1;
+                    sheetConfig.LastStatus = 1;
                     await AppController.Instance.OnCertErrorActionChanged();
                     // Moves forward to the next error, or back one step when this was the last
                     // error. FindBestErrorMatch then clamps the index against the new, shorter

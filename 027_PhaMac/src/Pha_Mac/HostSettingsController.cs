@@ -509,6 +509,10 @@ namespace Pha_Mac
 		/// </summary>
 		public void HandleBeforeOrderFront(object sender, EventArgs e)
 		{
+			settings.SettingsChangedOccasionally -= OnSettingsChanged;
+			settings.SettingsChangedOccasionally += OnSettingsChanged;
+			AppController.Instance.Services.pha.StatusReportingProgressEvent -= OnStatusReportingProgress;
+			AppController.Instance.Services.pha.StatusReportingProgressEvent += OnStatusReportingProgress;
 			RefreshRestrictedEditingState();
 			LoadConfigToUI();
 			tblGateways.ReloadData();
@@ -518,8 +522,7 @@ namespace Pha_Mac
 		void HandleWillClose(object sender, EventArgs e)
 		{
 			// Unsubscribes before saving so no events reach a closed window. Ordering the window
-			// front again reloads the UI, but the subscriptions made in AwakeFromNib are not
-			// restored.
+			// front again reloads the UI and restores the subscriptions.
 			AppController.Instance.Services.pha.StatusReportingProgressEvent -= OnStatusReportingProgress;
 			settings.SettingsChangedOccasionally -= OnSettingsChanged;
 
@@ -779,9 +782,9 @@ namespace Pha_Mac
 				return 0;
 
 			// Inverse of GetBandwidthLimitValue over slider 0..99: a limit of 200 KB/s gives
-			// ceil(180 / 1.81) = 100, and 21 KB/s gives ceil(0.55) = 1. Integer division above
-			// truncates bytes to whole KB first.
-			return (int)Math.Ceiling((limit - 20) / 1.81);
+			// ceil(180 / 1.81) = 100, capped to 99, and 21 KB/s gives ceil(0.55) = 1. Integer
+			// division above truncates bytes to whole KB first.
+			return Math.Min(99, (int)Math.Ceiling((limit - 20) / 1.81));
 		}
 
 		private int GetBandwidthLimitValue(int limit)
@@ -1456,8 +1459,9 @@ namespace Pha_Mac
 			btnPermitGrant.Enabled = CanEditManagedRootSettings;
 			btnPermitRequest.Enabled = CanEditManagedRootSettings;
 			// Re-applies the per-profile enabled state, since those controls also depend on edit
-			// rights.
-			ShowScreenProfile(settings.CurrentProfileKey);
+			// rights, unless unapplied custom edits are pending and still allowed.
+			if (!customProfileChanged || !CanEditManagedRootSettings)
+				ShowScreenProfile(settings.CurrentProfileKey);
 			GatewayTableSelectionChanged(TableViewDelegate.TableType.Gateways);
 			GatewayTableSelectionChanged(TableViewDelegate.TableType.Tags);
 		}

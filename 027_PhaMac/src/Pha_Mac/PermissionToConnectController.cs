@@ -201,8 +201,7 @@ namespace Pha_Mac
 				{
 					Granted = true;
 				}
-				StopTimer();
-				Window.Close();
+				CloseImp();
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace Proxy.Mono.Utility
             Parameters = new StringDictionary();
             // Split with a count of 3 on the leading dashes gives 1 part for a plain value, 2 for
             // a bare switch, and 3 for a switch with a value in the same token.
-            Regex Spliter = new Regex(@"^-{1,2}",RegexOptions.IgnoreCase|RegexOptions.Compiled);
+            Regex Spliter = new Regex(@"^-{1,2}|(?<=^-{1,2}[^=:]+)[=:]",RegexOptions.IgnoreCase|RegexOptions.Compiled);
             
             // Strips one optional leading and trailing quote, so "abc" and 'abc' both become abc.
             Regex Remover = new Regex(@"^['""]?(.*?)['""]?$",RegexOptions.IgnoreCase|RegexOptions.Compiled);

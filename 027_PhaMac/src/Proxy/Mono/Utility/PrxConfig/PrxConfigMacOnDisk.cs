@@ -346,33 +346,36 @@ namespace Proxy.Mono.Utility.PrxConfig
 
             // Values are cleared only after the file opened, but a parse error below leaves
             // whatever was read before it.
-            stringValues.Clear();
-
-            try
+            lock (this)
             {
-                XmlDocument doc = new XmlDocument();
-                doc.Load(fileStream);
+                stringValues.Clear();
 
-                XmlNodeList keys = doc.GetElementsByTagName("add");
-
-                for (int idx = 0; idx < keys.Count; idx++)
+                try
                 {
-                    // Only add elements with both key and value attributes are loaded; a duplicate
-                    // key throws and stops loading.
-                    string key = keys[idx]?.Attributes?["key"]?.InnerText;
-                    string value = keys[idx]?.Attributes?["value"]?.InnerText;
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(fileStream);
 
-                    if (key != null && value != null)
+                    XmlNodeList keys = doc.GetElementsByTagName("add");
+
+                    for (int idx = 0; idx < keys.Count; idx++)
                     {
-                        stringValues.Add(key, value);
+                        // Only add elements with both key and value attributes are loaded; a duplicate
+                        // key throws and stops loading.
+                        string key = keys[idx]?.Attributes?["key"]?.InnerText;
+                        string value = keys[idx]?.Attributes?["value"]?.InnerText;
+
+                        if (key != null && value != null)
+                        {
+                            stringValues.Add(key, value);
+                        }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                fileStream.Dispose();
-                Log.WriteError("Load Loading config file: {0} Error: {1}.", LocalUserConfigFilePath, ex.Message);
-                return;
+                catch (Exception ex)
+                {
+                    fileStream.Dispose();
+                    Log.WriteError("Load Loading config file: {0} Error: {1}.", LocalUserConfigFilePath, ex.Message);
+                    return;
+                }
             }
 
             fileStream.Dispose();

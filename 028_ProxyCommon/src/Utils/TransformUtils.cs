@@ -52,9 +52,11 @@ namespace Proxy.Common.Utils
       }
       else
       {
-        // Last attempt treats the input as UTC; unparsable text throws FormatException here
-        // instead of returning null.
-        result = DateTime.Parse(dateString, null, DateTimeStyles.AssumeUniversal);
+        // Last attempt treats the input as UTC; unparsable text leaves the result null.
+        if (DateTime.TryParse(dateString, null, DateTimeStyles.AssumeUniversal, out tmpDate))
+        {
+          result = tmpDate;
+        }
       }
 
       //ensure final value was parsed and return DateTime object

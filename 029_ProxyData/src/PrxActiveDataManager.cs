@@ -348,12 +348,12 @@ namespace Proxy.Data
                     view.HostMachineName + ")";
                     // The " via … at …" suffix is added when either part is present.
                     // HostProtocol.Replace then runs even when only the address is set, and a null
-                    // protocol throws at that point. Replace changes every "IP" substring, not
+                    // protocol is treated as empty. Replace changes every "IP" substring, not
                     // just a whole "IP" value.
                     if (!String.IsNullOrEmpty(view.HostProtocol) || !String.IsNullOrEmpty(view.HostIpAddress))
                     {
                         host.StationName = host.StationName + " via " +
-                        view.HostProtocol.Replace("IP", "UDP") + " at " + view.HostIpAddress;
+                        (view.HostProtocol ?? String.Empty).Replace("IP", "UDP") + " at " + view.HostIpAddress;
                     }
                     if (encodeStationName == true)
                     {

@@ -81,10 +81,10 @@ namespace Proxy.Data
                             break;
                         }
                     }
-                    // Matching is by substring. With tenant "acme", a host whose first group is
-                    // "acme-east" is kept, and a host with no membership is dropped whenever a
+                    // Matching is by whole name. With tenant "acme", a host whose first group is
+                    // "acme-east" is dropped, and a host with no membership is dropped whenever a
                     // tenant filter is set.
-                    if (String.IsNullOrEmpty(Tenant) || (!string.IsNullOrEmpty(hostTenant) && hostTenant.Contains(Tenant)))
+                    if (String.IsNullOrEmpty(Tenant) || (!string.IsNullOrEmpty(hostTenant) && string.Equals(hostTenant, Tenant, StringComparison.Ordinal)))
                          l.Add(host);
                 }
             }

@@ -403,6 +403,7 @@ namespace ProxyHelperManaged
             {
                 msi.ReportDiagnostic("Exception", "{0}", ex.ToString());
                 msi.SetProperty("GenericErrorMessage", msi.GetProperty("PROXY_EMSG_INVALID_DATABASE", false) + " (encountered error : " + ex.Message + ")");
+                version = "";
             }
 
             msi.Log("Farm database version: {0}", version);

@@ -234,9 +234,9 @@ namespace ProxyHelperManaged
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLINSTANCE, value.SqlServerAndInstance);
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLDATABASE, value.SqlDatabaseName);
 
-				// The auth type is written as an enum value, while ReadAllSqlParameters parses it
-				// from a string; a mismatch there is swallowed and leaves SqlServer as the type.
-				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLADMINAUTHTYPE, value.authType);
+				// The auth type is written as a numeric string, the form ReadAllSqlParameters parses;
+				// a mismatch there is swallowed and leaves SqlServer as the type.
+				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLADMINAUTHTYPE, ((int)value.authType).ToString());
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLADMINUSERNAME, value.authUsername);
 				string EncryptedPassword = ProxyProtectMachineData.Encrypt(value.authPassword);
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLADMINPASSWORD, EncryptedPassword);
@@ -254,7 +254,7 @@ namespace ProxyHelperManaged
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLINSTANCE, value.SqlServerAndInstance);
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLDATABASE, value.SqlDatabaseName);
 
-				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLSERVICEAUTHTYPE, value.authType);
+				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLSERVICEAUTHTYPE, ((int)value.authType).ToString());
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLSERVICEUSERNAME, value.authUsername);
 				string EncryptedPassword = ProxyProtectMachineData.Encrypt(value.authPassword);
 				productConfigurationKey.SetValue(CommonHelper.REG_NAM_SQLSERVICEPASSWORD, EncryptedPassword);

@@ -124,13 +124,14 @@ namespace ProxyHelperManaged
 			{
 				if (disposing)
 				{
-					// Only icons this object does not own a handle for are disposed here; for the
-					// stock SystemIcons fallback this disposes a shared instance.
+					// Only icons this object does not own a handle for are handled here; the
+					// shared SystemIcons fallback instances are released without being disposed.
 					if (systemIcon != null)
 					{
 						if (!destroySystemIcon)
 						{
-							systemIcon.Dispose();
+							if (!ReferenceEquals(systemIcon, System.Drawing.SystemIcons.Information) && !ReferenceEquals(systemIcon, System.Drawing.SystemIcons.Error))
+								systemIcon.Dispose();
 							systemIcon = null;
 						}
 					}

@@ -121,6 +121,7 @@ namespace ProxyInstallerWizardUI
                         if (!cancelFlag)
                         {
                             isDetecting = true;
+                            detectCompleteEvent.Reset();
                             model.Bootstrapper.Engine.Detect();
                         }
                         else

@@ -35,7 +35,7 @@ namespace ProxyInstallerWizardUI
 		private INotificationView notificationView = null;
 
 		/// <summary>
-		/// AutoReset handle. One Set releases only one waiter, so Load and Cancel never both pass
+		/// ManualReset handle. One Set releases every waiter, so Load and a waiting Cancel both pass
 		/// on a single ApplyComplete.
 		/// </summary>
 		private EventWaitHandle engineOperationComplete = null;
@@ -123,7 +123,7 @@ namespace ProxyInstallerWizardUI
 				{
 					// Created inside the task, before Apply. Cancel waits on this handle only when
 					// isExecuting is true, and that flag is set after the handle exists.
-					engineOperationComplete = new EventWaitHandle(false, EventResetMode.AutoReset);
+					engineOperationComplete = new EventWaitHandle(false, EventResetMode.ManualReset);
 
 					gwModel.Bootstrapper.ExecuteProgress += new EventHandler<ExecuteProgressEventArgs>(ExecuteEvent_ExecuteProgress);
 					gwModel.Bootstrapper.Progress += new EventHandler<ProgressEventArgs>(ExecuteEvent_Progress);
@@ -396,8 +396,7 @@ namespace ProxyInstallerWizardUI
 			if (e.Restart == ApplyRestart.RestartRequired)
 				gwModel.RestartRequired = RestartMode.RestartAfterComplete;
 
-			// Releases Load, or a waiting Cancel, but only one of them because the handle
-			// auto-resets.
+			// Releases Load and any waiting Cancel, because the handle stays signalled.
 			engineOperationComplete.Set();
 		}
 
@@ -726,8 +725,8 @@ namespace ProxyInstallerWizardUI
 			dict.Add("PROXY_SQLSERVER_ADMIN_USERNAME", gwModel.SqlAdmin.authUsername);
 			dict.Add("PROXY_SQLSERVER_ADMIN_PASSWORD", gwModel.SqlAdmin.authPassword);
 
-			// Service credentials are optional here. GenerateContextForResume reads SqlService
-			// without a null check and runs first in Load.
+			// Service credentials are optional here. GenerateContextForResume, which runs first in
+			// Load, stores the default type and empty credentials when SqlService is null.
 			if (gwModel.SqlService != null)
 			{
 				Log.LogManager.PrxLog.WriteInfo("ExecutePresenter.GenerateDbInstallerContext: PROXY_SQLSERVER_SERVICE AUTHENTICATION, USERNAME, PASSWORD={0} -- {1} -- {2}",
@@ -826,11 +825,12 @@ namespace ProxyInstallerWizardUI
 			dict.Add("PROXY_SQLSERVER_ADMIN_USERNAME", gwModel.SqlAdmin.authUsername);
 			dict.Add("PROXY_SQLSERVER_ADMIN_PASSWORD", gwModel.SqlAdmin.authPassword);
 
+			string serviceAuthType = ((int)(gwModel.SqlService?.authType ?? SqlAuthenticationType.WindowsIntegrated)).ToString();
 			Log.LogManager.PrxLog.WriteInfo("ExecutePresenter.GenerateDbInstallerContext: PROXY_SQLSERVER_SERVICE AUTHENTICATION, USERNAME, PASSWORD={0} -- {1} -- {2}",
-				((int)gwModel.SqlService.authType).ToString(), gwModel.SqlService.authUsername, MaskSecureStringForLogging(gwModel.SqlService.authPassword));
-			dict.Add("PROXY_SQLSERVER_SERVICE_AUTHENTICATION", ((int)gwModel.SqlService.authType).ToString());
-			dict.Add("PROXY_SQLSERVER_SERVICE_USERNAME", gwModel.SqlService.authUsername);
-			dict.Add("PROXY_SQLSERVER_SERVICE_PASSWORD", gwModel.SqlService.authPassword);
+				serviceAuthType, gwModel.SqlService?.authUsername, MaskSecureStringForLogging(gwModel.SqlService?.authPassword));
+			dict.Add("PROXY_SQLSERVER_SERVICE_AUTHENTICATION", serviceAuthType);
+			dict.Add("PROXY_SQLSERVER_SERVICE_USERNAME", gwModel.SqlService?.authUsername);
+			dict.Add("PROXY_SQLSERVER_SERVICE_PASSWORD", gwModel.SqlService?.authPassword);
 
 			// Account names and passwords are stored even when the matching ...ISSET flag is
 			// empty.

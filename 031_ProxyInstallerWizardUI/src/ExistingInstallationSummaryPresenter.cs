@@ -57,12 +57,15 @@ namespace ProxyInstallerWizardUI
                     lock (this)
                     {
                         if (!cancelFlag)
+                        {
+                            operationComplete.Reset();
                             isBusy = true;
+                        }
                         else
                         {
                             PrxLog.WriteInfo("Operation canceled");
                             // Signal before returning so a waiting Cancel does not block. This
-                            // early return is the only path that leaves isBusy false.
+                            // early return is the only path that never sets isBusy.
                             operationComplete.Set();
                             return;
                         }
@@ -160,9 +163,7 @@ namespace ProxyInstallerWizardUI
                     view.SQLServerInstance = gwModel.SqlAdmin.SqlServerAndInstance;
                     view.SQLDatabase = gwModel.SqlAdmin.SqlDatabaseName;
 
-                    // Signalled only on success. If an exception is thrown after isBusy was set, a
-                    // later Cancel blocks on WaitOne.
-                    operationComplete.Set();
+                    // The handle is signalled in the finally block below, on success and on error.
                     PrxLog.WriteInfo("ExistingInstallationSummaryPresenter.Load() - done");
                 }
                 catch (ProxySqlLoginFailed dynex)
@@ -176,6 +177,14 @@ namespace ProxyInstallerWizardUI
                     PrxLog.WriteInfo("ExistingInstallationSummaryPresenter.Load() - Exception: {0}", ex.Message);
                     PrxLog.WriteException(ex);
                     throw new FailInstallException(ex);
+                }
+                finally
+                {
+                    if (isBusy)
+                    {
+                        isBusy = false;
+                        operationComplete.Set();
+                    }
                 }
             });
         }
@@ -414,8 +423,8 @@ namespace ProxyInstallerWizardUI
                     if (isBusy)
                     {
                         PrxLog.WriteInfo("ExistingInstallationSummaryPresenter.Cancel: Waiting for current operation to complete");
-                        // Blocks until the running Load sets the handle. If Load failed after
-                        // setting isBusy, this wait never returns.
+                        // Blocks until the running Load sets the handle, which it does whether it
+                        // succeeds or fails.
                         operationComplete.WaitOne();
                         PrxLog.WriteInfo("ExistingInstallationSummaryPresenter.Cancel: operation completed");
                     }

@@ -166,8 +166,8 @@ namespace ProxyInstallerWizardUI
             {
                 newInstallationModeExistingDbEntry.Enabled = true;
                 newInstallationModeSQLExpressEntry.Enabled = !sqlExpressAlreadyPresent;
-                newInstallationModeSQLExpressEntry.Checked = installSqlExpress;
-                newInstallationModeExistingDbEntry.Checked = !installSqlExpress;
+                newInstallationModeSQLExpressEntry.Checked = installSqlExpress && !sqlExpressAlreadyPresent;
+                newInstallationModeExistingDbEntry.Checked = !installSqlExpress || sqlExpressAlreadyPresent;
             }
             else
             {

@@ -29,14 +29,15 @@ namespace ProxyInstallerWizardUI
         EventWaitHandle               layoutCompleteEvent;
         bool                          cancelFlag;
         bool                          isRunning;
+        bool                          applyRunning;
         /// <summary>
         /// Set by whichever handler fails first and rethrown by Load once the wait ends; the
         /// apply-complete handler keeps an earlier error.
         /// </summary>
         Exception                     layoutError;
         /// <summary>
-        /// Keyed by package or container id. Retry is only requested when the stored count is 1 or
-        /// 2; an id with no entry reads as 0 and is not retried.
+        /// Keyed by package or container id and incremented on each failure. Retry is only
+        /// requested when the stored count is 1 or 2.
         /// </summary>
         Dictionary<string, int>       downloadRetries;
 
@@ -96,6 +97,7 @@ namespace ProxyInstallerWizardUI
                     // arrives after this point waits for the run to finish.
                     lock(this)
                     {
+                        layoutCompleteEvent.Reset();
                         if (!cancelFlag)
                         {
                             // Kick of the action
@@ -138,6 +140,9 @@ namespace ProxyInstallerWizardUI
                     model.Bootstrapper.CacheAcquireComplete -= LayoutEvent_CacheAcquireComplete;
                     model.Bootstrapper.CacheVerifyComplete -= LayoutEvent_CacheVerifyComplete;
                     model.Bootstrapper.CachePackageComplete -= LayoutEvent_CachePackageComplete;
+
+                    isRunning = false;
+                    cancelFlag = false;
                 }
 
                 // Handler errors are rethrown only after the handlers have been detached.
@@ -238,6 +243,7 @@ namespace ProxyInstallerWizardUI
 
             // Retry counts are per apply run.
             downloadRetries.Clear();
+            applyRunning = true;
         }
 
         void LayoutEvent_ApplyComplete(object sender, ApplyCompleteEventArgs e)
@@ -250,6 +256,7 @@ namespace ProxyInstallerWizardUI
                 layoutError = new FailInstallException(new Win32Exception(e.Status));
             }
 
+            applyRunning = false;
             layoutCompleteEvent.Set();
         }
 
@@ -267,19 +274,25 @@ namespace ProxyInstallerWizardUI
 			{
 				layoutError = new OperationCanceledException();
 			}
-            layoutCompleteEvent.Set();
+            // During apply, the apply-complete handler signals completion.
+            if (!applyRunning)
+            {
+                layoutCompleteEvent.Set();
+            }
         }
 
         void LayoutEvent_CachePackageComplete(object sender, CachePackageCompleteEventArgs e)
         {
             LogManager.PrxLog.WriteInfo("LayoutEvent_CachePackageComplete: packageid={0} status={1} action={2}", e.PackageId, e.Status, e.Action);
 
-            // These three cache handlers only read downloadRetries and never add to it, so they
-            // request a retry only for ids whose count was set to 1 or 2.
+            // These three cache handlers count each failure per id in downloadRetries and
+            // request a retry while the count is 1 or 2.
             if (e.Status != 0)
             {
                 int currentRetries = 0;
                 this.downloadRetries.TryGetValue(e.PackageId, out currentRetries);
+                currentRetries++;
+                this.downloadRetries[e.PackageId] = currentRetries;
 
                 if (currentRetries > 0 && currentRetries < 3)
                 {
@@ -297,6 +310,8 @@ namespace ProxyInstallerWizardUI
             {
                 int currentRetries = 0;
                 this.downloadRetries.TryGetValue(e.PackageOrContainerId, out currentRetries);
+                currentRetries++;
+                this.downloadRetries[e.PackageOrContainerId] = currentRetries;
 
                 if (currentRetries > 0 && currentRetries < 3)
                 {
@@ -314,6 +329,8 @@ namespace ProxyInstallerWizardUI
             {
                 int currentRetries = 0;
                 this.downloadRetries.TryGetValue(e.PackageOrContainerId, out currentRetries);
+                currentRetries++;
+                this.downloadRetries[e.PackageOrContainerId] = currentRetries;
 
                 if (currentRetries > 0 && currentRetries < 3)
                 {

@@ -219,14 +219,14 @@ namespace ProxyInstallerWizardUI
                     // Puts the removed port back in the entry box for editing, but never
                     // overwrites text already there.
                     if (webSitePortEntry.Text == "")
-                        webSitePortEntry.Text = (string)webSitePortsTable.Rows[e.RowIndex]["Port"];
-                    webSitePortsTable.Rows[e.RowIndex].Delete();
+                        webSitePortEntry.Text = (string)((DataRowView)webSitePortListDisplay.Rows[e.RowIndex].DataBoundItem).Row["Port"];
+                    ((DataRowView)webSitePortListDisplay.Rows[e.RowIndex].DataBoundItem).Row.Delete();
                 }
         }
 
         private void webSitePortListDisplay_CellMouseEnter(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == webSitePortsDeleteColumn.Index)
+            if (e.ColumnIndex == webSitePortsDeleteColumn.Index && e.RowIndex >= 0)
             {
                 // Hover highlight on the delete cell. CellMouseLeave restores the grid's Window
                 // color.
@@ -239,7 +239,7 @@ namespace ProxyInstallerWizardUI
 
         private void webSitePortListDisplay_CellMouseLeave(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == webSitePortsDeleteColumn.Index)
+            if (e.ColumnIndex == webSitePortsDeleteColumn.Index && e.RowIndex >= 0)
             {
                 webSitePortListDisplay.Rows[e.RowIndex].Cells[webSitePortsDeleteColumn.Index].Style.BackColor =
                         System.Drawing.SystemColors.Window;

@@ -79,6 +79,8 @@ namespace ProxyInstallerWizardUI
                     {
                         // Handle the Plan functions' beginning and ending events
                         engineOperationComplete = new EventWaitHandle(false, EventResetMode.AutoReset);
+                        gotEngineOperationError = false;
+                        executeError = null;
 
                         // Handle other interesting events
 

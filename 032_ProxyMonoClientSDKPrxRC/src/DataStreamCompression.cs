@@ -20,7 +20,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
         }
 
         /// <summary>
-        /// Compresses Count bytes from Offset and finishes the deflate stream, writing compressed
+        /// Compresses Count bytes from Offset and sync-flushes the deflate stream, writing compressed
         /// output to StreamDest in chunks of up to 4096 bytes.
         /// </summary>
         public void DeflateToStream(byte[] UncompressedSrc, int Offset, int Count, Stream StreamDest)
@@ -53,14 +53,14 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             {
                 zlib.NextOut = 0;
                 zlib.AvailableBytesOut = tmpBuffer.Length;
-                // Finish forces out everything deflate has buffered, which the FlushType.None loop
-                // can leave behind.
-                rc = zlib.Deflate(FlushType.Finish);
+                // Sync forces out everything deflate has buffered, which the FlushType.None loop
+                // can leave behind, while keeping the stream open for the next call.
+                rc = zlib.Deflate(FlushType.Sync);
                 if (rc != ZlibConstants.Z_OK && rc != ZlibConstants.Z_STREAM_END)
                 {
                     throw new Exception("deflating: " + zlib.Message);
                 }
-                // Skips empty writes once the finish call has nothing left to emit.
+                // Skips empty writes once the flush call has nothing left to emit.
                 if (tmpBuffer.Length - zlib.AvailableBytesOut > 0)
                 {
                     StreamDest.Write(tmpBuffer, 0, tmpBuffer.Length - zlib.AvailableBytesOut);

@@ -295,6 +295,10 @@ namespace Proxy.Mono.ClientSDK.PrxRC
 					caretPosition.CaretRect.Left, caretPosition.CaretRect.Top, caretPosition.CaretRect.Right, caretPosition.CaretRect.Bottom);
 				display.SetCaretPosition(caretPosition.CaretRect);
 			}
+			else if (metadata.DataSize > 0) {
+				byte[] DataBuffer = reader.ReadBytes((int)metadata.DataSize);
+				ValidateReadCount(DataBuffer, (int)metadata.DataSize);
+			}
 		}
 
 		private void DoMoverect(uint count)

@@ -556,6 +556,13 @@ namespace Proxy.Mono.ClientSDK.PrxRC
                         StopPositionTimer();
                     }
 
+                    lock (timeSlots)
+                    {
+                        this.timerStartTime = DateTime.Now;
+                        this.timerStartTimerPosition = this.virtualizedPosition;
+                        this.lastRealPosition = this.timerStartTimerPosition;
+                    }
+
                     UpdateState(stateBeforeSeek);
 
                     NotifySeekComplete();

@@ -277,6 +277,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             hasInputControl = false;                                                                    
             targetItem = HostKey;
             targetItemType = ItemNameType.SIGNON_KEY;
+            AttachTimeKeeperHandlers();
             timeKeeper.Enabled = false;
             connectionState = ConnectionState.Connecting;
 
@@ -305,6 +306,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
 
             targetItem = SessionKey;
             targetItemType = ItemNameType.SESSION_KEY;
+            AttachTimeKeeperHandlers();
             connectionState = ConnectionState.Connecting;
 
             //issue 34253 - set program, network, and enduser client display name, per specification.           
@@ -328,6 +330,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
 
             targetItem = RecordingSessionPath;
             targetItemType = ItemNameType.SESSION_PATH;
+            AttachTimeKeeperHandlers();
             timeKeeper.Enabled = true;
             connectionState = ConnectionState.Connecting;
 
@@ -723,6 +726,16 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             display.Render();
             NotifySeekComplete();
             NotifyPlaybackProgress(lastRecievedTimekeeperPosition);
+        }
+
+        private void AttachTimeKeeperHandlers()
+        {
+            timeKeeper.PositionChanged -= OnTimeKeeperPositionChanged;
+            timeKeeper.StateChanged -= OnTimeKeeperStateChanged;
+            timeKeeper.SeekComplete -= OnTimeKeeperSeekComplete;
+            timeKeeper.PositionChanged += OnTimeKeeperPositionChanged;
+            timeKeeper.StateChanged += OnTimeKeeperStateChanged;
+            timeKeeper.SeekComplete += OnTimeKeeperSeekComplete;
         }
 
         #endregion TimeKeeper event handlers

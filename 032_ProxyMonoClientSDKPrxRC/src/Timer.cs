@@ -26,6 +26,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
                     // Callbacks run on the thread pool and are not awaited, so a slow callback can
                     // overlap the next tick.
                     Task.Run(() => tuple.Item1(tuple.Item2));
+                    if (period == 0) break;
                     // Cancelling makes this delay throw, and that exception ends the loop.
                     await Task.Delay(period, Token);
                 }

@@ -414,7 +414,8 @@ namespace Proxy.SDK
 		}
 
 		/// <summary>
-		/// Permissions are parsed once and kept until ClearObjects runs. A settings change does not
+		/// Permissions are parsed once and kept until ClearObjects runs or the template mode
+		/// switches in GetHostSettings. A settings change does not
 		/// invalidate this cache, which is why callers are advised to take a local copy before they
 		/// modify settings.
 		/// </summary>
@@ -687,6 +688,7 @@ namespace Proxy.SDK
 				if (retemplateSwitch)
 				{
 					// settings object refreshed (or new) - re-read the enums
+					m_ProxyHostPermission = null;
 					ReadEnumerations(settings);
 					if (settings[SupportedSettings.supportTSSettings] != 0)
 					{
@@ -1119,7 +1121,8 @@ namespace Proxy.SDK
 						settings.sensitiveToLockScreen = hostSetting.SensitiveToLockScreen.Value ? 1 : 0;
 					}
 
-					if (!hostSetting.HostPermission.SupportNoAccessTimes
+					if (settingGroup == HostSettingGroup.CONNECTION
+						&& !hostSetting.HostPermission.SupportNoAccessTimes
 						&& hostSetting.HostPermission.AccessTimesEditable
 						&& settings.access == HostAccess.accessTime)
 					{

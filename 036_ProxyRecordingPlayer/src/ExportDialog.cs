@@ -423,6 +423,8 @@ namespace ProxyRecordingPlayer
 		private void ExportDialog_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
 			CloseExportDialog();
+			if (downloading_audio || running)
+				e.Cancel = true;
 		}
 
 		/// <summary>
@@ -471,6 +473,7 @@ namespace ProxyRecordingPlayer
 				catch(COMException)
 				{
 					// If cancelling fails the encoder will not report back, so close directly.
+					running = false;
 					this.Close();
 				}
 			}

@@ -73,7 +73,10 @@ namespace ProxyServerConfigUtil
                 {
                     WebSiteBindingModel _LocalWebSiteBindingModel = new WebSiteBindingModel();
                     _LocalWebSiteBindingModel.BindingInformation = _binding.BindingInformation;
-                    _LocalWebSiteBindingModel.Port = _binding.EndPoint.Port;
+                    if (_binding.EndPoint != null)
+                    {
+                        _LocalWebSiteBindingModel.Port = _binding.EndPoint.Port;
+                    }
                     _LocalWebSiteBindingModel.Host = _binding.Host;
                     _LocalWebSiteBindingModel.Protocol = _binding.Protocol;
 

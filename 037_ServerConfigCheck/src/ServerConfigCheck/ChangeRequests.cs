@@ -158,14 +158,14 @@ namespace ServerConfigCheck
             // Opens the key for writing if it exists; otherwise it creates it along with any
             // missing parent keys.
             RegistryKey rgProxy = rgRoot.CreateSubKey(key, true);
-            // A DWORD value is parsed again from its text as Int32, so its text must be a number
-            // from -2147483648 to 2147483647. Anything else throws FormatException or
-            // OverflowException before anything is written.
+            // A DWORD value is parsed again from its text as Int64 and written as its low 32 bits,
+            // so values from -2147483648 to 4294967295 are stored as given. Text that is not a
+            // number throws FormatException before anything is written.
             if(type==RegistryValueKind.DWord)
             {
                 // workaround broken feature of Microsoft RegistryKey.SetValue for DWORD containing values over INT32_MAX (what a royal pain)
                 // https://github.com/dotnet/runtime/pull/63803
-                rgProxy.SetValue(name, int.Parse(PrettyValueString), type);
+                rgProxy.SetValue(name, unchecked((int)long.Parse(PrettyValueString)), type);
             }
             else
             {

@@ -165,9 +165,9 @@ namespace WebApp.Infrastructure
                     var ipAddressList = xForwardedFor + "," + remoteAddr;
                     LogManager.PrxLog.WriteInfo("ProxyUtils::EvaluateClientIpAddress - IPAddresslist before reversing {0}", ipAddressList);
 
-                    var xForwardedForIpList = new List<string>(ipAddressList.Split(','));
+                    var xForwardedForIpList = new List<string>(ipAddressList.Split(',').Select(s => s.Trim()));
                     // Walks the chain from the nearest hop outward, e.g. "a, b" with peer c is
-                    // checked as c, " b", "a".
+                    // checked as c, "b", "a".
                     xForwardedForIpList.Reverse();
 
                     foreach (var ipAddress in xForwardedForIpList)

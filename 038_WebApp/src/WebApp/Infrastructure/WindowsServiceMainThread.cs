@@ -84,6 +84,13 @@ namespace WebApp.Infrastructure
             // If initialization (ASP.NET) hasn't completed, wait here in the Service Worker.  The web server may still fail asynchronously
             while (!AppConfiguration.IsFullyInitialized())
             {
+                if (aspnet.IsFaulted)
+                {
+                    LogManager.PrxLog.WriteError($"WindowsServiceMainThread::ExecuteAsync _aspnetapplication.Startup faulted, exiting");
+                    LogManager.PrxLog.WriteException(aspnet.Exception);
+
+                    Environment.Exit(1);
+                }
                 // Cancellation before initialization ends the process with code 1 instead of
                 // returning.
                 if (stoppingToken.IsCancellationRequested)
@@ -125,7 +132,15 @@ namespace WebApp.Infrastructure
                         LogManager.PrxLog.WriteInfo("Service Worker::ExecuteAsync running at: {0}", DateTimeOffset.Now);
 
                         // As periodic tasks can take a long time to run, that time will get added to "Delay" timeout (not starting again on interval)
-                        _aspnetapplication.PerformPeriodicTasks(stoppingToken);
+                        try
+                        {
+                            _aspnetapplication.PerformPeriodicTasks(stoppingToken);
+                        }
+                        catch (Exception periodicEx)
+                        {
+                            LogManager.PrxLog.WriteError($"WindowsServiceMainThread::ExecuteAsync caught exception from PerformPeriodicTasks");
+                            LogManager.PrxLog.WriteException(periodicEx);
+                        }
 
                         // The delay follows the tasks' own run time, so one cycle lasts task time
                         // plus the timeout.

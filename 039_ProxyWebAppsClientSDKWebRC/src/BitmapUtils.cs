@@ -56,8 +56,8 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 					GDI.SelectObject(srcMemDC, srcOldHBmp);
 
 					// unmanage GDI objects
-					GDI.DeleteObject(destMemDC);
-					GDI.DeleteObject(srcMemDC);
+					GDI.DeleteDC(destMemDC);
+					GDI.DeleteDC(srcMemDC);
 					GDI.DeleteObject(destHBmp);
 					GDI.DeleteObject(srcHBmp);
 					destGraphics.ReleaseHdc(destDC);

@@ -27,6 +27,9 @@ namespace Proxy.WebApps.ClientSDK.WebRC
         [DllImport("gdi32.dll")]
         public static extern bool DeleteObject(IntPtr hObject);
 
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteDC(IntPtr hdc);
+
         [DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "GetTextExtentPoint32W")]
         public static extern bool GetTextExtentPoint32(IntPtr hdc, string text, int length, out SIZE size);
     }

@@ -43,6 +43,7 @@ namespace Proxy.WebApps.ClientSDK.WebRC
                     int result = WebRenderer.init();
                     if (result != 0)
                     {
+                        GC.SuppressFinalize(this);
                         throw new Exception(string.Format("WebRenderer.init() failed, error: {0}", result));
                     }
                 }

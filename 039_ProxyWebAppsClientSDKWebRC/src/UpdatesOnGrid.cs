@@ -109,12 +109,14 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 			Rectangle snapped = SnapToGrid(rect);
 			Rectangle gridRect = BaseRectToGridRect(snapped);
 
-			// The cell range is not clipped to the grid, so a rectangle extending outside BaseRect
-			// can index past Grid.
-			for (int y = gridRect.Top; y < gridRect.Bottom; y++)
+			// The cell range starts no lower than the first row and column of the grid; the far
+			// edges are already clamped to BaseRect by SnapToGrid.
+			int gridLeft = Math.Max(gridRect.Left, 0);
+			int gridTop = Math.Max(gridRect.Top, 0);
+			for (int y = gridTop; y < gridRect.Bottom; y++)
 			{
-				int offset = gridRect.Left + y * GridWidth;
-				for (int x = gridRect.Left; x < gridRect.Right; x++)
+				int offset = gridLeft + y * GridWidth;
+				for (int x = gridLeft; x < gridRect.Right; x++)
 					Grid[offset++] = 1;
 			}
 

@@ -576,6 +576,7 @@ namespace Proxy.WebApps.ClientSDK.WebRC
             }
             finally
             {
+                QueueFromIncomingDataTask.Enqueue(new InternalMessage(InternalMessage.InternalMessageType.Stopped));
                 Log.WriteInfo(Debug.Log_Data, "IncomingDataTask Finished");
             }
         }

@@ -310,9 +310,9 @@ namespace Proxy.WebApps.ClientSDK.WebRC
                 ScreenSize = screenSize;
                 // The region and the monitor list are copied, so later layout changes under the
                 // lock do not alter a snapshot handed to callers.
-                ScreenRegion = screenRegion.Clone();
+                ScreenRegion = screenRegion != null ? screenRegion.Clone() : new Region(screenRectangle);
                 ScreenRectangle = screenRectangle;
-                Monitors = new List<System.Drawing.Rectangle>(monitors);
+                Monitors = monitors != null ? new List<System.Drawing.Rectangle>(monitors) : new List<System.Drawing.Rectangle>();
             }
 
             /// <summary>

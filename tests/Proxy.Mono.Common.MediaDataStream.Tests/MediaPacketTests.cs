@@ -65,6 +65,19 @@ public class MediaPacketTests
     }
 
     [Fact]
+    public void StreamParseLeavesTheStreamOpenForTheNextPacket()
+    {
+        MemoryStream stream = new MemoryStream();
+        new PacketMediaError(7, null).Serialize(new BinaryWriter(stream));
+        new PacketVideoData(1, PacketVideoData.MediaFlags.None, 5, 5, new byte[] { 42 }).Serialize(new BinaryWriter(stream));
+        stream.Position = 0;
+
+        Assert.IsType<PacketMediaError>(MediaPacket.Parse(stream, ProtocolVesions.FirstSupportedVersion));
+        PacketVideoData data = Assert.IsType<PacketVideoData>(MediaPacket.Parse(stream, ProtocolVesions.FirstSupportedVersion));
+        Assert.Equal(new byte[] { 42 }, data.Data);
+    }
+
+    [Fact]
     public void PacketOf16MegabytesIsRefused()
     {
         PacketVideoData tooBig = new PacketVideoData(1, PacketVideoData.MediaFlags.None, 0, 0, new byte[(1 << 24) - PacketVideoData.MinSize]);

@@ -129,6 +129,14 @@ namespace Proxy.Mono.ClientSDK.PrxRC.Tests
         }
 
         [Fact]
+        public void MetadataOfAnotherKindIsSkippedWhole()
+        {
+            TestDisplay display = RunSsp(Bytes(0x43, 10u, (ushort)0x21, 4u, new byte[] { 1, 2, 3, 4 }), ScreenComplete);
+
+            Assert.Equal(1, display.Screens);
+        }
+
+        [Fact]
         public void SSP2007CorruptionIsRejected()
         {
             Assert.Throws<StreamCorruptException>(() => RunSsp(Enable(8, 8, 32), StartRect(3, 8, 8, 2, new byte[4])));

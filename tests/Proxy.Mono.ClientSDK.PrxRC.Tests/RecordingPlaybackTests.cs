@@ -146,6 +146,20 @@ namespace Proxy.Mono.ClientSDK.PrxRC.Tests
         }
 
         [Fact]
+        public void ARecordingPlayedAgainAfterADisconnectReportsItsPlaybackAgain()
+        {
+            Record(1000, 0);
+            rc.ConnectToRecordingSessionOnDisk(path);
+            Until.True(() => State == PlaybackStateEnum.Stopped, "end of the first play");
+            rc.Close();
+            Until.True(() => State == PlaybackStateEnum.NoConnection, "disconnected");
+
+            progress = 0;
+            rc.ConnectToRecordingSessionOnDisk(path);
+            Until.True(() => State == PlaybackStateEnum.Playing && progress > 0, "playing again");
+        }
+
+        [Fact]
         public void ARecordingPlaysThroughTheGateway()
         {
             Record(1000, 0);

@@ -70,6 +70,32 @@ namespace Proxy.SDK.Tests
         }
 
         [Fact]
+        public void Settings_AccessTimesAreWrittenBackOnlyWithTheConnectionGroup()
+        {
+            gateway.Host.Settings.access = ProxySDKv10.HostAccess.accessTime;
+            gateway.Host.Settings.accessTimes = new byte[] { 1, 2, 3 };
+            HostManager hm = gateway.ConnectHost();
+            HostSetting setting = Read(hm);
+
+            setting.AccessTimesBytes = new byte[] { 4, 5, 6 };
+            hm.SetHostSettings(setting, "en-US", false, HostSettingGroup.APPEARANCE);
+            Assert.Equal(new byte[] { 1, 2, 3 }, gateway.Host.Settings.accessTimes);
+            hm.SetHostSettings(setting, "en-US", false, HostSettingGroup.CONNECTION);
+            Assert.Equal(new byte[] { 4, 5, 6 }, gateway.Host.Settings.accessTimes);
+        }
+
+        [Fact]
+        public void Settings_InTemplateModeCarryTheTemplateModesPermissions()
+        {
+            StandIn.Security(gateway.Host.TerminalServicesSettings.settingsSecurity).maxAccess = 0xFFFFF;
+            HostManager hm = gateway.ConnectHost();
+            Assert.True(Read(hm).HostPermission.ProtocolsEditable);
+
+            HostSetting template = hm.GetHostSettings("en-US", "Proxy", StandIn.HostKey, true, Format, "HH:mm");
+            Assert.False(template.HostPermission.ProtocolsEditable);
+        }
+
+        [Fact]
         public void Settings_GrantTimeOnlyWithPermissionGranted()
         {
             HostManager hm = gateway.ConnectHost();

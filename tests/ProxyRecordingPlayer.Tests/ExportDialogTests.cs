@@ -207,6 +207,22 @@ namespace ProxyRecordingPlayer.Tests
         }
 
         [Fact]
+        public void ClosingTheWindowWhileEncodingWaitsForTheCancelledEncoder()
+        {
+            using (var dialog = NewDialog())
+            {
+                Set(() => dialog.SetOutputFile("/tmp/out.mp4"));
+                dialog.Show();
+                dialog.Close();
+                Assert.Equal("mp4 CancelEncoding ", Calls.Last());
+                Assert.True(dialog.Visible);
+
+                new AxProxyEncoder2EventMulticaster(dialog.Controls.OfType<AxProxyEncoder2>().Single()).onEncodeError(unchecked((int)0x80004004));
+                Assert.Equal("closed", Calls.Last());
+            }
+        }
+
+        [Fact]
         public void AFailedAudioDownloadEndsTheExportUnencoded()
         {
             var listener = new HttpListener();

@@ -753,8 +753,8 @@ namespace Proxy.Common.Utils
 
           PrxLog.WriteInfo("ProxyUtils::EvaluateClientIpAddress - IPAddresslist before reversing {0}", rawIpAddressList);
           // Splitting after reversal starts at remoteAddr, the nearest hop, and moves back toward
-          // the claimed origin. Entries are not trimmed, so "a, b" leaves a leading space on "b".
-          var finalIpAdressList = new List<string>(rawIpAddressList.Split(','));
+          // the claimed origin. Entries are trimmed, so "a, b" gives "b" without its leading space.
+          var finalIpAdressList = new List<string>(rawIpAddressList.Split(',').Select(s => s.Trim()));
 
           // Reverse the order of IP addresses so we can evaluate from last hop to orignial service
           // Comparison can be stopped as soon as we get a valid, public client ip address

@@ -245,7 +245,7 @@ namespace ServerConfigCheck
             if (type == RegistryValueKind.DWord)
             {
                 // apparently if value is reg_dword we have to pass an int or we'll get an InvalidCastException
-                keyToWrite.SetValue(name, Int32.Parse(PrettyValueString), type);
+                keyToWrite.SetValue(name, unchecked((int)Int64.Parse(PrettyValueString)), type);
             }
             else
             {

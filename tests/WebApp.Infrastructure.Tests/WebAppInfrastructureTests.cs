@@ -86,6 +86,13 @@ public class WebAppInfrastructureTests
     }
 
     [Fact]
+    public void ForwardedHopsSeparatedByCommaAndSpaceAreReadWithoutTheSpace()
+    {
+        // Behind the trusted proxy 10.0.0.1 the client is the public address it forwards, its port removed.
+        Assert.Equal("203.0.113.5", ProxyUtils.EvaluateClientIpAddress("198.51.100.9, 203.0.113.5:4711", "10.0.0.1", "10.0.0.0/8", "", "10.0.0.1"));
+    }
+
+    [Fact]
     public async Task TicketStoreKeepsTicketsUntilRemovedOrExpired()
     {
         MemoryCacheTicketStore store = new MemoryCacheTicketStore();

@@ -82,6 +82,13 @@ namespace WebClientTests
         }
 
         [Fact]
+        public void ScreenParamsAskedBeforeAnyLayoutAreEmpty()
+        {
+            WebRC.ScreenParams screen = rc.GetScreenParams();
+            Assert.Equal((Size.Empty, Rectangle.Empty, 0), (screen.ScreenSize, screen.ScreenRectangle, screen.Monitors.Count));
+        }
+
+        [Fact]
         public void TheHostsScreenIsAKeyFrameThenCachedImageAndMoveUpdates()
         {
             WebRC.ScreenParams screen = null;

@@ -301,5 +301,14 @@ namespace WebClientTests
             Assert.Equal(new[] { new Rectangle(0, 0, 32, 32), new Rectangle(96, 0, 4, 32) }, grid.GetUpdatedRectangles());
             Assert.Null(grid.GetUpdatedRectangles());
         }
+
+        [Fact]
+        public void AnAreaReachingFarLeftOfTheGridMarksOnlyItsOwnRow()
+        {
+            var grid = new UpdatesOnGrid(new Rectangle(0, 0, 100, 100), 32, 32);
+            for (int i = 0; i < 11; i++)
+                grid.AddRectangle(new Rectangle(-40, 40, 50, 2));
+            Assert.Equal(new[] { new Rectangle(0, 32, 32, 32) }, grid.GetUpdatedRectangles());
+        }
     }
 }

@@ -68,6 +68,24 @@ namespace WebClientTests
         }
 
         [Fact]
+        public void ReadingEndsWithNullOnceTheHostsStreamHasStopped()
+        {
+            Peer host = Connect();
+            host.Send(AsfMessage.ReqStart, MediumType.Stream31, w => w.Write(3));
+            media.SendReqStart();
+            host.Read(AsfMessage.ReqStart);
+            host.Send(AsfMessage.ActualProtocol, MediumType.Stream30, w => w.Write((ushort)3));
+            host.Send(AsfMessage.MediumStart, MediumType.Stream30);
+            host.Send(AsfMessage.Data, MediumType.Stream30, w => new PacketMediaError(5, "stopped").Serialize(w));
+
+            using (var cts = new CancellationTokenSource(10000))
+            {
+                Assert.IsType<PacketMediaError>(media.ReadIncomingMedia(cts.Token).GetAwaiter().GetResult());
+                Assert.Null(media.ReadIncomingMedia(cts.Token).GetAwaiter().GetResult());
+            }
+        }
+
+        [Fact]
         public void AHostAskingForAnOlderVersionIsRefused()
         {
             EventErrorArgs failure = null;

@@ -36,6 +36,14 @@ public class ChangeRequestTests : MachineTest
     }
 
     [Fact]
+    public void DwordValuesAboveTheSignedMaximumAreWritten()
+    {
+        const string key = @"Software\Proxy Networks, Inc.\Proxy v10\Proxy Gateway";
+        new ChangeRequest_WriteRegistryValue(RegistryView.Registry64, key, "Flags", "4294967295", RegistryValueKind.DWord).ExecuteChange();
+        Assert.Equal(-1, Hklm(key).GetValue("Flags"));
+    }
+
+    [Fact]
     public void IisBindingsAreAddedRemovedAndGivenTheCertificate()
     {
         InstallServer("443");

@@ -223,7 +223,8 @@ namespace Microsoft.Web.Administration
     }
 
     /// <summary>
-    /// BindingInformation is "address:port:host", with "*" for every address.
+    /// BindingInformation is "address:port:host", with "*" for every address; bindings of other
+    /// protocols than http and https (net.tcp, net.pipe, ...) have no EndPoint, as in IIS.
     /// </summary>
     public class Binding
     {
@@ -236,6 +237,10 @@ namespace Microsoft.Web.Administration
         {
             get
             {
+                if (Protocol != "http" && Protocol != "https")
+                {
+                    return null;
+                }
                 string[] parts = BindingInformation.Split(':');
                 return new IPEndPoint(parts[0] == "*" || parts[0] == "" ? IPAddress.Any : IPAddress.Parse(parts[0]), int.Parse(parts[1]));
             }

@@ -48,6 +48,21 @@ public class ConfigurationStateTests : MachineTest
     }
 
     [Fact]
+    public void ASiteWithANamedPipeBindingIsRead()
+    {
+        InstallServer("443");
+        using (ServerManager iis = new ServerManager())
+        {
+            iis.Sites[Site].Bindings.Add("*", "net.pipe");
+            iis.CommitChanges();
+        }
+
+        ConfigurationState current = ConfigurationState.Evaluate(GlobalState.changemanager);
+
+        Assert.Equal(new[] { "443" }, current.webBindings.Select(b => b.port));
+    }
+
+    [Fact]
     public void ChangesKeepThisServersRowsInTheFarmDatabase()
     {
         InstallServer("443");

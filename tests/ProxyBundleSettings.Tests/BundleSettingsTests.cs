@@ -147,6 +147,16 @@ public class BundleSettingsTests
     }
 
     [Fact]
+    public void UpgradeWithoutTheOldWebConsoleStillRemovesTheIdentityManager()
+    {
+        Registry.LocalMachine.CreateSubKey(ProductKey + "\\" + CommonHelper.PROXYV10_PIM_REG_PATH).SetValue("SilentUninstall", "msiexec.exe /qn /x {PIM}");
+
+        Assert.Equal(0, Run(out string output, "installorupgrade", Context(With("PROXY_REMOVE_PIMANDWC_ON_UPGRADE", "1"))));
+
+        Assert.Equal("/qn /x {PIM}\n", File.ReadAllText(MsiexecArguments));
+    }
+
+    [Fact]
     public void PreflightUninstallsTheOldSqlDrivers()
     {
         Assert.Equal(0, Run(out string output, "preflight", Context("PROXY_REMOVE_ODBCDRIVER17", "0", "PROXY_REMOVE_OLEDBDRIVER", "yes")));

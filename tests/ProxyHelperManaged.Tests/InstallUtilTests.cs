@@ -52,6 +52,22 @@ public class InstallUtilTests : MachineTest
     }
 
     [Fact]
+    public void SavedServiceLoginIsReadBackByTheInstallerAndTheDatabaseLibrary()
+    {
+        string key = ProductKey(CommonHelper.PROXYV11_SERVERDATABASE_PATH);
+        new ServerProductConfiguration(key, false).SqlServiceParameters =
+            new SqlConnectionParameters(@".\SQLEXPRESS", "RemoteControlGatewayDb") { authType = SqlAuthenticationType.AzureADExplicitCredentials, authUsername = "svc@example.com", authPassword = "svc-pw" };
+
+        SqlConnectionParameters read = new ServerProductConfiguration(key, true).ReadAllSqlParameters(false);
+        PrxDbConnectionInfo service = new PrxDbConnectionInfo(false);
+
+        Assert.Equal(SqlAuthenticationType.AzureADExplicitCredentials, read.authType);
+        Assert.Equal("svc@example.com", read.authUsername);
+        Assert.Equal(SqlAuthenticationType.AzureADExplicitCredentials, service.SqlAuthentication);
+        Assert.Equal("svc-pw", service.Password);
+    }
+
+    [Fact]
     public void ReadOnlyConfigurationNeedsProgramDirOrServerDatabase()
     {
         Registry.LocalMachine.CreateSubKey(ProductKey(CommonHelper.PROXYV10_WC_REG_PATH)).SetValue(CommonHelper.REG_NAM_SQLINSTANCE, ".");

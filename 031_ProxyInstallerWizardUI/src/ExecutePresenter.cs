@@ -544,11 +544,11 @@ namespace ProxyInstallerWizardUI
 
 			if (e.Status != 0)
 			{
-				// A missing entry leaves retries at 0. Only counts from 1 to 2 ask the engine to
-				// retry. Nothing shown here increments the counts, so with an empty map every
-				// failure fails at once.
+				// Each failure is counted per id. Only counts from 1 to 2 ask the engine to retry,
+				// so the third failure of an id is reported as an error.
 				int retries = 0;
 				downloadRetries.TryGetValue(e.PackageOrContainerId, out retries);
+				downloadRetries[e.PackageOrContainerId] = ++retries;
 				if (retries > 0 && retries < 3)
 				{
 					e.Action = BOOTSTRAPPER_CACHEACQUIRECOMPLETE_ACTION.Retry;
@@ -579,6 +579,7 @@ namespace ProxyInstallerWizardUI
 			{
 				int retries = 0;
 				downloadRetries.TryGetValue(e.PackageOrContainerId, out retries);
+				downloadRetries[e.PackageOrContainerId] = ++retries;
 
 				// Retries acquisition, not just verification, so the payload is fetched again
 				// before it is re-checked.
@@ -613,6 +614,7 @@ namespace ProxyInstallerWizardUI
 			{
 				int retries = 0;
 				downloadRetries.TryGetValue(e.PackageId, out retries);
+				downloadRetries[e.PackageId] = ++retries;
 
 				if (retries > 0 && retries < 3)
 				{

@@ -252,7 +252,7 @@ namespace ProxyInstallerWizardUI
         {
             // Deleting with the keyboard also puts the port back in an empty entry box.
             if (webSitePortEntry.Text == "")
-                webSitePortEntry.Text = (string)webSitePortsTable.Rows[e.Row.Index]["Port"];
+                webSitePortEntry.Text = (string)((DataRowView)e.Row.DataBoundItem).Row["Port"];
         }
 
         private void portEntry_KeyDown(object sender, KeyEventArgs e)

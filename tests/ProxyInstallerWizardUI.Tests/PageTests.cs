@@ -132,6 +132,19 @@ public class PageTests
     }
 
     [Fact]
+    public void InstalledComponentsPageCanBeCancelledAfterTheFarmDatabaseFailed()
+    {
+        WithModel(model =>
+        {
+            model.SqlAdmin = new SqlConnectionParameters("127.0.0.1", "RemoteControlGatewayDb");
+            ExistingInstallationSummaryPresenter presenter = new ExistingInstallationSummaryPresenter(new ExistingInstallationSummaryView(), notifications, model);
+            Assert.NotNull(Failure(presenter.Load));
+
+            Assert.True(presenter.Cancel().Wait(TimeSpan.FromSeconds(10)));
+        });
+    }
+
+    [Fact]
     public void LicenseAgreementMustBeAccepted()
     {
         WithModel(model =>

@@ -647,8 +647,8 @@ namespace Proxy.Identity.PIMInterfaceLib
             {
                 string url = $"api/MembershipsForComputer?Authority={WebUtility.UrlEncode(Authority)}&MachineName={WebUtility.UrlEncode(MachineName)}";
                 string retVal = await GetStringResultFromIdMgr(url);
-                // Strip surrounding quotes from the plain JSON string response
-                return retVal.Trim('"'); 
+                // Decode the plain JSON string response; JSON null gives a null reference
+                return retVal.Length == 0 ? retVal : JsonSerializer.Deserialize<string>(retVal);
             }
             catch (Exception exp)
             {

@@ -163,7 +163,7 @@ namespace Proxy.Entity
 
                         case SqlAuthenticationType.AzureADExplicitCredentials:
                             {
-                                SqlAccount = string.Format(@"Authentication=Active Directory Password;User ID={0};Password={1}", SQLServiceUsername, dbSQLServicePassword);
+                                SqlAccount = string.Format(@"Authentication=Active Directory Password;User ID={0};{1}", SQLServiceUsername, new SqlConnectionStringBuilder { Password = dbSQLServicePassword }.ConnectionString);
                                 dbAuthentication = string.Format(@"AzureAD Authentication as account = {0}", SQLServiceUsername);
                             }
                             break;

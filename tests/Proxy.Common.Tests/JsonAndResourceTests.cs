@@ -70,7 +70,7 @@ namespace Proxy.Common.Tests
             Assert.Equal(new DateTime(2024, 3, 5, 10, 11, 12), TransformUtils.ParseDateTime("Tue, 5 Mar 2024 10:11:12 UTC"));
             Assert.Equal(DateTimeKind.Utc, TransformUtils.ParseDateTime("2024-03-05T10:11:12.0000000Z").Value.Kind);
             Assert.Null(TransformUtils.ParseDateTime(""));
-            Assert.Throws<FormatException>(() => TransformUtils.ParseDateTime("no date"));
+            Assert.Null(TransformUtils.ParseDateTime("no date"));
         }
 
         [Fact]

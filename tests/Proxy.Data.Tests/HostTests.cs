@@ -90,15 +90,15 @@ namespace Proxy.Data.Tests
         public void HostedHostGrid_KeepsTheHostsWhoseFirstGroupNamesTheTenant()
         {
             db.Returns<PrxHostByGroup>("GetHostByGroup", new { HostId = h1, Total = 3 }, new { HostId = h2 }, new { HostId = h3 });
-            db.Results["GetHostMembership"] = p => (Guid)p[0].Value == h1 ? FakeDb.Table<HostMembershipView>(new { GroupName = "ACME-East" }, new { GroupName = "Other" })
-                : (Guid)p[0].Value == h2 ? FakeDb.Table<HostMembershipView>(new { GroupName = "Other" }) : FakeDb.Table<HostMembershipView>();
+            db.Results["GetHostMembership"] = p => (Guid)p[0].Value == h1 ? FakeDb.Table<HostMembershipView>(new { GroupName = "ACME" }, new { GroupName = "Other" })
+                : (Guid)p[0].Value == h2 ? FakeDb.Table<HostMembershipView>(new { GroupName = "ACME-East" }) : FakeDb.Table<HostMembershipView>();
             var manager = new PrxHostDataManager { Db = db };
 
             var hosts = manager.GetHostForGroup(Criteria("Acme"), out int total, true);
             var all = manager.GetHostForGroup(Criteria(""), out total, true);
 
             Assert.Equal(h1, hosts.Single().HostId);
-            Assert.Equal("ACME-East", hosts[0].Subscription);
+            Assert.Equal("ACME", hosts[0].Subscription);
             Assert.Equal(3, total);
             Assert.Equal(3, all.Count);
             Assert.Equal(2, manager.MembershipCount(h1));

@@ -366,7 +366,7 @@ namespace Proxy.Data
                     host.MasterUser = view.MasterUser;
                     // A protocol of exactly "IP" is shown as "UDP", and any other value is shown
                     // unchanged. The other lists below map it the same way.
-                    host.Protocol = view.Protocol.Equals("IP") ? "UDP" : view.Protocol;
+                    host.Protocol = view.Protocol == "IP" ? "UDP" : view.Protocol;
                     // Hosts and clients receive a preformatted string here. The other entities
                     // keep a DateTime and a DateTimeFormat to format later.
                     host.StartTime = view.StartTime.Add(localTimeOffset).ToDateTimeString(dateTimeFormat);

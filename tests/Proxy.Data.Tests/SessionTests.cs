@@ -95,6 +95,19 @@ namespace Proxy.Data.Tests
         }
 
         [Fact]
+        public void ActiveHostWithoutProtocol_IsListedWithTheOthers()
+        {
+            db.Returns<ActiveHostView>("GetActiveHostView",
+                new { Hostkey = "K1", HostName = "alpha", HostMachineName = "alpha", HostProtocol = "TCP", HostIpAddress = "10.0.0.1", IpAddress = "10.0.0.1", HasInputControl = (bool?)false, UserCategory = (int?)1, TotalCount = 2 },
+                new { Hostkey = "K2", HostName = "beta", HostMachineName = "beta", Protocol = "TCP", HasInputControl = (bool?)false, UserCategory = (int?)1 });
+
+            var hosts = new PrxActiveDataManager { Db = db }.GetActiveHostData(5, 1, 10, null, out int hostTotal, Offset, "HH:mm", false);
+
+            Assert.Equal(new[] { "alpha via TCP at 10.0.0.1", "beta" }, hosts.Select(h => h.StationName));
+            Assert.Equal(new[] { null, "TCP" }, hosts.Select(h => h.Protocol));
+        }
+
+        [Fact]
         public void ActiveRecordingsServicesAndConnections_AreListed()
         {
             db.Returns<ActiveRecordingView>("GetActiveRecordingView", new { Id = id1, StationName = "<PC1>", RelativeStopTime = (int?)150, StartTime = Start, TotalCount = 1 });

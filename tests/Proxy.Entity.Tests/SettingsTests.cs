@@ -154,5 +154,20 @@ namespace Proxy.Entity.Tests
             host.ClearDisplay();
             Assert.False(host.DisplaySettings.ContainsKey(HostSettingGroup.General));
         }
+
+        [Fact]
+        public void HostDisconnectAction_ShowsLogout()
+        {
+            var host = new HostSetting("en-US", new ProxyHostPermission(), "yyyy-MM-dd", "HH:mm")
+            {
+                LockWorkstationOnDisconnect = new HostBoolSettingItem("lockWorkstationOnDisconnect", HostSettingGroup.HostSettingGroupSecurity, false, "en-US"),
+                RebootComputerOnDisconnect = new HostBoolSettingItem("reboot", HostSettingGroup.HostSettingGroupSecurity, false, "en-US"),
+                LogoutOnDisconnect = new HostBoolSettingItem("logoutOnDisconnect", HostSettingGroup.HostSettingGroupSecurity, true, "en-US"),
+            };
+
+            Assert.Equal("Log out on disconnect", host.ActionOnDisconnectDisplay);
+            host.LogoutOnDisconnect.Value = false;
+            Assert.Equal("Do nothing on disconnect", host.ActionOnDisconnectDisplay);
+        }
     }
 }

@@ -39,5 +39,15 @@ namespace Proxy.Entity.Tests
             session.Transience = -8;
             Assert.Equal("Transient Host Recordings", session.ConnLabel);
         }
+
+        [Fact]
+        public void HostConnectionRow_EncodesTheHostBeforeTheDisconnectLink()
+        {
+            var id = Guid.NewGuid();
+            var connection = new HostControlConnection { HostName = "R&D PC", Protocol = "TCP", Port = 2303, IpAddress = "10.0.0.1", WorkstationId = id };
+
+            Assert.StartsWith("R&amp;D PC via TCP|2303 at 10.0.0.1 <a ", connection.HostNameKeyExt);
+            Assert.Contains("DisconnectService('" + id.ToString("B") + "')", connection.HostNameKeyExt);
+        }
     }
 }

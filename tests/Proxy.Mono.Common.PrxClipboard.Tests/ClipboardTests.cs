@@ -67,6 +67,22 @@ public class ClipboardTests
     }
 
     [Fact]
+    public void AStreamedFileCanBeReadAgainAfterOneEnumerationEnded()
+    {
+        services.SendClipboardFileByStream(new ClipboardFileInfo { Name = "a.txt", Length = 5, Attributes = FileAttributes.Archive, CreationTimeUtc = DateTime.UtcNow, LastAccessTimeUtc = DateTime.UtcNow, LastWriteTimeUtc = DateTime.UtcNow }, new MemoryStream(Encoding.ASCII.GetBytes("hello")));
+        var dobj = (ProxyDataObjectForWindows)services.CaptureLocalClipboard().Result;
+        FormatEtc contents = Captured().Single(f => f.name_ == "FileContents");
+
+        for (int pass = 0; pass < 2; pass++)
+        {
+            Assert.Equal(0, dobj.BeginEnumData(contents));
+            Assert.Equal(5u, contents.size_);
+            Assert.Equal("hello", Encoding.ASCII.GetString(dobj.EnumNextData(5)));
+            dobj.EndEnumData();
+        }
+    }
+
+    [Fact]
     public void AFileByNameIsReadFromDiskWhenItsContentsAreAskedFor()
     {
         string path = Path.Combine(Path.GetTempPath(), "clip-" + Guid.NewGuid().ToString("N") + ".txt");

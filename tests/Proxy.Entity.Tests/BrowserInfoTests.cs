@@ -83,6 +83,16 @@ namespace Proxy.Entity.Tests
             Assert.Equal("Host and Master", compat.Items.Single(i => i.SettingDescription == "Native Helper Applications").SettingValue);
         }
 
+        [Fact]
+        public void EmbeddedBrowserName_IsEncodedOnTheCompatibilityPage()
+        {
+            BrowserInfo info = Browse("Mozilla/5.0 (Macintosh; Intel Mac OS X 10_15_7) AppleWebKit/605.1.15 (KHTML, like Gecko) AppName/R&D Console; AppVersion/10.1 ", "\"macOS\"");
+
+            Assert.Equal("R&D Console", info.BrowserName);
+            var compat = info.BrowserCompatibility("Product", "Brand", "10.0.0.1", null);
+            Assert.Equal("R&#38;D Console", compat.Items.Single(i => i.SettingDescription == "Browser").SettingValue);
+        }
+
         [Theory]
         [InlineData("Mozilla/5.0 (Windows NT 10.0; Trident/7.0; rv:11.0) like Gecko", "\"Windows\"")]
         [InlineData("Mozilla/5.0 (Windows NT 10.0) AppleWebKit/537.36 Chrome/120.0 Safari/537.36 OPR/105.0", "\"Windows\"")]

@@ -241,6 +241,19 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
     }
 
     /// <summary>
+    /// A web address is decoded once, then checked: "%2520" is kept as "%20", not decoded again into a
+    /// space that the check refuses.
+    /// </summary>
+    [Fact]
+    public async Task WebAddressSettingIsDecodedOnlyOnce()
+    {
+        using HttpClient admin = _server.Browser(AuthServerFixture.User(1));
+        await admin.GetStringAsync("Settings");
+        string edited = await (await AuthServerFixture.Post(admin, "Settings/Edit?card=global", "UpdateSingleSetting", ("settingName", "IdentityManagerRoot"), ("displayName", "Authentication Manager URL"), ("settingValue", "https://server.example.test/auth%2520x"))).Content.ReadAsStringAsync();
+        Assert.Contains("value=\"https://server.example.test/auth%20x/\"", edited);
+    }
+
+    /// <summary>
     /// The routes of the gateway's identity library, with its bearer token: the directory queries and
     /// the user management envelope (no Entra ID provider is configured here).
     /// </summary>

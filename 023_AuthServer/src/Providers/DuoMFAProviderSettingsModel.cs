@@ -36,7 +36,7 @@ namespace AuthServer.Providers {
 			}
 			catch (Exception ex) {
 				LogManager.PrxLog.WriteError("DuoMFAProviderSettingsModel.UpdateSettingsFromParameters exception");
-				LogManager.PrxLog.WriteError("trying to process JSON = {0}", value);
+				LogManager.PrxLog.WriteError("trying to process JSON of length {0}", value.Length);
 				LogManager.PrxLog.WriteException(ex);
 			}
 		}

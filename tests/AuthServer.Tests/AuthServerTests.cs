@@ -1,5 +1,6 @@
 using System.Buffers.Text;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Security.Claims;
@@ -203,6 +204,32 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
 
         string state = request.GetProperty("state").GetString()!;
         await Assert.ThrowsAsync<DuoException>(() => processor.CompleteEndUserMFA(session, "alice", new object(), state, "code-1"));
+    }
+
+    /// <summary>
+    /// Stored provider settings that do not parse (here cut short) are logged without their text, so
+    /// the Entra ID application key and the Duo secret stay out of the log.
+    /// </summary>
+    [Fact]
+    public void SettingsThatDoNotParseKeepTheirSecretsOutOfTheLog()
+    {
+        BaseProviderSettingsModel entra = ProviderCollection.CreateNewProvider("entraid", "entraid", true, null)!.GetProviderSettings();
+        BaseProviderSettingsModel duo = ProviderCollection.CreateNewProvider("duomfa", "duomfa", true, null)!.GetProviderSettings();
+        StringWriter log = new StringWriter();
+        TextWriterTraceListener listener = new TextWriterTraceListener(log);
+        Trace.Listeners.Add(listener);
+        try
+        {
+            entra.Parameters = "{\"EntraID_ClientId\":\"Client-1\",\"EntraID_ApplicationKey\":\"entra-key-1\"";
+            duo.Parameters = "{\"DuoMFA_ClientId\":\"DIAAAAAAAAAAAAAAAAAA\",\"DuoMFA_Secret\":\"duo-secret-1\"";
+        }
+        finally
+        {
+            Trace.Listeners.Remove(listener);
+        }
+        Assert.Contains("trying to process JSON", log.ToString());
+        Assert.DoesNotContain("entra-key-1", log.ToString());
+        Assert.DoesNotContain("duo-secret-1", log.ToString());
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ namespace ProxyInstallerWizardUI
 		private INotificationView notificationView = null;
 
 		/// <summary>
-		/// AutoReset handle. One Set releases only one waiter, so Load and Cancel never both pass
+		/// ManualReset handle. One Set releases every waiter, so Load and a waiting Cancel both pass
 		/// on a single ApplyComplete.
 		/// </summary>
 		private EventWaitHandle engineOperationComplete = null;
@@ -123,7 +123,7 @@ namespace ProxyInstallerWizardUI
 				{
 					// Created inside the task, before Apply. Cancel waits on this handle only when
 					// isExecuting is true, and that flag is set after the handle exists.
-					engineOperationComplete = new EventWaitHandle(false, EventResetMode.AutoReset);
+					engineOperationComplete = new EventWaitHandle(false, EventResetMode.ManualReset);
 
 					gwModel.Bootstrapper.ExecuteProgress += new EventHandler<ExecuteProgressEventArgs>(ExecuteEvent_ExecuteProgress);
 					gwModel.Bootstrapper.Progress += new EventHandler<ProgressEventArgs>(ExecuteEvent_Progress);
@@ -396,8 +396,7 @@ namespace ProxyInstallerWizardUI
 			if (e.Restart == ApplyRestart.RestartRequired)
 				gwModel.RestartRequired = RestartMode.RestartAfterComplete;
 
-			// Releases Load, or a waiting Cancel, but only one of them because the handle
-			// auto-resets.
+			// Releases Load and any waiting Cancel, because the handle stays signalled.
 			engineOperationComplete.Set();
 		}
 
@@ -545,11 +544,11 @@ namespace ProxyInstallerWizardUI
 
 			if (e.Status != 0)
 			{
-				// A missing entry leaves retries at 0. Only counts from 1 to 2 ask the engine to
-				// retry. Nothing shown here increments the counts, so with an empty map every
-				// failure fails at once.
+				// Each failure is counted per id. Only counts from 1 to 2 ask the engine to retry,
+				// so the third failure of an id is reported as an error.
 				int retries = 0;
 				downloadRetries.TryGetValue(e.PackageOrContainerId, out retries);
+				downloadRetries[e.PackageOrContainerId] = ++retries;
 				if (retries > 0 && retries < 3)
 				{
 					e.Action = BOOTSTRAPPER_CACHEACQUIRECOMPLETE_ACTION.Retry;
@@ -580,6 +579,7 @@ namespace ProxyInstallerWizardUI
 			{
 				int retries = 0;
 				downloadRetries.TryGetValue(e.PackageOrContainerId, out retries);
+				downloadRetries[e.PackageOrContainerId] = ++retries;
 
 				// Retries acquisition, not just verification, so the payload is fetched again
 				// before it is re-checked.
@@ -614,6 +614,7 @@ namespace ProxyInstallerWizardUI
 			{
 				int retries = 0;
 				downloadRetries.TryGetValue(e.PackageId, out retries);
+				downloadRetries[e.PackageId] = ++retries;
 
 				if (retries > 0 && retries < 3)
 				{
@@ -726,8 +727,8 @@ namespace ProxyInstallerWizardUI
 			dict.Add("PROXY_SQLSERVER_ADMIN_USERNAME", gwModel.SqlAdmin.authUsername);
 			dict.Add("PROXY_SQLSERVER_ADMIN_PASSWORD", gwModel.SqlAdmin.authPassword);
 
-			// Service credentials are optional here. GenerateContextForResume reads SqlService
-			// without a null check and runs first in Load.
+			// Service credentials are optional here. GenerateContextForResume, which runs first in
+			// Load, stores the default type and empty credentials when SqlService is null.
 			if (gwModel.SqlService != null)
 			{
 				Log.LogManager.PrxLog.WriteInfo("ExecutePresenter.GenerateDbInstallerContext: PROXY_SQLSERVER_SERVICE AUTHENTICATION, USERNAME, PASSWORD={0} -- {1} -- {2}",
@@ -826,11 +827,12 @@ namespace ProxyInstallerWizardUI
 			dict.Add("PROXY_SQLSERVER_ADMIN_USERNAME", gwModel.SqlAdmin.authUsername);
 			dict.Add("PROXY_SQLSERVER_ADMIN_PASSWORD", gwModel.SqlAdmin.authPassword);
 
+			string serviceAuthType = ((int)(gwModel.SqlService?.authType ?? SqlAuthenticationType.WindowsIntegrated)).ToString();
 			Log.LogManager.PrxLog.WriteInfo("ExecutePresenter.GenerateDbInstallerContext: PROXY_SQLSERVER_SERVICE AUTHENTICATION, USERNAME, PASSWORD={0} -- {1} -- {2}",
-				((int)gwModel.SqlService.authType).ToString(), gwModel.SqlService.authUsername, MaskSecureStringForLogging(gwModel.SqlService.authPassword));
-			dict.Add("PROXY_SQLSERVER_SERVICE_AUTHENTICATION", ((int)gwModel.SqlService.authType).ToString());
-			dict.Add("PROXY_SQLSERVER_SERVICE_USERNAME", gwModel.SqlService.authUsername);
-			dict.Add("PROXY_SQLSERVER_SERVICE_PASSWORD", gwModel.SqlService.authPassword);
+				serviceAuthType, gwModel.SqlService?.authUsername, MaskSecureStringForLogging(gwModel.SqlService?.authPassword));
+			dict.Add("PROXY_SQLSERVER_SERVICE_AUTHENTICATION", serviceAuthType);
+			dict.Add("PROXY_SQLSERVER_SERVICE_USERNAME", gwModel.SqlService?.authUsername);
+			dict.Add("PROXY_SQLSERVER_SERVICE_PASSWORD", gwModel.SqlService?.authPassword);
 
 			// Account names and passwords are stored even when the matching ...ISSET flag is
 			// empty.

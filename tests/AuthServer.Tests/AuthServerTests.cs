@@ -1,5 +1,6 @@
 using System.Buffers.Text;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Security.Claims;
@@ -206,6 +207,32 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
     }
 
     /// <summary>
+    /// Stored provider settings that do not parse (here cut short) are logged without their text, so
+    /// the Entra ID application key and the Duo secret stay out of the log.
+    /// </summary>
+    [Fact]
+    public void SettingsThatDoNotParseKeepTheirSecretsOutOfTheLog()
+    {
+        BaseProviderSettingsModel entra = ProviderCollection.CreateNewProvider("entraid", "entraid", true, null)!.GetProviderSettings();
+        BaseProviderSettingsModel duo = ProviderCollection.CreateNewProvider("duomfa", "duomfa", true, null)!.GetProviderSettings();
+        StringWriter log = new StringWriter();
+        TextWriterTraceListener listener = new TextWriterTraceListener(log);
+        Trace.Listeners.Add(listener);
+        try
+        {
+            entra.Parameters = "{\"EntraID_ClientId\":\"Client-1\",\"EntraID_ApplicationKey\":\"entra-key-1\"";
+            duo.Parameters = "{\"DuoMFA_ClientId\":\"DIAAAAAAAAAAAAAAAAAA\",\"DuoMFA_Secret\":\"duo-secret-1\"";
+        }
+        finally
+        {
+            Trace.Listeners.Remove(listener);
+        }
+        Assert.Contains("trying to process JSON", log.ToString());
+        Assert.DoesNotContain("entra-key-1", log.ToString());
+        Assert.DoesNotContain("duo-secret-1", log.ToString());
+    }
+
+    /// <summary>
     /// The settings editor: the cards, add a provider, edit a value with its type check, enabling runs
     /// the provider test, cancel, delete, and apply up to the database.
     /// </summary>
@@ -238,6 +265,19 @@ public class AuthServerTests : IClassFixture<AuthServerFixture>
         string applied = await (await AuthServerFixture.Post(admin, "Settings", "ApplyAllSettings")).Content.ReadAsStringAsync();
         Assert.Contains("Unable to save settings.  No changes have been persisted.", applied);
         Assert.Contains("(windows)", await (await AuthServerFixture.Post(admin, "Settings", "CancelSettingsChanges")).Content.ReadAsStringAsync());
+    }
+
+    /// <summary>
+    /// A web address is decoded once, then checked: "%2520" is kept as "%20", not decoded again into a
+    /// space that the check refuses.
+    /// </summary>
+    [Fact]
+    public async Task WebAddressSettingIsDecodedOnlyOnce()
+    {
+        using HttpClient admin = _server.Browser(AuthServerFixture.User(1));
+        await admin.GetStringAsync("Settings");
+        string edited = await (await AuthServerFixture.Post(admin, "Settings/Edit?card=global", "UpdateSingleSetting", ("settingName", "IdentityManagerRoot"), ("displayName", "Authentication Manager URL"), ("settingValue", "https://server.example.test/auth%2520x"))).Content.ReadAsStringAsync();
+        Assert.Contains("value=\"https://server.example.test/auth%20x/\"", edited);
     }
 
     /// <summary>

@@ -82,6 +82,13 @@ namespace WebClientTests
         }
 
         [Fact]
+        public void ScreenParamsAskedBeforeAnyLayoutAreEmpty()
+        {
+            WebRC.ScreenParams screen = rc.GetScreenParams();
+            Assert.Equal((Size.Empty, Rectangle.Empty, 0), (screen.ScreenSize, screen.ScreenRectangle, screen.Monitors.Count));
+        }
+
+        [Fact]
         public void TheHostsScreenIsAKeyFrameThenCachedImageAndMoveUpdates()
         {
             WebRC.ScreenParams screen = null;
@@ -293,6 +300,15 @@ namespace WebClientTests
             grid.AddRectangle(new Rectangle(97, 5, 2, 2));
             Assert.Equal(new[] { new Rectangle(0, 0, 32, 32), new Rectangle(96, 0, 4, 32) }, grid.GetUpdatedRectangles());
             Assert.Null(grid.GetUpdatedRectangles());
+        }
+
+        [Fact]
+        public void AnAreaReachingFarLeftOfTheGridMarksOnlyItsOwnRow()
+        {
+            var grid = new UpdatesOnGrid(new Rectangle(0, 0, 100, 100), 32, 32);
+            for (int i = 0; i < 11; i++)
+                grid.AddRectangle(new Rectangle(-40, 40, 50, 2));
+            Assert.Equal(new[] { new Rectangle(0, 32, 32, 32) }, grid.GetUpdatedRectangles());
         }
     }
 }

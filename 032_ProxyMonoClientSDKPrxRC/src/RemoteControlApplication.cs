@@ -281,7 +281,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             timeKeeper.Enabled = false;
             connectionState = ConnectionState.Connecting;
 
-            //issue 34253 - set program, network, and enduser client display name, per specification.           
+            //set program, network, and enduser client display name, per specification.           
             session.ProgramName = this.ProgramName;
             // An empty display name is sent as null, so no network name is sent rather than an
             // empty one.
@@ -309,7 +309,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             AttachTimeKeeperHandlers();
             connectionState = ConnectionState.Connecting;
 
-            //issue 34253 - set program, network, and enduser client display name, per specification.           
+            //set program, network, and enduser client display name, per specification.           
             session.ProgramName = this.ProgramName;
             session.NetworkName = (string.IsNullOrEmpty(DisplayName)) ? null : this.DisplayName;     
             session.EnduserClientAddr = this.EnduserClientAddr;
@@ -334,7 +334,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             timeKeeper.Enabled = true;
             connectionState = ConnectionState.Connecting;
 
-            //issue 34253 - set program, network, and enduser client display name, per specification.           
+            //set program, network, and enduser client display name, per specification.           
             session.ProgramName = ProgramName;
             session.NetworkName = (string.IsNullOrEmpty(DisplayName)) ? null : DisplayName;
             session.EnduserClientAddr = EnduserClientAddr;

@@ -88,7 +88,7 @@ namespace Proxy.WebApps.ClientSDK.WebRC
                 Stopped = 3,
                 /// <summary>
                 /// A restart is necessary when the start/stop cycle has been performed already
-                /// before and the connection is still alive. This causes a call to MiralorASFClientApplication.Start
+                /// before and the connection is still alive. This causes a call to ClientApplication.Start
                 /// but is prohibited to do later on.
                 /// </summary>
                 Restart = 4,

@@ -89,7 +89,18 @@ namespace PrxCertificateLib
             SecureRandom random = new SecureRandom();
             RsaKeyPairGenerator keyGenerator = new RsaKeyPairGenerator();
             keyGenerator.Init(new KeyGenerationParameters(random, 2048));
-            AsymmetricCipherKeyPair keys = keyGenerator.GenerateKeyPair();
+            // Mono's store gives the key to BoringSSL as PKCS#8 with D padded to the modulus' 256 bytes
+            // and DP, DQ and QInv to 128; a padded value that starts with a zero byte and then one
+            // below 0x80 is not minimal DER, BoringSSL rejects the key and the certificate read back
+            // has none. Keys with such short values are drawn again.
+            AsymmetricCipherKeyPair keys;
+            RsaPrivateCrtKeyParameters privateKey;
+            do
+            {
+                keys = keyGenerator.GenerateKeyPair();
+                privateKey = (RsaPrivateCrtKeyParameters)keys.Private;
+            }
+            while (privateKey.Exponent.BitLength < 2040 || new[] { privateKey.DP, privateKey.DQ, privateKey.QInv }.Any(v => v.BitLength < 1016));
 
             X509Name subject = X509Name.GetInstance(Asn1Object.FromByteArray(SubjectName.RawData));
             X509V3CertificateGenerator generator = new X509V3CertificateGenerator();

@@ -129,7 +129,7 @@ namespace PrxCertificateLib
             // Mono's machine store keeps only the certificate; it finds the key in the machine's key
             // container named after the hash of the certificate's signed part.
             RSACryptoServiceProvider key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = BitConverter.ToString(SHA256.Create().ComputeHash(generated.GetTbsCertificate())).Replace("-", ""), Flags = CspProviderFlags.UseMachineKeyStore });
-            key.ImportParameters(DotNetUtilities.ToRSAParameters((RsaPrivateCrtKeyParameters)keys.Private));
+            key.ImportParameters(DotNetUtilities.ToRSAParameters(privateKey));
             key.PersistKeyInCsp = true;
 
             AddToStore(StoreName.My, certificate);

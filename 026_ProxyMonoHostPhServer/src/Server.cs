@@ -491,7 +491,7 @@ namespace Proxy.Mono.Host.PhServer
 
         /// <summary>
         /// suspend_ makes a repeated suspend a no-op until SystemResume clears it. State is set to
-        /// BLANK before the first RC2 or MP4 client in any context is ended.
+        /// BLANK after the first RC2 or MP4 client in any context is ended.
         /// </summary>
         public void SystemSuspend()
         {
@@ -504,8 +504,8 @@ namespace Proxy.Mono.Host.PhServer
                 suspend_ = true;
             }
 
-            status.State = HostState.BLANK;
             TerminateConnection(ServerSuspendedError, "");
+            status.State = HostState.BLANK;
 
             statrpt.UpdateStatusReportInternal(StatusReportSuspendFlags);
         }

@@ -141,6 +141,19 @@ namespace Proxy.Mono.Host.PhServer.Tests
         }
 
         [Fact]
+        public void A_suspend_ends_the_screen_viewer_and_leaves_the_host_blank_until_resume()
+        {
+            ClientApplication screen = Connect("rev-cRC2", rootGateway);
+
+            server.SystemSuspend();
+
+            Assert.True(screen.Closed);
+            Assert.Equal(HostState.BLANK, Status.Instance.State);
+            server.SystemResume();
+            Assert.Equal(HostState.ATTENDED, Status.Instance.State);
+        }
+
+        [Fact]
         public void Pause_and_resume_reach_the_screen_application_of_the_context()
         {
             Connect("rev-cTM", rootGateway);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Proxy.Common.Enums;
 using Proxy.Common.Utils;
 using Xunit;
@@ -8,7 +9,7 @@ namespace Proxy.Common.Tests
     {
         [Theory]
         [InlineData("joe@corp", "joe", "corp")]
-        [InlineData(@"joe\corp", "joe", "corp")]
+        [InlineData(@"corp\joe", "joe", "corp")]
         [InlineData("@corp", "@corp", "")]
         public void ParseUserName_SplitsNameAndDomain(string account, string name, string domain)
         {
@@ -79,6 +80,7 @@ namespace Proxy.Common.Tests
             Assert.Equal("a b", ProxyUtils.EncodeString("a b"));
             string encoded = ProxyUtils.EncodeInput("a+b <c>");
             Assert.Equal("a+b <c>", ProxyUtils.DecodeInput(encoded));
+            Assert.Equal("a b", ProxyUtils.DecodeInput(ProxyUtils.EncodeInput("a b")));
             Assert.Equal("<c>", ProxyUtils.DecodeString("&lt;c&gt;"));
             Assert.Equal(@"a\\b\""c\'d", ProxyUtils.EscapeString("a\\b\"c'd"));
             Assert.Equal("a[_]b[ ]c[%][[]x]", ProxyUtils.EscapeInputString("a_b c%[x]"));
@@ -89,6 +91,10 @@ namespace Proxy.Common.Tests
         public void GetMd5Hash_IsLowerCaseHex()
         {
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", ProxyUtils.GetMd5Hash("abc"));
+            // Request threads share the one hasher.
+            string[] hashes = new string[20000];
+            System.Threading.Tasks.Parallel.For(0, hashes.Length, i => hashes[i] = ProxyUtils.GetMd5Hash(i % 2 == 0 ? "abc" : "def"));
+            Assert.All(Enumerable.Range(0, hashes.Length), i => Assert.Equal(i % 2 == 0 ? "900150983cd24fb0d6963f7d28e17f72" : "4ed9407630eb1000c0f6b63842defa7d", hashes[i]));
         }
 
         [Fact]

@@ -127,10 +127,10 @@ namespace Proxy.Common.Utils
       }
       else if (accountName.IndexOf(@"\") > 0)
       {
-        // The backslash form puts the name first and the domain second, exactly as the '@' form
-        // does; the text is not swapped into domain\name order.
-        uName = accountName.Split('\\')[0];
-        uDomain = accountName.Split('\\')[1];
+        // The backslash form is domain\name, so the domain comes first. Only the first two pieces
+        // are kept.
+        uName = accountName.Split('\\')[1];
+        uDomain = accountName.Split('\\')[0];
       }
       else
       {
@@ -510,8 +510,8 @@ namespace Proxy.Common.Utils
     public static string EncodeInput(string val)
     {
       // URL encoding runs first and HTML encoding second; DecodeInput undoes them in the reverse
-      // order.
-      return HttpUtility.HtmlEncode(HttpUtility.UrlEncode(val));
+      // order. A space is written as "%20", not "+", as DecodeInput URL-decodes only on a '%'.
+      return HttpUtility.HtmlEncode(HttpUtility.UrlEncode(val)?.Replace("+", "%20"));
     }
 
     /// <summary>
@@ -521,8 +521,11 @@ namespace Proxy.Common.Utils
     /// <returns>MD5 hash of input value</returns>
     public static string GetMd5Hash(string input)
     {
-      // Every thread uses the one shared Hasher instance. A null input throws in GetBytes.
-      byte[] hash = Hasher.ComputeHash(Encoding.UTF8.GetBytes(input));
+      // Every thread uses the one shared Hasher instance, one at a time. A null input throws in
+      // GetBytes.
+      byte[] hash;
+      lock (syncObj)
+        hash = Hasher.ComputeHash(Encoding.UTF8.GetBytes(input));
       StringBuilder sb = new StringBuilder();
       for (int i = 0; i < hash.Length; i++)
       {

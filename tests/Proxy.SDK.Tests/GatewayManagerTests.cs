@@ -235,8 +235,11 @@ namespace Proxy.SDK.Tests
             gw.SetGatewaysettings(setting, SettingGroup.GatewaySettings);
 
             Assert.Equal(new object[] { "Gateway-2", 1200, 1, "mail.example" }, new object[] { s.gatewayName, s.maxHostStatusAge, s.reportUserAuthority, s.smtpHost });
+            setting.SMTPUserPassword.Value = "new-secret";
             gw.SetGatewaysettings(setting, SettingGroup.SMTPSettings);
             Assert.Equal("other.example", s.smtpHost);
+            // The gateway never reads the password back; only its stand-in's own getter shows it.
+            Assert.Equal("new-secret", typeof(ProxyGWSettingsClass).GetProperty("smtpPassword").GetValue(s));
         }
 
         [Fact]

@@ -1557,7 +1557,7 @@ public sealed class GatewayManager
                 current = string.Empty;
                 current = "smtpCredentials";
                 //If credentials are specified then SMTP Authentication values should be always set
-                if (gwSettings.smtpUsername != gwSetting.SMTPUsername.Value) {
+                if (gwSettings.smtpUsername != gwSetting.SMTPUsername.Value || !string.IsNullOrEmpty(gwSetting.SMTPUserPassword.Value)) {
                     gwSettings.smtpUsername = gwSetting.SMTPUsername.Value;
                     gwSettings.smtpPassword = gwSetting.SMTPUserPassword.Value; 
                 }

@@ -634,7 +634,7 @@ namespace Proxy.SDK
                 {
                     svrSettings.GatewayProtocolExternal =
                         new Entity.Web.StringSettingItem(
-                            "gatewayProtocolInternal",
+                            "gatewayProtocolExternal",
                             Common.Enums.SettingGroup.reverseExternal,
                             settings.gatewayProtocolExternal);
                     svrSettings.GatewaySpecifierExternal =

@@ -1,6 +1,6 @@
 // Does the gateway's part for the mail sender (035), a COM class: it creates EvvorioSendMail, hands
 // it the gateway's log sink, sets the server and the mail through IEvvorioSendMail and sends one
-// mail. Send reports failures only to the sink, which prints each line it receives.
+// mail. Send reports failures to the sink, which prints each line it receives, and throws them on.
 // Usage: SendMailExample <SMTP host> <port> <sender> <recipients, comma-separated> <subject>
 using System;
 using Proxy.Interface.Log;
@@ -36,9 +36,17 @@ static class Program
         mail.to = args[3];
         mail.subject = args[4];
         mail.body = "<p>Sent by the gateway's mail sender at " + DateTime.Now + ".</p>";
-        mail.Send();
+        try
+        {
+            mail.Send();
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("Not sent: " + e.Message);
+            return 1;
+        }
 
-        Console.WriteLine(sink.Lines == 0 ? "Sent to " + args[3] + "; the log sink received nothing." : "Not sent.");
-        return sink.Lines == 0 ? 0 : 1;
+        Console.WriteLine("Sent to " + args[3] + "; the log sink received " + sink.Lines + " lines.");
+        return 0;
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Mail;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -91,7 +92,7 @@ public class EvvorioSendMailTests
     }
 
     [Fact]
-    public void FailedSendIsLoggedToTheParentSink()
+    public void FailedSendIsLoggedToTheParentSinkAndThrown()
     {
         TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
         closed.Start();
@@ -100,7 +101,7 @@ public class EvvorioSendMailTests
         Sink sink = new Sink();
         EvvorioSendMail mail = new EvvorioSendMail { host = "127.0.0.1", port = port, from = "a@example.test", to = "b@example.test", Logger = sink };
 
-        mail.Send();
+        Assert.Throws<SmtpException>(() => mail.Send());
 
         Assert.Contains(sink.Lines, l => l.StartsWith("EXCEPTION: "));
     }

@@ -20,8 +20,8 @@ namespace Proxy.Utility.FenvoVan
         #region Construction
         public EvvorioSendMail() 
         {
-            // Send still needs from and to. MailMessage throws on empty addresses, and Send only
-            // logs that failure.
+            // Send still needs from and to. MailMessage throws on empty addresses, and Send logs
+            // that failure and throws it on.
             from = "";
             to = "";
             subject = "";
@@ -74,8 +74,7 @@ namespace Proxy.Utility.FenvoVan
         public string body { get; set; }
 
         /// <summary>
-        /// Failures never reach the COM caller; they are only logged. Without a Logger set, they
-        /// are not seen at all.
+        /// Failures are logged and then thrown on, so the COM caller gets a failed HRESULT.
         /// </summary>
         public void Send()
         {
@@ -102,10 +101,12 @@ namespace Proxy.Utility.FenvoVan
             {
                 string exceptionMessage = ex.Message;
                 LogManager.EvvorioLog.WriteException(ex);
+                throw;
             }
             catch(Exception ex)
             {
                 LogManager.EvvorioLog.WriteException(ex);
+                throw;
             }
         }
 

@@ -89,8 +89,12 @@ public class ClipboardTests
         File.WriteAllText(path, "on disk");
         services.SendClipboardFileByName(path);
         var dobj = (ProxyDataObjectForWindows)services.CaptureLocalClipboard().Result;
-        FormatEtc contents = Captured().Single(f => f.name_ == "FileContents");
+        List<FormatEtc> formats = Captured();
+        FormatEtc contents = formats.Single(f => f.name_ == "FileContents");
         File.Delete(path);
+
+        byte[] drop = formats.Single(f => f.format_ == 15).data_;
+        Assert.Equal(path + "\0\0", Encoding.Unicode.GetString(drop, 20, drop.Length - 20));
 
         Assert.Equal(unchecked((int)0x80070002), dobj.BeginEnumData(contents));
     }

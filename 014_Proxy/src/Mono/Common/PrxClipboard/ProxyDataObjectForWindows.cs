@@ -122,7 +122,7 @@ namespace Proxy.Mono.Common.PrxClipboard
             if (PrxCom.HRESULT.FAILED(this.CollectFileByName(filename, out fd, ref index)))
                 return;
 
-            CacheClipboardFileImpl(fd);
+            CacheClipboardFileImpl(fd, Path.GetFullPath(filename));
         }
 
         public void CacheClipboardFileByStream(PrxClipboard.ClipboardFileInfo info, Stream stream)
@@ -137,11 +137,11 @@ namespace Proxy.Mono.Common.PrxClipboard
             CacheClipboardFileImpl(fd);
         }
 
-        public void CacheClipboardFileImpl(PrxDataObject.FileDescriptor fd)
+        public void CacheClipboardFileImpl(PrxDataObject.FileDescriptor fd, string dropPath = null)
         {
-            // Byte length of the UTF-16 name plus a 2-byte terminator, e.g. "a.txt" gives 10 + 2 =
-            // 12.
-            var sz = System.Text.Encoding.Unicode.GetBytes(fd.cFileName).Length + 2;
+            // Byte length of the UTF-16 name in the drop list (the full path of a file cached by
+            // name, else the bare name) plus a 2-byte terminator, e.g. "a.txt" gives 10 + 2 = 12.
+            var sz = System.Text.Encoding.Unicode.GetBytes(dropPath ?? fd.cFileName).Length + 2;
 
             // Begin with the FILEGROUPDESCRIPTOR
             {
@@ -192,7 +192,7 @@ namespace Proxy.Mono.Common.PrxClipboard
                 df.GetBytes().CopyTo(data, o);
                 o += (Int32)PrxDataObject.DropFiles.SizeBytes();
 
-                var bb = System.Text.Encoding.Unicode.GetBytes(fd.cFileName);
+                var bb = System.Text.Encoding.Unicode.GetBytes(dropPath ?? fd.cFileName);
                 bb.CopyTo(data, o);
                 o += bb.Length;
                 data[o++] = 0;

@@ -180,7 +180,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
                     // it goes straight to the next tile.
                     if ((subencodingMask & encHextileRaw) != 0)
                     {
-                        CopyPixelsToAlignedDestination(_dataSource, _dest, _destLineWidth, TileDecodeRect);
+                        CopyPixelsToAlignedDestination(_dataSource, _dest, _destLineWidth, TileDecodeRect, ProtocolPixelFormatBigEndian);
                         continue;
                     }
 
@@ -320,7 +320,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             }
         }
 
-        private void CopyPixelsToAlignedDestination(BinaryReader DataSource, byte[] Destination, int DestinationLineWidth, RECT CopyRect)
+        private void CopyPixelsToAlignedDestination(BinaryReader DataSource, byte[] Destination, int DestinationLineWidth, RECT CopyRect, bool ProtocolPixelFormatBigEndian)
         {
             CheckDestinationRange(Destination, DestinationLineWidth, CopyRect);
             int tileWidth = CopyRect.Right - CopyRect.Left;
@@ -332,8 +332,9 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             byte[] tileData = ReadExactly(DataSource, tileLine * tileHeight);
 
             // A direct block copy is only valid when source and destination pixel sizes match and
-            // the destination is little-endian; otherwise every pixel is converted.
-            if (reader.BytesPerPixel == writer.BytesPerPixel && !writer.BigEndian)
+            // both the protocol and the destination are little-endian; otherwise every pixel is
+            // converted, and swapped as the tile colours are.
+            if (reader.BytesPerPixel == writer.BytesPerPixel && !writer.BigEndian && !ProtocolPixelFormatBigEndian)
             {
                 for (int Line = 0; Line < tileHeight; Line++)
                 {
@@ -350,7 +351,7 @@ namespace Proxy.Mono.ClientSDK.PrxRC
             {
                 for (int PixelOffsetOntoLine = 0; PixelOffsetOntoLine < tileWidth; PixelOffsetOntoLine++)
                 {
-                    uint Color32 = reader.ConvertColorTo32(tileData, reader.BytesPerPixel * (((int)Line * tileWidth) + PixelOffsetOntoLine));
+                    uint Color32 = reader.ConvertPixelFormat(reader.ConvertColorTo32(tileData, reader.BytesPerPixel * (((int)Line * tileWidth) + PixelOffsetOntoLine)), ProtocolPixelFormatBigEndian);
                     writer.ConvertColor32ToDestination(Color32, Destination, tileOffsetDest + (PixelOffsetOntoLine * writer.BytesPerPixel));
                 }
                 tileOffsetDest += DestinationLineWidth;

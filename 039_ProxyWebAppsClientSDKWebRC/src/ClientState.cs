@@ -92,18 +92,18 @@ namespace Proxy.WebApps.ClientSDK.WebRC
 		}
 
 		/// <summary>
-		/// Returns the previous value for each of position and shape only where it differs from the
-		/// current one, then stores the current values. Null in the result means unchanged.
+		/// Returns the current value for each of position and shape only where it differs from the
+		/// previous one, then stores the current values. Null in the result means unchanged.
 		/// </summary>
 		public CursorDiff GetCursorDiff(CursorPos? currentCursorPos, int? currentCursorShape)
 		{
 			CursorPos? posChange =
 				LastCursorPos != currentCursorPos ?
-				LastCursorPos : null;
+				currentCursorPos : null;
 
 			int? shapeChange =
 				LastCursorShape != currentCursorShape ?
-				LastCursorShape : null;
+				currentCursorShape : null;
 
 			var diff = new CursorDiff(posChange, shapeChange);
 
